@@ -1,0 +1,23 @@
+namespace GARBEMEX.Models
+{
+    public class COMConnection
+    {
+        public int Id
+        {
+            get;
+            set;
+        }
+
+        public string? COMString
+        {
+            get;
+            set;
+        }
+
+        public string? Comment
+        {
+            get;
+            set;
+        }
+    }
+}
