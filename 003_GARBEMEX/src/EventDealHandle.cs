@@ -1,4 +1,3 @@
-using ENG.PowerEqiupment.OmronUps;
 using GARBEMEX.UpsDataFactory;
 using PowerAttendant.Models;
 using GARBEMEX.Models;

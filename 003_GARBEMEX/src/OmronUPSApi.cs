@@ -1,4 +1,3 @@
-using LANVITRO_UPS_TEST;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;

@@ -11,7 +11,7 @@ using Timer = System.Timers.Timer;
 using Microsoft.AspNetCore.Mvc.Localization;
 
 using GARBEMEX.Common;
-using GARBEMEX.Common.Localization;
+using static GARBEMEX.Common.Localization;
 using GARBEMEX.Models;
 using GARBEMEX.Models.ShutdownData;
 using GARBEMEX.Models.SmartTaskData;
@@ -303,13 +303,13 @@ namespace GARBEMEX
             }
             // The configured mode (shutdown vs hibernate) is honoured only when the OS supports
             // hibernation.
-            if (OSManager.HibernateSupport() == OSManager.HibernateMode.Supported)
+            if (OSManager.HibernateSupport() == 1)
             {
-                OSManager.OsTerminal(s.OsShutdownMode == (int)OSManager.OsShutdownMode.Normal);
+                OSManager.OsTerminal(s.OsShutdownMode == (int)OSShutdownMode.Shutdown);
             }
             else
             {
-                OSManager.OsTerminal();
+                OSManager.OsTerminal(true);
             }
         }
 
@@ -411,13 +411,13 @@ namespace GARBEMEX
                 }
             }
 
-            if (OSManager.HibernateSupport() == OSManager.HibernateMode.Supported)
+            if (OSManager.HibernateSupport() == 1)
             {
-                OSManager.OsTerminal(s.OsShutdownMode == (int)OSManager.OsShutdownMode.Normal);
+                OSManager.OsTerminal(s.OsShutdownMode == (int)OSShutdownMode.Shutdown);
             }
             else
             {
-                OSManager.OsTerminal();
+                OSManager.OsTerminal(true);
             }
         }
 
@@ -485,9 +485,9 @@ namespace GARBEMEX
                     }
                 }
             }
-            if (OSManager.HibernateSupport() == OSManager.HibernateMode.Supported)
+            if (OSManager.HibernateSupport() == 1)
             {
-                OSManager.OsTerminal(s.OsShutdownMode == (int)OSManager.OsShutdownMode.Normal);
+                OSManager.OsTerminal(s.OsShutdownMode == (int)OSShutdownMode.Shutdown);
             }
             else
             {
@@ -520,13 +520,13 @@ namespace GARBEMEX
                     UpsShutdownFunc(instance, s, UPSStopMode.Always);
                 }
             }
-            if (OSManager.HibernateSupport() == OSManager.HibernateMode.Supported)
+            if (OSManager.HibernateSupport() == 1)
             {
-                OSManager.OsTerminal(s.OsShutdownMode == (int)OSManager.OsShutdownMode.Normal);
+                OSManager.OsTerminal(s.OsShutdownMode == (int)OSShutdownMode.Shutdown);
             }
             else
             {
-                OSManager.OsTerminal();
+                OSManager.OsTerminal(true);
             }
         }
 
@@ -667,7 +667,7 @@ namespace GARBEMEX
             {
                 using (var _c = new MvcGARBEMEXContext(CommonDefine.GetDbContextOptions()))
                 {
-                    smarttask = _c.SmartTaskDatas.Where(sm => sm.TriggerId == (int)TriggerType.SystemShutdown).ToList();
+                    smarttask = _c.SmartTaskDatas.Where(sm => sm.TriggerId == (int)TriggerType.Shutdown).ToList();
                 }
             }
             if (smarttask.Count() > 0)

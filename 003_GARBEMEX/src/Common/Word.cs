@@ -1024,5 +1024,9 @@ namespace GARBEMEX.Common
         InitiateAnImmediateShutdown = 40207, // "即時シャットダウンを実行"
         PressTheBuzzer = 40208, // "ブザーを止める"
         FunctionTestExecutedLog = 40209, // "機能テストを実行"
+        NumberOfEmail = Receiver1, // base of the receiver labels: NumberOfEmail + (N - 1) is ReceiverN
+        BatteryReplaceWarningEBM = 40210, // "拡張バッテリー交換警告"
+        STR_Single = 40211, // "単独"
+        STR_Redundancy = 40212, // "冗長"
     }
 }

@@ -12,6 +12,10 @@ using PowerAttendant.Models;
 using System.IO.Ports;
 using static GARBEMEX.Common.CommonDefine;
 using static GARBEMEX.Common.Word;
+using Task = System.Threading.Tasks.Task;
+using DateTime = System.DateTime;
+using SerialPort = System.IO.Ports.SerialPort;
+using UPSRedundant = PowerAttendant.Models.UPSRedundant;
 
 namespace GARBEMEX.Controllers
 {

@@ -22,6 +22,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using static GARBEMEX.Common.Localization;
+using ShutdownData = GARBEMEX.Models.ShutdownData;
 
 namespace GARBEMEX.Controllers
 {
@@ -724,7 +725,7 @@ namespace GARBEMEX.Controllers
             // otherwise the request is rejected as invalid.
             if (shutdownMode == (int)ShutdownData.OSShutdownMode.Hibernate)
             {
-                if (OSManager.HibernateSupport() != OSManager.HibernateStatus.Available)
+                if (OSManager.HibernateSupport() != 1)
                 {
                     return BadRequest();
                 }
@@ -972,7 +973,7 @@ namespace GARBEMEX.Controllers
             }
             if (shutdownMode == (int)ShutdownData.OSShutdownMode.Hibernate)
             {
-                if (OSManager.HibernateSupport() != OSManager.HibernateStatus.Available)
+                if (OSManager.HibernateSupport() != 1)
                 {
                     return BadRequest();
                 }
@@ -1350,7 +1351,7 @@ namespace GARBEMEX.Controllers
 
             if (shutdownMode == (int)ShutdownData.OSShutdownMode.Hibernate)
             {
-                if (OSManager.HibernateSupport() != OSManager.HibernateStatus.Available)
+                if (OSManager.HibernateSupport() != 1)
                 {
                     return BadRequest();
                 }
@@ -1602,7 +1603,7 @@ namespace GARBEMEX.Controllers
 
             if (shutdownMode == (int)ShutdownData.OSShutdownMode.Hibernate)
             {
-                if (OSManager.HibernateSupport() != OSManager.HibernateStatus.Available)
+                if (OSManager.HibernateSupport() != 1)
                 {
                     return BadRequest();
                 }

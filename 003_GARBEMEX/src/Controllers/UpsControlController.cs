@@ -104,7 +104,7 @@ namespace GARBEMEX.Controllers
 				// A failed command replaces the whole result with the unit's own error text, and
 				// no history entry is written.
 				int ret = OmronUPSApi.BeepBuzzer(upsInstance._UPSHandle);
-				if(ret != (int)OmronUPSApi.Result.Success)
+				if(ret != (int)UPSLibResult.Success)
 				{
 					// UPS文言ではない（UPSの文言そのまま）
 					CommonDefine.ConvertUPSErrorCode<UpsControlController>(ret, res, this._localizer);
@@ -147,7 +147,7 @@ namespace GARBEMEX.Controllers
 			{
 				CommonWebResult res = new CommonWebResult();
 				int ret = OmronUPSApi.FunctionTest(upsInstance._UPSHandle);
-				if(ret != (int)OmronUPSApi.Result.Success)
+				if(ret != (int)UPSLibResult.Success)
 				{
 					// UPS文言ではない（UPSの文言そのまま）
 					CommonDefine.ConvertUPSErrorCode<UpsControlController>(ret, res, this._localizer);
@@ -204,7 +204,7 @@ namespace GARBEMEX.Controllers
 				}
 
 				int ret = OmronUPSApi.SetOutputOfOutletA(upsInstance._UPSHandle, enable);
-				if(ret != (int)OmronUPSApi.Result.Success)
+				if(ret != (int)UPSLibResult.Success)
 				{
 					// UPS文言ではない（UPSの文言そのまま）
 					CommonDefine.ConvertUPSErrorCode<UpsControlController>(ret, res, this._localizer);
@@ -298,7 +298,7 @@ namespace GARBEMEX.Controllers
 								// not leave the unit and the stored row disagreeing.
 								ret = OmronUPSApi.SetOutputOfOutletB(upsInstance._UPSHandle, enable);
 
-								if(ret != (int)OmronUPSApi.Result.Success)
+								if(ret != (int)UPSLibResult.Success)
 								{
 									// UPS文言ではない（UPSの文言そのまま）
 									CommonDefine.ConvertUPSErrorCode<UpsControlController>(ret, res, this._localizer);
@@ -363,7 +363,7 @@ namespace GARBEMEX.Controllers
 					// sent here.
 					ret = OmronUPSApi.SetOutputOfOutletB(upsInstance._UPSHandle, enable);
 
-					if(ret != (int)OmronUPSApi.Result.Success)
+					if(ret != (int)UPSLibResult.Success)
 					{
 						// UPS文言ではない（UPSの文言そのまま）
 						CommonDefine.ConvertUPSErrorCode<UpsControlController>(ret, res, this._localizer);
@@ -453,7 +453,7 @@ namespace GARBEMEX.Controllers
 								// because this model needs the setting kept outside the unit.
 								ret = OmronUPSApi.SetOutputOfOutletC(upsInstance._UPSHandle, enable);
 
-								if(ret != (int)OmronUPSApi.Result.Success)
+								if(ret != (int)UPSLibResult.Success)
 								{
 									// UPS文言ではない（UPSの文言そのまま）
 									CommonDefine.ConvertUPSErrorCode<UpsControlController>(ret, res, this._localizer);
@@ -515,7 +515,7 @@ namespace GARBEMEX.Controllers
 					// here.
 					ret = OmronUPSApi.SetOutputOfOutletC(upsInstance._UPSHandle, enable);
 
-					if(ret != (int)OmronUPSApi.Result.Success)
+					if(ret != (int)UPSLibResult.Success)
 					{
 						// UPS文言ではない（UPSの文言そのまま）
 						CommonDefine.ConvertUPSErrorCode<UpsControlController>(ret, res, this._localizer);

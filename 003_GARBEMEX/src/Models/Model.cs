@@ -3,7 +3,9 @@ namespace GARBEMEX.Models
     public enum EventSelection
     {
         Level,
-        Individual
+        Individual,
+        Category = Level, // the level selection as the receiver view names it
+        All = Level, // the level selection as SMTPManager names it
     }
 
     public enum ReceiverType

@@ -10,7 +10,7 @@ namespace GARBEMEX.Models
     /// Context for the data log file; it opens in ReadWrite mode, so the file must already exist
     /// and is not created here.
     /// </summary>
-    public class UPSDataLogContext : DbContext
+    public class EUPSDataLogContext : DbContext
     {
         /// <summary>
         /// A shared lock for callers that write to the log database.
@@ -25,7 +25,7 @@ namespace GARBEMEX.Models
             options.UseSqlite(new SqliteConnection(
                     new SqliteConnectionStringBuilder()
                     {
-                        DataSource = "Logs\\DataLog",
+                        DataSource = Path.Combine("Logs", "DataLog"),
                         Mode = SqliteOpenMode.ReadWrite
                     }.ToString()));
         }

@@ -72,7 +72,7 @@ namespace GARBEMEX.Service
                 if (OperatingSystem.IsWindows())
                 {
                     ApplicationLogger.OutputEventLog((string)CommonDefine.Localizer[Localization.LocalizationDefine[Word.OSShutdownIsStarted]],
-                        EventLogEntryType.Warning, (uint)Word.OSShutdownIsStarted);
+                        EventLogEntryType.Warning, (int)Word.OSShutdownIsStarted);
                 }
                 return OSShutdown();
             }

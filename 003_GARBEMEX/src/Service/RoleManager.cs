@@ -10,6 +10,9 @@ using System.Linq;
 using System.Transactions;
 using System.Xml.Linq;
 using static GARBEMEX.Common.Word;
+using ShutdownData = GARBEMEX.Models.ShutdownData;
+using DateTime = System.DateTime;
+using UPSRedundant = PowerAttendant.Models.UPSRedundant;
 
 namespace GARBEMEX.Service
 {
@@ -31,7 +34,7 @@ namespace GARBEMEX.Service
         public bool IsShutdowning = false;
 
 
-        public RoleType RoleType { get; set; } = RoleType.Solo;
+        public RoleType RoleType { get; set; } = default;
         public bool Enabled { get; set; } = false;
 
         /// <summary>
@@ -427,7 +430,7 @@ namespace GARBEMEX.Service
                 // falls through to the OS shutdown below.
                 if (upsStop)
                 {
-                    if (pattern == ScheduleUPSStopPattern.Immedieate) // 即時にUPSを停止する場合
+                    if (pattern == ScheduleUPSStopPattern.Always) // 即時にUPSを停止する場合
                     {
                         if (!UPSRedundant.IsRedundancy) // 冗長構成ではない場合
                         {
@@ -704,7 +707,7 @@ namespace GARBEMEX.Service
                                 }
                                 break;
                             // 「1回限り」のスケジュールについて
-                            case SchedulePattern.OnceOnly:
+                            case SchedulePattern.Once:
                             // Patterns not handled above are treated as one-off schedules.
                             default:
                                 // スケジュールが実行開始しているとき
@@ -939,7 +942,7 @@ namespace GARBEMEX.Service
             switch (schedule.Action) // スケジュールの動作区分
             {
                 // 「スケジュールシャットダウン」の場合
-                case ScheduleAction.Shutdown:
+                case ScheduleAction.OSShutdown:
                     // If a shutdown is already in progress, a scheduled shutdown is not started a
                     // second time.
                     if (roleManager.IsShutdowning)

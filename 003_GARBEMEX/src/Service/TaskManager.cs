@@ -165,7 +165,7 @@ namespace GARBEMEX.Service
                 {
                     try
                     {
-                        taskdata = context.SmartTaskDatas.Where(sm => sm.TriggerId == TriggerType.Shutdown).Include(sm => sm.Target).Include(sm => sm.Script).Include(sm => sm.Script.Scripts).ToList();
+                        taskdata = context.SmartTaskDatas.Where(sm => sm.TriggerId == (int)TriggerType.Shutdown).Include(sm => sm.Target).Include(sm => sm.Script).Include(sm => sm.Script.Scripts).ToList();
                         param = context.ScriptParameters.FirstOrDefault();
                     }
                     catch
@@ -260,7 +260,7 @@ namespace GARBEMEX.Service
                 {
                     try
                     {
-                        taskdata = context.SmartTaskDatas.Where(sm => sm.TriggerId == trigger).Include(sm => sm.Target).Include(sm => sm.Script).Include(sm => sm.Script.Scripts).ToList();
+                        taskdata = context.SmartTaskDatas.Where(sm => sm.TriggerId == (int)trigger).Include(sm => sm.Target).Include(sm => sm.Script).Include(sm => sm.Script.Scripts).ToList();
                         param = context.ScriptParameters.FirstOrDefault();
                     }
                     catch
@@ -290,9 +290,9 @@ namespace GARBEMEX.Service
         {
             AppError ret = AppError.Success;
 
-            if (task.Target.ConnectionType == ConnectionType.Ssh)
+            if (task.Target.ConnectionType == (int)ConnectionType.SSH2)
             {
-                if (task.Target.OSType == OSType.Windows)
+                if (task.Target.OSType == (int)OSType.Windows)
                 {
                     WinSSH ssh = new WinSSH();
                     ret = ssh.ExecuteScriptInteractive(task, param);
@@ -300,7 +300,7 @@ namespace GARBEMEX.Service
                     res.result = (int)ret;
                     res.errormessage = ssh.ErrorMessage;
                 }
-                else if (task.Target.OSType == OSType.Linux)
+                else if (task.Target.OSType == (int)OSType.Linux)
                 {
                     LinuxSSH ssh = new LinuxSSH();
                     ret = ssh.ExecuteScriptInteractive(task, param);
@@ -317,16 +317,16 @@ namespace GARBEMEX.Service
                     res.errormessage = ssh.ErrorMessage;
                 }
             }
-            else if (task.Target.ConnectionType == ConnectionType.Telnet)
+            else if (task.Target.ConnectionType == (int)ConnectionType.Telnet)
             {
-                if (task.Target.OSType == OSType.Windows)
+                if (task.Target.OSType == (int)OSType.Windows)
                 {
                     WinTelnet telnet = new WinTelnet();
                     ret = telnet.ExecuteScriptInteractive(task, param);
                     res.message = telnet.Message;
                     res.result = (int)ret;
                 }
-                else if (task.Target.OSType == OSType.Linux)
+                else if (task.Target.OSType == (int)OSType.Linux)
                 {
                     LinuxTelnet telnet = new LinuxTelnet();
                     ret = telnet.ExecuteScriptInteractive(task, param);
@@ -390,16 +390,16 @@ namespace GARBEMEX.Service
 
             AppError ret = AppError.Success;
 
-            if (task.Target.ConnectionType == ConnectionType.Ssh)
+            if (task.Target.ConnectionType == (int)ConnectionType.SSH2)
             {
-                if (task.Target.OSType == OSType.Windows)
+                if (task.Target.OSType == (int)OSType.Windows)
                 {
                     WinSSH ssh = new WinSSH();
                     ret = ssh.ExecuteScriptInteractive(task, param);
                     result = ssh.GetResult();
                     errormessage = ssh.ErrorMessage;
                 }
-                else if (task.Target.OSType == OSType.Linux)
+                else if (task.Target.OSType == (int)OSType.Linux)
                 {
                     LinuxSSH ssh = new LinuxSSH();
                     ret = ssh.ExecuteScriptInteractive(task, param);
@@ -414,15 +414,15 @@ namespace GARBEMEX.Service
                     errormessage = ssh.ErrorMessage;
                 }
             }
-            else if(task.Target.ConnectionType == ConnectionType.Telnet)
+            else if(task.Target.ConnectionType == (int)ConnectionType.Telnet)
             {
-                if (task.Target.OSType == OSType.Windows)
+                if (task.Target.OSType == (int)OSType.Windows)
                 {
                     WinTelnet telnet = new WinTelnet();
                     ret = telnet.ExecuteScriptInteractive(task, param);
                     result = telnet.Message;
                 }
-                else if (task.Target.OSType == OSType.Linux)
+                else if (task.Target.OSType == (int)OSType.Linux)
                 {
                     LinuxTelnet telnet = new LinuxTelnet();
                     ret = telnet.ExecuteScriptInteractive(task, param);

@@ -1,14 +1,10 @@
 using GARBEMEX.Common;
 using GARBEMEX.Hub.MessageHub;
 using GARBEMEX.Models;
-using GARBEMEX.Models.InitialSettingMenuData;
 using GARBEMEX.Service;
 using GARBEMEX.Service.CooperationShutdown;
 using GARBEMEX.Service.LocalProcess;
 using GARBEMEX.Service.Logger;
-using GARBEMEX.Service.MailSender;
-using GARBEMEX.Service.ServiceControlFunction;
-using PowerAttendant.COMPort;
 using PowerAttendant.Models;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
@@ -1097,7 +1093,7 @@ namespace GARBEMEX.UpsDataFactory
             // across the whole process.
             lock (_internalLock)
             {
-                if (UPSEvent == (int)GARBEMEX.UPSEvent.UPSData)
+                if (UPSEvent == (int)GARBEMEX.UPSEvent.UpsData)
                 {
                     // Update UPS data.
                     if (data != IntPtr.Zero)
@@ -2950,8 +2946,8 @@ namespace GARBEMEX.UpsDataFactory
                 if (count < configuration.Threshold)
                 {
 
-                    // Battery low selects Hibernate; every other abnormal event selects Normal.
-                    ShutdownUPSWithoutDelay(ess, blFlag? UpsShutdown.UPSStopMode.Hibernate :UpsShutdown.UPSStopMode.Normal);
+                    // Battery low selects Normal; every other abnormal event selects Always.
+                    ShutdownUPSWithoutDelay(ess, blFlag? UpsShutdown.UPSStopMode.Normal :UpsShutdown.UPSStopMode.Always);
                     _redundancyAbnormalShutdown = true;
                     //狀況1:還沒有觸發到關機的門檻
                 }

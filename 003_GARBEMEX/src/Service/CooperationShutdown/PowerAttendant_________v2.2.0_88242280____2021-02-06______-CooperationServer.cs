@@ -10,7 +10,6 @@ using Lextm.SharpSnmpLib;
 using GARBEMEX.Common;
 using GARBEMEX.Models;
 using GARBEMEX.Models.ShutdownData;
-using ExtensionMethods;
 using System.Threading.Tasks;
 using GARBEMEX.Hub.MessageHub;
 using System.Text;

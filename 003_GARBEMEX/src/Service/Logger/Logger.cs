@@ -8,7 +8,6 @@ using PowerAttendant.Models;
 using PowerAttendant.Service.Logger;
 using Microsoft.EntityFrameworkCore;
 using System.Timers;
-using GARBEMEX.Service.Mail;
 
 namespace GARBEMEX.Service.Logger
 {
@@ -831,7 +830,7 @@ namespace GARBEMEX.Service.Logger
         /// Does nothing if the task file is unreadable or the key is not found; flows are appended
         /// and Result or Detail overwritten only when supplied.
         /// </summary>
-        public static void LoggingTaskFlow(TaskFlow tf, string key, AppError? result, string detail)
+        public static void LoggingTaskFlow(TaskFlow tf, string key, AppError? result = null, string detail = null)
         {
 
             lock (_taskLock)

@@ -58,7 +58,7 @@ namespace GARBEMEX.Service.SSH
                     byte[] bPsd = Encoding.UTF8.GetBytes(target.TargetData + "\0");
                     result = SSHLib.ssh_userauth_password(session, bUser, bPsd);
                 }
-                if (result != SSHLib.SSH_AUTH_SUCCESS)
+                if (result != (int)SSHLib.ssh_auth_e.SSH_AUTH_SUCCESS)
                 {
                     AppRst = AppError.AuthenticationError;
                     // Jumping to session_end skips channel cleanup, because no channel has been

@@ -134,7 +134,7 @@ namespace GARBEMEX.Service.Telnet
                             Stream.WriteTimeout = timeout - elapsed;
                             lock (TelnetLock)
                             {
-                                var result2 = TelnetLib.telnet_send(TelnetHandle, bLoginId, bLoginId.Length);
+                                TelnetLib.telnet_send(TelnetHandle, bLoginId, bLoginId.Length);
                             }
                             if (IsTimeout(ref start, ref elapsed, timeout))
                             {
@@ -153,7 +153,7 @@ namespace GARBEMEX.Service.Telnet
                             Stream.WriteTimeout = timeout - elapsed;
                             lock (TelnetLock)
                             {
-                                var result2 = TelnetLib.telnet_send(TelnetHandle, bLoginPass, bLoginPass.Length);
+                                TelnetLib.telnet_send(TelnetHandle, bLoginPass, bLoginPass.Length);
                             }
                             if (IsTimeout(ref start, ref elapsed, timeout))
                             {
@@ -187,7 +187,7 @@ namespace GARBEMEX.Service.Telnet
                                 byte[] buffer = Enc.GetBytes(scripts.ElementAt(no).Content + SmartTaskController.NewLineStr[(NewLineCode)target.NewLine!]);
                                 lock (TelnetLock)
                                 {
-                                    var result2 = TelnetLib.telnet_send(TelnetHandle, buffer, buffer.Length);
+                                    TelnetLib.telnet_send(TelnetHandle, buffer, buffer.Length);
                                 }
 
                                 if (IsTimeout(ref start, ref elapsed, timeout))
@@ -211,7 +211,7 @@ namespace GARBEMEX.Service.Telnet
                                 Stream.WriteTimeout = timeout - elapsed;
                                 lock (TelnetLock)
                                 {
-                                    var result2 = TelnetLib.telnet_send(TelnetHandle, bfinal, bfinal.Length);
+                                    TelnetLib.telnet_send(TelnetHandle, bfinal, bfinal.Length);
                                 }
 
                                 if (IsTimeout(ref start, ref elapsed, timeout))
