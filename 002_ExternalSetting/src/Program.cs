@@ -1,0 +1,11 @@
+namespace ExternalSetting
+{
+    internal static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            Application.Run(new ExternalSettings());
+        }
+    }
+}
