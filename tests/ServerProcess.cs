@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 
 namespace Tests;
 
@@ -58,20 +59,11 @@ public sealed class ServerProcess : IDisposable
     }
 
     /// <summary>
-    /// The repository's root, found upwards from the test's folder.
+    /// The repository's root: the folder above this source file's.
     /// </summary>
-    public static string SourceFolder
-    {
-        get
-        {
-            var folder = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(folder.FullName, "GARBEMEX.slnx")))
-            {
-                folder = folder.Parent;
-            }
-            return folder.FullName;
-        }
-    }
+    public static string SourceFolder => Path.GetDirectoryName(Path.GetDirectoryName(SourceFile()));
+
+    private static string SourceFile([CallerFilePath] string path = "") => path;
 
     public void Dispose()
     {
