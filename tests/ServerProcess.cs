@@ -1,5 +1,9 @@
 using System.Diagnostics;
 using System.Net;
+using System.Net.Http.Json;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 
@@ -57,6 +61,40 @@ public sealed class ServerProcess : IDisposable
             }
         }
     }
+
+    /// <summary>
+    /// The key exchange as the pages and the console do it: a one-time public key from
+    /// /Privilege/GetKey, the texts RSA-OAEP encrypted with it, posted to the URL it names.
+    /// </summary>
+    public async Task<JsonElement> ExchangeAsync(int url, Dictionary<string, string> texts, Dictionary<string, string> fields = null)
+    {
+        var random = Guid.NewGuid().ToString();
+        var key = await (await Client.PostAsync("/Privilege/GetKey", new FormUrlEncodedContent(new Dictionary<string, string> { ["random"] = random, ["url"] = url.ToString() }))).Content.ReadFromJsonAsync<JsonElement>();
+        using var rsa = RSA.Create();
+        rsa.ImportSubjectPublicKeyInfo(Convert.FromBase64String(key.GetProperty("key").GetString()), out _);
+        var form = new Dictionary<string, string>(fields ?? new()) { ["random"] = random };
+        foreach (var (name, text) in texts)
+        {
+            form[name] = Convert.ToBase64String(rsa.Encrypt(Encoding.UTF8.GetBytes(text), RSAEncryptionPadding.OaepSHA1));
+        }
+        return await (await Client.PostAsync(key.GetProperty("url").GetString(), new FormUrlEncodedContent(form))).Content.ReadFromJsonAsync<JsonElement>();
+    }
+
+    public const string LoginId = "Admin", Password = "Pass-word1";
+
+    /// <summary>
+    /// First-run setup as a Primary, then sign-in.
+    /// </summary>
+    public async Task InitializeAndSignInAsync()
+    {
+        await ExchangeAsync(0, new() { ["u"] = LoginId, ["p"] = Password }, new() { ["roleType"] = "1" });
+        await ExchangeAsync(1, new() { ["data1"] = LoginId, ["data2"] = Password });
+    }
+
+    /// <summary>
+    /// Switches the simulated mains of the UPS stand-in.
+    /// </summary>
+    public void Mains(bool on) => File.WriteAllText(Path.Combine(Folder, "UPSStub.ctl"), on ? "mains=on\n" : "mains=off\n");
 
     /// <summary>
     /// The repository's root: the folder above this source file's.
