@@ -834,7 +834,9 @@ namespace PAS_console
             { Word.ShutdownDelayTask, "Shutdown Delay Task"},
             { Word.OverloadTimeout, "Overload Timeout"},
             { Word.OutputStepCondition, "Output Step Condition"},
-            { Word.ExternalSetting, "External Setting"}
+            { Word.ExternalSetting, "External Setting"},
+            { Word.COM, "COM" },
+            { Word.TTY, "TTY" }
         };
     }
 }

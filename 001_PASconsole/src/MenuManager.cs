@@ -456,6 +456,24 @@ namespace PAS_console
             }
         }
 
+        public static T SelectMenu<T>(in Dictionary<int, T> menus)
+        {
+            return SelectMenu<T>(menus, null, false);
+        }
+
+        /// <summary>
+        /// Asks the same question as the three-argument form, with no Esc option to stay.
+        /// </summary>
+        public static T ConfirmSaveWithBack<T>(T yes, T no)
+        {
+            Console.WriteLine(CommonDefine.g_localizer[LocalizationDefine[Word.SettingHasNotBeenSaved]]);
+            var subMenus = new Dictionary<string, T>();
+            subMenus.Add(CommonDefine.g_localizer[LocalizationDefine[Word.SaveAndGoBack]], yes);
+            subMenus.Add(CommonDefine.g_localizer[LocalizationDefine[Word.GoBackWithoutSave]], no);
+
+            return MenuManager.SelectMenu<T>(MenuManager.ListMenu(subMenus));
+        }
+
         public static T ConfirmSaveWithBack<T>(T yes, T no, T cancel)
         {
             Console.WriteLine(CommonDefine.g_localizer[LocalizationDefine[Word.SettingHasNotBeenSaved]]);

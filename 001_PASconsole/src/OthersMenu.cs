@@ -8,6 +8,16 @@ namespace PAS_console
 {
     internal class OthersMenu
     {
+        private enum Status
+        {
+            MENU,
+            SENDCMD,
+            CHGPORT,
+            POPUP,
+            GOBACK,
+            GOMAIN,
+        }
+
         public async Task<Menu> Show(Menu goMenu)
         {
             int status = (int)Status.MENU;

@@ -29,6 +29,8 @@ namespace PAS_console
         public string inputfrequency { get; set; } = CommonDefine.g_localizer[LocalizationDefine[Word.Updating]];
         public string outputfrequency { get; set; } = CommonDefine.g_localizer[LocalizationDefine[Word.Updating]];
         public string outputload { get; set; } = CommonDefine.g_localizer[LocalizationDefine[Word.Updating]];
+        // The server sends the battery reading as batteryLevel.
+        [System.Text.Json.Serialization.JsonPropertyName("batteryLevel")]
         public string batteryvalue { get; set; } = CommonDefine.g_localizer[LocalizationDefine[Word.Updating]];
     }
 }

@@ -7,7 +7,7 @@ using System.Runtime.ExceptionServices;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
-using static CommonDefine;
+using static PAS_console.CommonDefine;
 
 namespace PAS_console
 {

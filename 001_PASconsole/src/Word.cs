@@ -975,5 +975,7 @@ namespace PAS_console
         /// numbers.
         /// </summary>
         ExternalSetting,
+        COM,
+        TTY,
     }
 }

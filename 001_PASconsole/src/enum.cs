@@ -135,7 +135,13 @@ public enum Menu
 	OutletCStatus,
 	Others,
 
-
+	Selecting,
+	PageUp,
+	PageDown,
+	RootMenu,
+	Retry,
+	// Every caller compares a login or commit result with 1, so KeepItSelf shares its value.
+	KeepItSelf = 1,
 }
 
 public enum WebInputType
@@ -144,6 +150,12 @@ public enum WebInputType
 	CheckBox,
 	Select,
 	Button,
+	// Read the same way as the member each one names.
+	ToggleButton = CheckBox,
+	InputSelect = Select,
+	Boolean = Button,
+	InputDate = Text,
+	InputNumber = Text,
 }
 
 /// <summary>

@@ -80,7 +80,7 @@ namespace GARBEMEX.Hub.MessageHub
         {
             if (isConnected == true)
             {
-                CommonDefine.HubContext.Clients.All.SendAsync("UPSDisconnected", timeout, serialNum);
+                CommonDefine.HubContext.Clients.All.SendAsync("UPSDisconnected");
             }
         }
 
