@@ -1,4 +1,6 @@
+using System.IO.Compression;
 using System.Net;
+using System.Net.Http.Json;
 
 namespace Tests;
 
@@ -22,5 +24,70 @@ public class MonitoringTests : IClassFixture<ServerProcess>
         await Task.Delay(3000);
         var header = await _server.Client.GetStringAsync("/Header/LayoutHeader");
         Assert.Contains("UPS-SIM1000", header);
+    }
+
+    [Fact]
+    public async Task PowerFailureRunsItsProgramAndRequestsOneOSShutdownAfterTheDelay()
+    {
+        var ran = await SetUpPowerFailureAsync(_server);
+
+
+        _server.Mains(false);
+        var record = Path.Combine(_server.Folder, "OSRequests.log");
+        for (var i = 0; i < 60 && !File.Exists(record); i++)
+        {
+            await Task.Delay(500);
+        }
+        await Task.Delay(3000);
+
+        Assert.Single(File.ReadAllLines(record), line => line.EndsWith("OSShutdown"));
+        Assert.True(File.Exists(ran));
+        using var zip = new ZipArchive(await _server.Client.GetStreamAsync("/Logger/ExportEventLogCSVFile"));
+        Assert.Contains(zip.Entries, e => new StreamReader(e.Open()).ReadToEnd().Contains("Power Failure"));
+    }
+
+    /// <summary>
+    /// Signs in, sets a program for the power failure event that leaves a file, and an OS
+    /// shutdown delay of 4 seconds; returns the file's path.
+    /// </summary>
+    public static async Task<string> SetUpPowerFailureAsync(ServerProcess server)
+    {
+        await server.InitializeAndSignInAsync();
+        var ran = Path.Combine(server.Folder, "ran");
+        var script = Path.Combine(server.Folder, "on-power-failure.sh");
+        File.WriteAllText(script, $"#!/bin/sh\necho ran >> {ran}\n");
+        File.SetUnixFileMode(script, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        await server.Client.PostAsJsonAsync("/ExternalSetting/ModifySetting", new[] { new { Event = 20003, ProgramPath = script, Timeout = -1 } });
+        var saved = await server.Client.PostAsync("/Shutdown/SaveThreeConcentMode1Data", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["Id"] = "1", ["OsShutdownMode"] = "0", ["WaitTime"] = "4", ["UpsShutdownMode"] = "0", ["OsShutdownExpectationTime"] = "1",
+            ["ConcentATime"] = "1", ["ConcentBTime"] = "1", ["ConcentCTime"] = "1",
+        }));
+        Assert.Equal(0, (await saved.Content.ReadFromJsonAsync<System.Text.Json.JsonElement>()).GetProperty("result").GetInt32());
+        return ran;
+    }
+}
+
+/// <summary>
+/// Mains back before the OS shutdown delay ends: recovery, and no shutdown.
+/// </summary>
+public class PowerRecoveryTests : IClassFixture<ServerProcess>
+{
+    private readonly ServerProcess _server;
+
+    public PowerRecoveryTests(ServerProcess server) => _server = server;
+
+    [Fact]
+    public async Task MainsBackBeforeTheDelayCancelsTheShutdown()
+    {
+        await MonitoringTests.SetUpPowerFailureAsync(_server);
+
+        _server.Mains(false);
+        await Task.Delay(2500);
+        _server.Mains(true);
+        await Task.Delay(6000);
+
+        Assert.False(File.Exists(Path.Combine(_server.Folder, "OSRequests.log")));
+        Assert.Contains("Normal Output", await _server.Client.GetStringAsync("/Header/LayoutHeader"));
     }
 }

@@ -34,7 +34,11 @@ public sealed class ServerProcess : IDisposable
         {
             File.Copy(file, Path.Combine(po, Path.GetFileName(file)));
         }
-        var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GARBEMEX.dll"))
+        // The server keeps its encrypted logs beside its program: each server gets its own copy
+        // (hard links where the file system allows).
+        var bin = Path.Combine(Folder, "bin");
+        Process.Start("sh", ["-c", $"cp -al '{AppContext.BaseDirectory}' '{bin}' 2>/dev/null || cp -r '{AppContext.BaseDirectory}' '{bin}'"]).WaitForExit();
+        var info = new ProcessStartInfo("dotnet", Path.Combine(bin, "GARBEMEX.dll"))
         {
             WorkingDirectory = Folder,
             RedirectStandardOutput = true,

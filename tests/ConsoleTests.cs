@@ -1,0 +1,89 @@
+namespace Tests;
+
+/// <summary>
+/// The console's first-run setup on a fresh server.
+/// </summary>
+public class ConsoleSetupTests : IClassFixture<ServerProcess>
+{
+    private readonly ServerProcess _server;
+
+    public ConsoleSetupTests(ServerProcess server) => _server = server;
+
+    [Fact]
+    public void FirstRunSetupLeadsToSignInAndTheMainMenu()
+    {
+        using var console = new ConsoleSession(_server);
+        console.WaitFor("Login Id:");
+        console.Send("Admin", "Enter", ServerProcess.Password, "Enter", ServerProcess.Password, "Enter");
+        console.WaitFor("Primary Mode Init");
+        console.Send("1", "Enter");
+        console.WaitFor("---Login---");
+        console.Send("Admin", "Enter", ServerProcess.Password, "Enter");
+        console.WaitFor("---Main Menu---");
+    }
+}
+
+/// <summary>
+/// The console's jobs against a set-up server: sign-in, monitor, help, logout and quit.
+/// </summary>
+public class ConsoleTests : IClassFixture<ServerProcess>
+{
+    private readonly ServerProcess _server;
+
+    public ConsoleTests(ServerProcess server)
+    {
+        _server = server;
+        _server.InitializeAndSignInAsync().Wait();
+    }
+
+    private ConsoleSession SignIn()
+    {
+        var console = new ConsoleSession(_server);
+        console.WaitFor("Login Id:");
+        console.Send(ServerProcess.LoginId, "Enter", ServerProcess.Password, "Enter");
+        console.WaitFor("---Main Menu---");
+        return console;
+    }
+
+    [Fact]
+    public void AWrongPasswordIsRefusedWithItsMessage()
+    {
+        using var console = new ConsoleSession(_server);
+        console.WaitFor("Login Id:");
+        console.Send(ServerProcess.LoginId, "Enter", "Wrong-pass1", "Enter");
+        console.WaitFor("User Name Or Password Incorrect");
+    }
+
+    [Fact]
+    public void TheMonitorShowsTheSimulatedUpsValues()
+    {
+        using var console = SignIn();
+        console.Send("1", "Enter");
+        console.WaitFor("UPS-SIM1000");
+        console.WaitFor("Battery Level: 100 %");
+        _server.Mains(false);
+        console.WaitFor("Battery Output");
+        console.WaitFor("Input Voltage: 000.0 V");
+        _server.Mains(true);
+    }
+
+    [Fact]
+    public void HelpShowsTheVersionAndTheUps()
+    {
+        using var console = SignIn();
+        console.Send("12", "Enter", "1", "Enter", "1", "Enter");
+        console.WaitFor("Version Number:1.0.0");
+        console.Send("Enter", "2", "Enter");
+        console.WaitFor("Serial Number:SU0000001");
+    }
+
+    [Fact]
+    public void LogoutThenQuitEndsTheConsole()
+    {
+        using var console = SignIn();
+        console.Send("o");
+        console.WaitFor("Enter [q] to quit\n");
+        console.Send("q", "Enter");
+        console.WaitFor("console-exited 0");
+    }
+}
