@@ -31,7 +31,6 @@ public class MonitoringTests : IClassFixture<ServerProcess>
     {
         var ran = await SetUpPowerFailureAsync(_server);
 
-
         _server.Mains(false);
         var record = Path.Combine(_server.Folder, "OSRequests.log");
         for (var i = 0; i < 60 && !File.Exists(record); i++)
