@@ -11,7 +11,8 @@
  *   (18..23) after SetOutputOfOutletX switches an outlet.
  * - OpenCOM(path) opens the serial path (e.g. a pty) and makes a unit bound to it
  *   that sends no Connected event; StartEventThreadForCOM starts its events.
- * - Set* store per unit and Get* return; Shutdown*, StopOutputOfOutlet*, BeepBuzzer
+ * - Set* refuse a value outside the setting's range (InvalidArgument), else store per unit;
+ *   Get* return; Shutdown*, StopOutputOfOutlet*, BeepBuzzer
  *   and ShutdownCancel are recorded on stderr.
  * - Every returned string/int list/UpsData block is malloc'd (the caller frees it),
  *   except GetCOMList, whose result goes back to FreeCOMList.
@@ -20,6 +21,7 @@
  *   mains=on|off  (re-read every second; missing file = on)
  *   units=N       (USB units, read at InitOmronUPSLib; default 1)
  *   model=NAME    (model name, read at InitOmronUPSLib; default UPS-SIM1000)
+ *   event=N       (UPS event code N sent once to every started unit each time the value changes)
  */
 #include <ctype.h>
 #include <fcntl.h>
@@ -53,7 +55,7 @@ typedef void (*UPSLibCallback)(void *upsHandle, int32_t upsEvent, void *data);
     X(OutputDelayTimeOfOutletA, 0, 0, 600) X(OutputDelayTimeOfOutletB, 0, 0, 600) \
     X(OutputDelayTimeOfOutletC, 0, 0, 600) X(OutputOfOutletA, 1, 0, 1) X(OutputOfOutletB, 1, 0, 1) \
     X(OutputOfOutletC, 1, 0, 1) X(FourWeekTest, 1, 0, 1) X(ColdStart, 0, 0, 1) X(FunctionTest, 1, 0, 1) \
-    X(AutoRebootModeForBS, 0, 0, 1) X(BSSignalGoIntoEffectTime, 0, 0, 0) \
+    X(AutoRebootModeForBS, 0, 0, 1) X(BSSignalGoIntoEffectTime, 0, 0, 30) \
     X(ShutdownDelayTimeByBSSignal, 60, 0, 600) X(BUSignalDelayTimeAfterACFail, 0, 0, 600) \
     X(BSSignalAcceptableMode, 0, 0, 1) X(BatteryLifeCounterEnable, 1, 0, 1) X(UPSLifeCounterEnable, 1, 0, 1) \
     X(OutputVoltage, 100, 100, 120) X(Sensitivity, 1, 1, 3) X(FrequencySynchronousMode, 0, 0, 1) \
@@ -76,8 +78,9 @@ static int running, stopping;
 static UPSLibCallback callback;
 static Unit *units;
 static char model[64] = "UPS-SIM1000";
+static int event_code, event_sent;
 
-/* Reads the control file; mains/units/model are written only when present. */
+/* Reads the control file; mains/units/model/event are written only when present. */
 static void read_control(int *mains, int *count, char *mdl)
 {
     const char *path = getenv("UPSSTUB_CONTROL");
@@ -92,6 +95,7 @@ static void read_control(int *mains, int *count, char *mdl)
         if (mains && !strcmp(line, "mains")) *mains = strcmp(v, "off") != 0;
         else if (count && !strcmp(line, "units")) *count = atoi(v);
         else if (mdl && !strcmp(line, "model") && *v) snprintf(mdl, 64, "%s", v);
+        else if (!strcmp(line, "event")) event_code = atoi(v);
     }
     fclose(f);
 }
@@ -147,7 +151,8 @@ typedef struct { void *h; int ev; void *data; } Pending;
 /* One step of every started unit; events are queued under the lock and sent after it. */
 static int step(int mains, Pending *q, int max)
 {
-    int n = 0;
+    int n = 0, ev = event_code != event_sent ? event_code : 0;
+    event_sent = event_code;
     for (Unit *u = units; u && n + 9 <= max; u = u->next) {
         int data;
         if (!u->started) continue;
@@ -163,6 +168,7 @@ static int step(int mains, Pending *q, int max)
             u->level += u->acfail ? -1 : 1;
             u->level = u->level < 0 ? 0 : u->level > 100 ? 100 : u->level;
         }
+        if (ev > 0) q[n++] = (Pending){u, ev, NULL};
         if (u->acfail && !u->lowsent && u->level <= u->set[S_BatteryLowDetectionLevel]) {
             u->lowsent = 1;
             q[n++] = (Pending){u, EvBatteryLow, NULL};
@@ -397,7 +403,7 @@ static void store(Unit *u, int s, int v)
     if (s >= S_OutputOfOutletA && s <= S_OutputOfOutletC) u->outlet[s - S_OutputOfOutletA] = !!v;
 }
 #define SETGET(n, d, lo, hi) \
-    int32_t Set##n(void *h, int32_t v) { WITH_UNIT(h, store(u, S_##n, v)); } \
+    int32_t Set##n(void *h, int32_t v) { WITH_UNIT(h, if (v < lo || v > hi) FAIL(InvalidArgument); else store(u, S_##n, v)); } \
     int32_t Get##n##Setting(void *h, int32_t *p) { WITH_UNIT(h, *p = u->set[S_##n]); }
 SETTINGS(SETGET)
 

@@ -54,6 +54,7 @@ namespace GARBEMEX.Common
             (int)UPSLibResult.Unsupported => Word.Unsupported,
             (int)UPSLibResult.InvalidHandle or (int)UPSLibResult.NotDetectUPS => Word.UpsDisconnect,
             (int)UPSLibResult.NeedStandBy => Word.NeedAcStandby,
+            (int)UPSLibResult.InvalidArgument or (int)UPSLibResult.OutOfRange => Word.InvalidValue,
             _ => Word.UnexpectedError,
         };
 
