@@ -208,7 +208,7 @@ namespace PAS_console.ShutdownParameter
                         // were, and the edits still count as unsaved.
                         if ((await CommonDefine.CommitToServer(SaveThreeConcent)) == 1)
                         {
-                            isOSShutdown = m_isOSShutdown;
+                            isOSShutdown = m_isOSShutdown = true; // this save turns OS shutdown on, also when chosen from the backup menu
                             OsShutdownMode = m_OsShutdownMode;
                             waitTime = m_waitTime;
                             concentATime = m_concentATime;
@@ -243,7 +243,7 @@ namespace PAS_console.ShutdownParameter
                     case Menu.SaveSingleOutput:
                         if ((await CommonDefine.CommitToServer(SaveSingleOutput)) == 1)
                         {
-                            isOSShutdown = m_isOSShutdown;
+                            isOSShutdown = m_isOSShutdown = true;
                             OsShutdownMode = m_OsShutdownMode;
                             waitTime = m_waitTime;
                             singleOutputTime = m_singleOutputTime;

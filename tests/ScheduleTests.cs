@@ -1,0 +1,60 @@
+using System.Net.Http.Json;
+using System.Text.Json;
+
+namespace Tests;
+
+/// <summary>
+/// Schedules through the Scheduler actions as the page and the console send them (JSON bodies).
+/// </summary>
+public class ScheduleTests : IClassFixture<ServerProcess>
+{
+    private readonly ServerProcess _server;
+
+    public ScheduleTests(ServerProcess server) => _server = server;
+
+    private async Task<int> SendAsync(string url, object schedule) =>
+        (await (await _server.Client.PostAsJsonAsync(url, schedule)).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32();
+
+    private async Task<JsonElement[]> ListAsync() =>
+        (await (await _server.Client.PostAsync("/Scheduler/GetScheduleList", null)).Content.ReadFromJsonAsync<JsonElement[]>());
+
+    [Fact]
+    public async Task ScheduleIsCreatedEditedAndDeleted()
+    {
+        await _server.InitializeAndSignInAsync();
+        var tomorrow = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
+
+        Assert.Equal(0, await SendAsync("/Scheduler/CreateSchedule", new { title = "Weekly test", startDay = tomorrow, startTime = "23:30", pattern = 1, weekdays = new[] { 1, 3 }, action = 1, upsStop = true, upsStopPattern = 1, duration = 720 }));
+        var created = Assert.Single(await ListAsync());
+        Assert.Equal("23:30:00", created.GetProperty("startTime").GetString());
+
+        var id = created.GetProperty("scheduleId").GetInt32();
+        Assert.Equal(0, await SendAsync("/Scheduler/ModifySchedule", new { id, title = "Weekly test", startDay = tomorrow, startTime = "22:15", pattern = 1, weekdays = new[] { 1, 3, 5 }, action = 1, upsStop = true, upsStopPattern = 1, duration = 720 }));
+        var edited = Assert.Single(await ListAsync());
+        Assert.Equal("22:15:00", edited.GetProperty("startTime").GetString());
+        Assert.Equal(new[] { 1, 3, 5 }, edited.GetProperty("weekDays").EnumerateArray().Select(d => d.GetInt32()));
+
+        var deleted = await _server.Client.PostAsync("/Scheduler/DeleteSchedule", new FormUrlEncodedContent(new Dictionary<string, string> { ["id"] = id.ToString() }));
+        Assert.Equal(0, (await deleted.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32());
+        Assert.Empty(await ListAsync());
+    }
+
+    [Fact]
+    public async Task DueScheduleRecordsAnOsShutdownRequest()
+    {
+        await _server.InitializeAndSignInAsync();
+        // Schedules have minute resolution: the next whole minute, or the one after when it is too near.
+        var now = DateTime.Now;
+        var due = now.AddSeconds(-now.Second).AddMinutes(now.Second > 50 ? 2 : 1);
+
+        Assert.Equal(0, await SendAsync("/Scheduler/CreateSchedule", new { title = "Shutdown soon", startDay = due.ToString("yyyy-MM-dd"), startTime = due.ToString("HH:mm"), pattern = 0, action = 0, upsStop = false, upsStopPattern = 1, duration = 720 }));
+
+        var log = Path.Combine(_server.Folder, "OSRequests.log");
+        while (!File.Exists(log) && DateTime.Now < due.AddSeconds(15))
+        {
+            await Task.Delay(500);
+        }
+        Assert.True(File.Exists(log), "no OS shutdown request by " + due.AddSeconds(15));
+        Assert.EndsWith(" OSShutdown", Assert.Single(File.ReadAllLines(log)));
+    }
+}

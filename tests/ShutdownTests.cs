@@ -1,0 +1,127 @@
+using System.Net.Http.Json;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+
+namespace Tests;
+
+/// <summary>
+/// Shutdown settings against the simulated UPS; OS shutdown requests land in the stand-in's
+/// OSRequests.log. Each job that starts a shutdown has a server of its own, because a started
+/// shutdown stays in progress for the rest of the server's life.
+/// </summary>
+public static class Shutdown
+{
+    public static async Task SignInWithUpsAsync(ServerProcess server)
+    {
+        await server.InitializeAndSignInAsync();
+        for (var tries = 0; !(await server.Client.GetStringAsync("/Shutdown")).Contains("id=\"NormalRadio\"") && tries < 50; tries++)
+        {
+            await Task.Delay(200);
+        }
+    }
+
+    public static async Task<JsonElement> PostAsync(ServerProcess server, string url, Dictionary<string, string> fields) =>
+        await (await server.Client.PostAsync(url, new FormUrlEncodedContent(fields))).Content.ReadFromJsonAsync<JsonElement>();
+
+    /// <summary>
+    /// The start tag of the element with this id on the page.
+    /// </summary>
+    public static async Task<string> TagAsync(ServerProcess server, string url, string id) =>
+        Regex.Match(await server.Client.GetStringAsync(url), $"<[^<>]* id=\"{id}\"[^<>]*>").Value;
+
+    /// <summary>
+    /// The OS shutdown requests recorded so far, waiting up to the given time for the first.
+    /// </summary>
+    public static async Task<string[]> RequestsAsync(ServerProcess server, int seconds)
+    {
+        var log = Path.Combine(server.Folder, "OSRequests.log");
+        for (var tries = 0; !File.Exists(log) && tries < seconds * 5; tries++)
+        {
+            await Task.Delay(200);
+        }
+        return File.Exists(log) ? File.ReadAllLines(log) : [];
+    }
+}
+
+public class ShutdownParameterTests : IClassFixture<ServerProcess>
+{
+    private readonly ServerProcess _server;
+
+    public ShutdownParameterTests(ServerProcess server) => _server = server;
+
+    [Fact]
+    public async Task SavedParametersReadBack()
+    {
+        await Shutdown.SignInWithUpsAsync(_server);
+
+        var saved = await Shutdown.PostAsync(_server, "/ShutDown/SaveThreeConcentMode1Data", new()
+        {
+            ["Id"] = "1", ["OsShutdownMode"] = "0", ["WaitTime"] = "90", ["ConcentATime"] = "4", ["ConcentBTime"] = "5", ["ConcentCTime"] = "6",
+            ["UpsShutdownMode"] = "0", ["CloseConcentATiming"] = "0", ["CloseConcentBTiming"] = "1", ["CloseConcentCTiming"] = "0",
+            ["AComments"] = "servers", ["BComments"] = "", ["CComments"] = "", ["OsShutdownExpectationTime"] = "7",
+        });
+        Assert.Equal(0, saved.GetProperty("result").GetInt32());
+        var details = await _server.Client.GetStringAsync("/Shutdown/ShutdownDetails");
+        Assert.Contains("id=\"WaitTime\" min=\"0\" max=\"36000\" required value=\"90\"", details);
+        Assert.Contains("id=\"ExpectedTime\" min=\"0\" max=\"30\" required value=\"7\"", details);
+        Assert.Contains("id=\"AComments\" value=\"servers\"", details);
+        Assert.Matches("id=\"CloseConcentBTiming\">\\s*<option value=\"0\" >[^<]*</option>\\s*<option value=\"1\" selected>", details);
+
+        saved = await Shutdown.PostAsync(_server, "/ShutDown/SaveBackupData", new() { ["Id"] = "1", ["BackupTime"] = "10", ["UpsShutdownMode"] = "1" });
+        Assert.Equal(0, saved.GetProperty("result").GetInt32());
+        Assert.DoesNotContain("checked", await Shutdown.TagAsync(_server, "/Shutdown", "NormalRadio"));
+        Assert.Contains("checked", await Shutdown.TagAsync(_server, "/Shutdown/ShutdownDetails", "mode2Radio2"));
+        Assert.Contains("value=\"10\"", await Shutdown.TagAsync(_server, "/Shutdown/ShutdownDetails", "BackupTime"));
+    }
+}
+
+public class ShutdownOptionTests : IClassFixture<ServerProcess>
+{
+    private readonly ServerProcess _server;
+
+    public ShutdownOptionTests(ServerProcess server) => _server = server;
+
+    [Fact]
+    public async Task OptionsDecideWhichUpsFaultStartsAShutdown()
+    {
+        await Shutdown.SignInWithUpsAsync(_server);
+        string[] options = ["BatteryLow", "UPSFaultDetect", "BatteryDisconnect", "Overload", "OutputVoltageOver", "OutputVoltageLow",
+            "OutputShortAbnormal", "DCBusVoltageAbnormal", "TransformerAbnormal", "OverTemperature", "FanAbnormal", "BatteryFault",
+            "BatteryReplaceWarning", "BatteryPacketMisconnection", "BatteryOverCharge", "BatteryUnderCharge", "BMSOverCurrent",
+            "BMSInternalError", "ChargerFail", "BMSCellOverVoltage", "BMSCellUnderVoltage"];
+
+        var saved = await Shutdown.PostAsync(_server, "/ShutDown/SaveShutdownOption", options.ToDictionary(o => o, o => o == "Overload" ? "true" : "false"));
+        Assert.Equal(0, saved.GetProperty("result").GetInt32());
+        Assert.Contains("checked", await Shutdown.TagAsync(_server, "/Shutdown/ShutdownOptions", "Overload"));
+        Assert.DoesNotContain("checked", await Shutdown.TagAsync(_server, "/Shutdown/ShutdownOptions", "FanAbnormal"));
+
+        // UPS event 58 (fan abnormal) is not chosen: no shutdown; event 24 (overload) is.
+        var control = Path.Combine(_server.Folder, "UPSStub.ctl");
+        File.WriteAllText(control, "event=58\n");
+        Assert.Empty(await Shutdown.RequestsAsync(_server, 4));
+        File.WriteAllText(control, "event=24\n");
+        Assert.EndsWith(" OSShutdown", Assert.Single(await Shutdown.RequestsAsync(_server, 10)));
+    }
+}
+
+public class ImmediateShutdownTests : IClassFixture<ServerProcess>
+{
+    private readonly ServerProcess _server;
+
+    public ImmediateShutdownTests(ServerProcess server) => _server = server;
+
+    [Fact]
+    public async Task ImmediateShutdownRecordsOneRequest()
+    {
+        await Shutdown.SignInWithUpsAsync(_server);
+
+        var started = await Shutdown.PostAsync(_server, "/Shutdown/ShutdownImmediately", new() { ["waitTime"] = "0" });
+        Assert.Equal(0, started.GetProperty("result").GetInt32());
+        Assert.EndsWith(" OSShutdown", Assert.Single(await Shutdown.RequestsAsync(_server, 10)));
+
+        var again = await Shutdown.PostAsync(_server, "/Shutdown/ShutdownImmediately", new() { ["waitTime"] = "0" });
+        Assert.Equal(-1, again.GetProperty("result").GetInt32());
+        await Task.Delay(1000);
+        Assert.Single(await Shutdown.RequestsAsync(_server, 0));
+    }
+}
