@@ -84,7 +84,7 @@ namespace PAS_console
         }
 
         /// <summary>
-        /// Repeats the path prompt until the download returns HTTP 200 or the user enters an empty
+        /// Repeats the path prompt until the download is saved or the user enters an empty
         /// path; the last path is passed back as the default for the next prompt.
         /// </summary>
         private async Task ExportSettingFileFunc()
@@ -103,7 +103,7 @@ namespace PAS_console
                 if (await CommonDefine.CommitToServer(() => { return CommonDefine.CopyDownloadResult(
                                                               CommonDefine.UrlOfPA + "/SettingFile/ExportSettingFile",
                                                               path,
-                                                              "Config.config"); }) == (int)HttpStatusCode.OK)
+                                                              "Config.config"); }) == 1)
                 {
                     WriteExportFinished();
                     break;

@@ -1,0 +1,93 @@
+using System.IO.Compression;
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
+
+namespace Tests;
+
+/// <summary>
+/// Logs: the simulated UPS's power events listed and downloaded, the log settings and the UPS
+/// data written at their interval.
+/// </summary>
+public class LogTests : IClassFixture<ServerProcess>
+{
+    private readonly ServerProcess _server;
+
+    public LogTests(ServerProcess server) => _server = server;
+
+    /// <summary>
+    /// Posts the nine log settings as the page and the console do.
+    /// </summary>
+    public static async Task<JsonElement> ModifyLogSettingAsync(HttpClient client, int eventNum, int normalInterval = 60)
+    {
+        var fields = new Dictionary<string, string>
+        {
+            ["eventNum"] = eventNum.ToString(), ["historyNum"] = "1000", ["taskNum"] = "1000", ["enableScriptLog"] = "true",
+            ["upsDataWeek"] = "15", ["normalInterval"] = normalInterval.ToString(), ["onBatteryInterval"] = "10",
+            ["ebmWeek"] = "15", ["ebmInterval"] = "60",
+        };
+        return await (await client.PostAsync("/Logger/ModifyLogSetting", new FormUrlEncodedContent(fields))).Content.ReadFromJsonAsync<JsonElement>();
+    }
+
+    public static async Task<string> LogSettingAsync(HttpClient client) =>
+        await (await client.PostAsync("/Logger/_LogSetting", new FormUrlEncodedContent(new Dictionary<string, string> { ["index"] = "0" }))).Content.ReadAsStringAsync();
+
+    private async Task<string> CsvAsync(string url)
+    {
+        using var zip = new ZipArchive(await _server.Client.GetStreamAsync(url));
+        return string.Concat(zip.Entries.Select(e => new StreamReader(e.Open()).ReadToEnd()));
+    }
+
+    private async Task<string> EventViewAsync() =>
+        await (await _server.Client.PostAsync("/Logger/_EventView", new FormUrlEncodedContent(new Dictionary<string, string> { ["index"] = "0" }))).Content.ReadAsStringAsync();
+
+    private static async Task Until(Func<Task<bool>> condition)
+    {
+        for (var tries = 0; tries < 40 && !await condition(); tries++)
+        {
+            await Task.Delay(500);
+        }
+    }
+
+    [Fact]
+    public async Task PowerEventsAreListedAndDownloaded()
+    {
+        await _server.InitializeAndSignInAsync();
+        await Until(async () => (await EventViewAsync()).Contains("UPS Connected"));
+
+        _server.Mains(false);
+        await Until(async () => (await EventViewAsync()).Contains("Power Failure"));
+        _server.Mains(true);
+        await Until(async () => (await EventViewAsync()).Contains("Power Recovery"));
+
+        var page = await EventViewAsync();
+        Assert.Contains("Power Failure: SU0000001", page);
+        Assert.Contains("Power Recovery: SU0000001", page);
+        var csv = await CsvAsync("/Logger/ExportEventLogCSVFile");
+        Assert.Contains("Power Failure: SU0000001", csv);
+        Assert.Contains("Power Recovery: SU0000001", csv);
+    }
+
+    [Fact]
+    public async Task WithoutExtendedBatteriesTheirDownloadAnswers400()
+    {
+        await _server.InitializeAndSignInAsync();
+
+        Assert.Equal(HttpStatusCode.BadRequest, (await _server.Client.GetAsync("/Logger/ExportEBMCSVFile")).StatusCode);
+    }
+
+    [Fact]
+    public async Task ChangedSettingsAreReadBackAndTheDataLoggedAtTheirInterval()
+    {
+        await _server.InitializeAndSignInAsync();
+
+        Assert.Equal(0, (await ModifyLogSettingAsync(_server.Client, 2000, 5)).GetProperty("result").GetInt32());
+        var setting = await LogSettingAsync(_server.Client);
+        Assert.Matches("id=\"EventNum\"[^>]* value=2000 ", setting);
+        Assert.Matches("id=\"NormalInterval\"[^>]* value=5 ", setting);
+
+        await Task.Delay(12000);
+        var rows = (await CsvAsync("/Logger/ExportUPSDataCSVFile")).Split('\n').Count(line => line.Contains("UPS-SIM1000,SU0000001"));
+        Assert.InRange(rows, 2, 4);
+    }
+}
