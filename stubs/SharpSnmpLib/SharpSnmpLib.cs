@@ -186,7 +186,7 @@ namespace Lextm.SharpSnmpLib.Messaging
                 {
                     received = socket.ReceiveFrom(buffer, ref from);
                 }
-                catch (SocketException ex) when (ex.SocketErrorCode == SocketError.TimedOut)
+                catch (SocketException ex) when (ex.SocketErrorCode is SocketError.TimedOut or SocketError.ConnectionReset or SocketError.ConnectionRefused)
                 {
                     throw new TimeoutException($"Request timed out after {timeout} ms: {endpoint}");
                 }

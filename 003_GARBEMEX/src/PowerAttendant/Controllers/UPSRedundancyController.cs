@@ -84,7 +84,7 @@ namespace PowerAttendant.Controllers
 
             Result.result = 0;
 
-            int FindResult = OmronUPSApi.DetectUPSByCOM(com, out string modelName, out string serial);
+            int FindResult = OmronUPSApi.DetectUPSByCOM(com, out string serial, out string modelName);
             // Detection code 0 means a unit was found, 3 means the unit cannot be used in a
             // redundant group, and any other code is treated as nothing detected.
             if (FindResult == 0)
@@ -296,6 +296,7 @@ namespace PowerAttendant.Controllers
                     {
                         modify = true;
                         record.Threshold = configuration.Threshold;
+                        UPSRedundant.GlobalThreshold = configuration.Threshold;
 
                         string tmp = string.Empty;
                         // Example of the history text: a threshold of 2 becomes "2", then the

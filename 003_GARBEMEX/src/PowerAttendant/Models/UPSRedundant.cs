@@ -72,7 +72,7 @@ namespace PowerAttendant.Models
                 {
                     continue;
                 }
-                if (OmronUPSApi.GetSerialNumber(handle, out string serial) == 0
+                if (OmronUPSApi.GetSerialNumber(handle, out string serial) == 0 && GlobalSerials.Contains(serial)
                     && UPSInstance.NewUPSInstanceForRedundant(handle, "COM", serial, com))
                 {
                     OmronUPSApi.StartEventThreadForCOM(handle);

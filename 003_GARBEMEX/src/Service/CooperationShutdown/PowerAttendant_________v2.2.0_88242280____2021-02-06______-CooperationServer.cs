@@ -37,7 +37,7 @@ namespace GARBEMEX.Service.CooperationShutdown
         public Dictionary<TcpClient, string> Clients = new Dictionary<TcpClient, string>();
         public object ClientLock = new object();
 
-        private Thread _startListenThread = new Thread(StartListenThread);
+        private Thread _startListenThread = new Thread(StartListenThread) { IsBackground = true };
 
         public CooperationServer(int port)
         {

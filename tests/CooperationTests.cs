@@ -1,0 +1,231 @@
+using System.IO.Compression;
+using System.Net;
+using System.Net.Http.Json;
+using System.Net.Sockets;
+using System.Text.Json;
+
+namespace Tests;
+
+/// <summary>
+/// Two servers side by side, each in its own folder with its own program copy.
+/// </summary>
+public sealed class TwoServers : IDisposable
+{
+    public ServerProcess Primary { get; } = new();
+    public ServerProcess Secondary { get; } = new();
+
+    public void Dispose()
+    {
+        Primary.Dispose();
+        Secondary.Dispose();
+    }
+}
+
+/// <summary>
+/// Cooperation shutdown: a primary with the UPS passes power failure and shutdown to a secondary
+/// over TCP on a free loopback port.
+/// </summary>
+public class CooperationTests : IClassFixture<TwoServers>
+{
+    private readonly TwoServers _servers;
+
+    public CooperationTests(TwoServers servers) => _servers = servers;
+
+    [Fact]
+    public async Task APrimaryPassesPowerFailureAndShutdownToItsSecondary()
+    {
+        var (primary, secondary) = (_servers.Primary, _servers.Secondary);
+        var port = FreePort().ToString();
+        await MonitoringTests.SetUpPowerFailureAsync(primary);
+        Assert.Equal(0, await PostAsync(primary, "/Cooperation/ModifyPrimary", ("port", port)));
+        Assert.Equal(0, await PostAsync(primary, "/Cooperation/EnablePrimary", ("port", port), ("confirm", "false"), ("save", "false")));
+        await InitializeAsync(secondary, "2");
+        Assert.Equal(0, await PostAsync(secondary, "/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", port), ("shutdownMode", "0")));
+        Assert.Equal(0, await PostAsync(secondary, "/Cooperation/EnableSecondary", ("ip", "127.0.0.1"), ("port", port), ("shutdownMode", "0"), ("confirm", "true"), ("save", "false")));
+        Assert.Contains("id=\"SecondaryEnabletButton\" checked", await secondary.Client.GetStringAsync("/Cooperation"));
+        await WaitForAsync(async () => (await EventLogAsync(secondary)).Contains("Cooperation Secondary Complete"));
+
+        primary.Mains(false);
+        var record = Path.Combine(secondary.Folder, "OSRequests.log");
+        await WaitForAsync(() => Task.FromResult(File.Exists(record)));
+        await Task.Delay(2000);
+
+        Assert.Single(File.ReadAllLines(record), line => line.EndsWith("OSShutdown"));
+        Assert.Contains("Power Failure Message", await EventLogAsync(secondary));
+    }
+
+    public static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    /// <summary>
+    /// First-run setup in the given role (1 Primary, 2 Secondary, 3 SNMP client), then sign-in.
+    /// </summary>
+    public static async Task InitializeAsync(ServerProcess server, string roleType)
+    {
+        await server.ExchangeAsync(0, new() { ["u"] = ServerProcess.LoginId, ["p"] = ServerProcess.Password }, new() { ["roleType"] = roleType });
+        await server.ExchangeAsync(1, new() { ["data1"] = ServerProcess.LoginId, ["data2"] = ServerProcess.Password });
+    }
+
+    /// <summary>
+    /// Posts the form fields (a name may repeat) and returns the answer's result.
+    /// </summary>
+    public static async Task<int> PostAsync(ServerProcess server, string url, params (string Name, string Value)[] fields)
+    {
+        var response = await server.Client.PostAsync(url, new FormUrlEncodedContent(fields.Select(f => KeyValuePair.Create(f.Name, f.Value))));
+        return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32();
+    }
+
+    public static async Task<string> EventLogAsync(ServerProcess server)
+    {
+        using var zip = new ZipArchive(await server.Client.GetStreamAsync("/Logger/ExportEventLogCSVFile"));
+        return string.Concat(zip.Entries.Select(e => new StreamReader(e.Open()).ReadToEnd()));
+    }
+
+    public static async Task WaitForAsync(Func<Task<bool>> condition, int seconds = 20)
+    {
+        for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; await Task.Delay(500))
+        {
+            if (await condition())
+            {
+                return;
+            }
+        }
+        Assert.Fail("Waited in vain");
+    }
+}
+
+/// <summary>
+/// A primary whose port is already in use: the listener is refused and says so in the event log.
+/// </summary>
+public class PrimaryPortInUseTests : IClassFixture<ServerProcess>
+{
+    private readonly ServerProcess _server;
+
+    public PrimaryPortInUseTests(ServerProcess server) => _server = server;
+
+    [Fact]
+    public async Task APrimaryPortInUseIsRefusedWithItsMessage()
+    {
+        var taken = new TcpListener(IPAddress.Any, 0);
+        taken.Start();
+        var port = ((IPEndPoint)taken.LocalEndpoint).Port.ToString();
+        await _server.InitializeAndSignInAsync();
+
+        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/EnablePrimary", ("port", port), ("confirm", "false"), ("save", "true")));
+
+        await CooperationTests.WaitForAsync(async () => (await CooperationTests.EventLogAsync(_server)).Contains("Port Listen Failed"));
+        taken.Stop();
+    }
+}
+
+/// <summary>
+/// The console of a server whose role changes to Secondary: the notice, then the Secondary menu and
+/// the cooperation state.
+/// </summary>
+public class SecondaryConsoleTests : IClassFixture<ServerProcess>
+{
+    private readonly ServerProcess _server;
+
+    public SecondaryConsoleTests(ServerProcess server) => _server = server;
+
+    [Fact]
+    public async Task ARoleChangeReachesTheConsoleWhichThenShowsTheSecondaryMenu()
+    {
+        await _server.InitializeAndSignInAsync();
+        using var console = new ConsoleSession(_server);
+        console.WaitFor("Login Id:");
+        console.Send(ServerProcess.LoginId, "Enter", ServerProcess.Password, "Enter");
+        console.WaitFor("---Main Menu---");
+
+        // One session a user: the page signs in again (the console is then asked to sign in anew).
+        await _server.ExchangeAsync(1, new() { ["data1"] = ServerProcess.LoginId, ["data2"] = ServerProcess.Password });
+        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", "4010"), ("shutdownMode", "0")));
+        console.WaitFor("Role Changed To Secondary");
+        console.Send("Enter");
+        await CooperationTests.WaitForAsync(() => Task.FromResult(console.WaitFor("Role Changed").Split("Role Changed")[^1].Contains("Login Id:")));
+        console.Send(ServerProcess.LoginId, "Enter", ServerProcess.Password, "Enter");
+        console.WaitFor(" 1 Cooperation Shutdown");
+        console.Send("1", "Enter");
+        console.WaitFor("Cooperation Mode: Secondary Mode Init");
+        console.WaitFor("Cooperation Status: Disable");
+    }
+}
+
+/// <summary>
+/// An SNMP client server against an agent on loopback: on battery, it shuts down after its delay.
+/// </summary>
+public class SnmpClientTests : IClassFixture<ServerProcess>
+{
+    private readonly ServerProcess _server;
+
+    public SnmpClientTests(ServerProcess server) => _server = server;
+
+    [Fact]
+    public async Task AnSnmpClientShutsDownAfterItsDelayOnBattery()
+    {
+        using var agent = new SnmpAgent();
+        var port = agent.Port.ToString();
+        await CooperationTests.InitializeAsync(_server, "3");
+        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/TrySNMPConnect", ("ip", "127.0.0.1"), ("port", port), ("com", "public")));
+        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/EnableSNMPClient", ("ip", "127.0.0.1"), ("port", port), ("com", "public"),
+            ("delayTime", "3"), ("shutdownMode", "0"), ("confirm", "false"), ("save", "true")));
+
+        agent.OnBattery();
+        var record = Path.Combine(_server.Folder, "OSRequests.log");
+        await Task.Delay(1500);
+        Assert.False(File.Exists(record));
+        await CooperationTests.WaitForAsync(() => Task.FromResult(File.Exists(record)));
+
+        Assert.Single(File.ReadAllLines(record), line => line.EndsWith("OSShutdown"));
+    }
+}
+
+/// <summary>
+/// A small SNMPv1 agent on loopback: every GET is answered with the UPS-MIB upsSecondsOnBattery
+/// (1.3.6.1.2.1.33.1.2.2.0), 0 until OnBattery() and the seconds since then after.
+/// </summary>
+public sealed class SnmpAgent : IDisposable
+{
+    private readonly UdpClient _udp = new(new IPEndPoint(IPAddress.Loopback, 0));
+    private DateTime? _onBattery;
+
+    public int Port => ((IPEndPoint)_udp.Client.LocalEndPoint).Port;
+
+    public SnmpAgent() => Task.Run(ServeAsync);
+
+    public void OnBattery() => _onBattery = DateTime.Now;
+
+    private async Task ServeAsync()
+    {
+        try
+        {
+            while (true)
+            {
+                var request = await _udp.ReceiveAsync();
+                // 30 len {02 01 version} {04 len community} {A0 len {02 len request-id} ...}: all short lengths.
+                var r = request.Buffer;
+                var community = r[5..(7 + r[6])];
+                var at = 5 + community.Length + 2;
+                var requestId = r[at..(at + 2 + r[at + 1])];
+                var seconds = _onBattery == null ? 0 : (int)(DateTime.Now - _onBattery.Value).TotalSeconds;
+                byte[] oid = [0x06, 10, 0x2B, 6, 1, 2, 1, 33, 1, 2, 2, 0], zero = [2, 1, 0];
+                var binding = Tlv(0x30, oid, Tlv(0x02, [0, (byte)seconds]));
+                var response = Tlv(0x30, zero, community, Tlv(0xA2, requestId, zero, zero, Tlv(0x30, binding)));
+                await _udp.SendAsync(response, request.RemoteEndPoint);
+            }
+        }
+        catch (ObjectDisposedException)
+        {
+        }
+    }
+
+    private static byte[] Tlv(byte tag, params byte[][] parts) => [tag, (byte)parts.Sum(p => p.Length), .. parts.SelectMany(p => p)];
+
+    public void Dispose() => _udp.Dispose();
+}
