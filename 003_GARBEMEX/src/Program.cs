@@ -11,6 +11,7 @@ using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Storage;
 using Microsoft.Extensions.Localization;
+using Microsoft.Extensions.Options;
 using GARBEMEX.Common;
 using GARBEMEX.Controllers;
 using GARBEMEX.Models;
@@ -65,6 +66,8 @@ namespace GARBEMEX
             app.MapControllerRoute("default", "{controller=Initialization}/{action=Index}/{id?}");
 
             CommonDefine.HubContext = app.Services.GetRequiredService<IHubContext<MessageHub>>();
+            // Texts made outside a request (UPS events, mails) take the default request culture.
+            CultureInfo.DefaultThreadCurrentUICulture = app.Services.GetRequiredService<IOptions<RequestLocalizationOptions>>().Value.DefaultRequestCulture.UICulture;
             CommonDefine.Localizer = app.Services.GetRequiredService<IStringLocalizerFactory>().Create(typeof(Program));
             ApplicationLogger.SetEventSource("GARBEMEX");
             Start();

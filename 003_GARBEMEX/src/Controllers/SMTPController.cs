@@ -194,6 +194,8 @@ namespace GARBEMEX.Controllers
                     // regardless.
                     _context.Add(data);
                     _context.SaveChanges();
+                    // As after SaveSMTPData, mails go out with the new settings.
+                    SMTPManager.SMTPDatas = _context.SMTPDatas.Include(s => s.SMTPDataInfos).ToList();
                 }
                 catch (Exception e)
                 {

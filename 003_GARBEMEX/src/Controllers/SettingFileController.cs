@@ -365,6 +365,10 @@ namespace GARBEMEX.Controllers
                 Logger.StopMonitorEBMData();
                 Logger.StartMonitorEBMData();
                 ScheduleManager.GetInstance().InitialSchedule();
+                lock (MvcGARBEMEXContext.DbLock)
+                {
+                    SMTPManager.SMTPDatas = _context.SMTPDatas.Include(s => s.SMTPDataInfos).ToList();
+                }
             }
 
             return Json(result);

@@ -1,0 +1,135 @@
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Http.Json;
+using System.Net.Sockets;
+using System.Text.Json;
+using GARBEMEX.Common;
+
+namespace Tests;
+
+/// <summary>
+/// Mail notification through a small SMTP server of the test's own on loopback: the test mail,
+/// and the power failure mailed to the receivers who selected it.
+/// </summary>
+public sealed class MailTests : IClassFixture<ServerProcess>, IDisposable
+{
+    private readonly ServerProcess _server;
+    private readonly TcpListener _smtp = new(IPAddress.Loopback, 0);
+    private readonly ConcurrentQueue<(string To, string Text)> _mails = new();
+
+    public MailTests(ServerProcess server)
+    {
+        _server = server;
+        _smtp.Start();
+        Task.Run(async () =>
+        {
+            while (true)
+            {
+                _ = ServeAsync(await _smtp.AcceptTcpClientAsync());
+            }
+        });
+    }
+
+    public void Dispose() => _smtp.Stop();
+
+    /// <summary>
+    /// One SMTP session: any sign-in is taken, each mail is kept with its recipients.
+    /// </summary>
+    private async Task ServeAsync(TcpClient client)
+    {
+        using var _ = client;
+        var reader = new StreamReader(client.GetStream());
+        var writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" };
+        await writer.WriteLineAsync("220 sink");
+        var to = "";
+        for (var line = await reader.ReadLineAsync(); line != null && !line.StartsWith("QUIT"); line = await reader.ReadLineAsync())
+        {
+            if (line.StartsWith("EHLO"))
+            {
+                await writer.WriteLineAsync("250-sink");
+                await writer.WriteLineAsync("250 AUTH PLAIN");
+            }
+            else if (line.StartsWith("AUTH"))
+            {
+                await writer.WriteLineAsync("235 ok");
+            }
+            else if (line == "DATA")
+            {
+                await writer.WriteLineAsync("354 go");
+                var text = "";
+                for (var data = await reader.ReadLineAsync(); data != "."; data = await reader.ReadLineAsync())
+                {
+                    text += data + "\n";
+                }
+                _mails.Enqueue((to, text));
+                to = "";
+                await writer.WriteLineAsync("250 ok");
+            }
+            else
+            {
+                to += line.StartsWith("RCPT TO:") ? line[8..] : "";
+                await writer.WriteLineAsync("250 ok");
+            }
+        }
+        await writer.WriteLineAsync("221 bye");
+    }
+
+    /// <summary>
+    /// The mail server as the page posts it: this test's SMTP server, without encryption.
+    /// </summary>
+    private List<KeyValuePair<string, string>> Server(params string[] fields)
+    {
+        var form = new List<KeyValuePair<string, string>> { new("Id", "1"), new("User", "ups@example.test"), new("Password", "secret"),
+            new("ServerAddress", "127.0.0.1"), new("Port", ((IPEndPoint)_smtp.LocalEndpoint).Port.ToString()), new("EncrytMethod", "0"), new("Title", "UPS mail") };
+        for (var i = 0; i < fields.Length; i += 2)
+        {
+            form.Add(new(fields[i], fields[i + 1]));
+        }
+        return form;
+    }
+
+    private async Task<JsonElement> PostAsync(string url, List<KeyValuePair<string, string>> form) =>
+        await (await _server.Client.PostAsync(url, new FormUrlEncodedContent(form))).Content.ReadFromJsonAsync<JsonElement>();
+
+    private async Task<string> MailToAsync(string address)
+    {
+        for (var i = 0; i < 40 && !_mails.Any(m => m.To.Contains(address)); i++)
+        {
+            await Task.Delay(500);
+        }
+        return _mails.FirstOrDefault(m => m.To.Contains(address)).Text;
+    }
+
+    [Fact]
+    public async Task TheTestMailArrives()
+    {
+        await _server.InitializeAndSignInAsync();
+
+        var res = await PostAsync("/SMTP/_SendTestMail", Server("SMTPDataInfos[0].ReceiverMailAddress", "admin@example.test"));
+
+        Assert.Equal(0, res.GetProperty("result").GetInt32());
+        Assert.Contains("Send Test Mail", await MailToAsync("<admin@example.test>"));
+    }
+
+    [Fact]
+    public async Task APowerFailureIsMailedToTheReceiverWhoSelectedItOnly()
+    {
+        await _server.InitializeAndSignInAsync();
+        // The receiver of other events comes first: its mail, if any, would be sent before the other's.
+        var saved = await PostAsync("/SMTP/SaveSMTPData", Server(
+            "SMTPDataInfos[0].SMTPDataId", "1", "SMTPDataInfos[0].ReceiverMailAddress", "other@example.test", "SMTPDataInfos[0].EventSelection", "1",
+            "SMTPDataInfos[0].UPSEvents", nameof(Word.OverloadEvent), "SMTPDataInfos[0].UPSEvents", nameof(Word.OverloadEventRecovery),
+            "SMTPDataInfos[1].SMTPDataId", "1", "SMTPDataInfos[1].ReceiverMailAddress", "selected@example.test", "SMTPDataInfos[1].EventSelection", "1",
+            "SMTPDataInfos[1].UPSEvents", nameof(Word.PowerFailure), "SMTPDataInfos[1].UPSEvents", nameof(Word.PowerRecovery)));
+        Assert.Equal(0, saved.GetProperty("result").GetInt32());
+        for (var i = 0; i < 40 && !(await _server.Client.GetStringAsync("/Header/LayoutHeader")).Contains("UPS-SIM1000"); i++)
+        {
+            await Task.Delay(500);
+        }
+
+        _server.Mains(false);
+
+        Assert.Contains("Power Failure", await MailToAsync("<selected@example.test>"));
+        Assert.DoesNotContain(_mails, m => m.To.Contains("other@example.test"));
+    }
+}

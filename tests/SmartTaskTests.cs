@@ -1,0 +1,103 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Http.Json;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using GARBEMEX.Controllers;
+using GARBEMEX.Models;
+using GARBEMEX.Models.SmartTaskData;
+using Microsoft.EntityFrameworkCore;
+
+namespace Tests;
+
+/// <summary>
+/// Smart tasks that come in with a settings file, run on a power failure on this machine, over SSH
+/// and over Telnet to servers of the test's own on loopback (sshd with its own config and host
+/// key, telnetd behind socat) as a test user.
+/// </summary>
+public sealed class SmartTaskTests : IClassFixture<ServerProcess>, IDisposable
+{
+    private const string User = "tasktest", Password = "Task-pass1";
+    private readonly ServerProcess _server;
+    private readonly int _sshPort = FreePort(), _telnetPort = FreePort();
+    private readonly Process _sshd, _telnetd;
+
+    public SmartTaskTests(ServerProcess server)
+    {
+        _server = server;
+        var dir = Directory.CreateDirectory(Path.Combine(server.Folder, "sshd")).FullName;
+        Process.Start("sh", ["-c", $"id {User} || useradd -M -s /bin/sh {User}; echo {User}:{Password} | chpasswd; mkdir -p /run/sshd; ssh-keygen -q -t ed25519 -N '' -f {dir}/key"]).WaitForExit();
+        File.WriteAllText(Path.Combine(dir, "config"), $"Port {_sshPort}\nListenAddress 127.0.0.1\nHostKey {dir}/key\nPidFile {dir}/pid\nPasswordAuthentication yes\nUsePAM no\n");
+        _sshd = Process.Start("/usr/sbin/sshd", ["-D", "-f", Path.Combine(dir, "config"), "-E", Path.Combine(dir, "log")]);
+        _telnetd = Process.Start("socat", [$"TCP-LISTEN:{_telnetPort},bind=127.0.0.1,reuseaddr,fork", "EXEC:/usr/sbin/telnetd,nofork"]);
+    }
+
+    private static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    public void Dispose()
+    {
+        _sshd.Kill();
+        _telnetd.Kill(true);
+    }
+
+    private static Target Remote(int id, ConnectionType type, int port) => new()
+    {
+        TargetId = id, TargetHeader = User, TargetData = Password, TargetAddress = "127.0.0.1", TargetPort = port,
+        ConnectionType = (int)type, CharacterType = 65001, OSType = (int)OSType.Linux, NewLine = (int)NewLineCode.LF
+    };
+
+    [Fact]
+    public async Task APowerFailureRunsTheImportedTasksHereOverSshAndOverTelnet()
+    {
+        await _server.InitializeAndSignInAsync();
+        using var aes = Aes.Create();
+        using (var db = new MvcGARBEMEXContext(new DbContextOptionsBuilder<MvcGARBEMEXContext>().UseSqlite($"Data Source={Path.Combine(_server.Folder, "Config")}").Options))
+        {
+            (aes.Key, aes.IV) = (db.AesDatas.First().Key, db.AesDatas.First().Iv);
+        }
+        var setting = JsonSerializer.Deserialize<SettingFileController.FullSetting>(aes.DecryptCbc(await _server.Client.GetByteArrayAsync("/SettingFile/ExportSettingFile"), aes.IV));
+        // Target 1 is this machine: its shell prompts "$ " ("# " for root). The remote prompts are matched without the space;
+        // the scripts hold no prompt sign, which the remote echo would show.
+        setting.Targets[0].NewLine = (int)NewLineCode.LF;
+        setting.Targets.AddRange([Remote(2, ConnectionType.SSH2, _sshPort), Remote(3, ConnectionType.Telnet, _telnetPort)]);
+        var tasks = new[] { ("here", Environment.UserName == "root" ? "# " : "$ "), ("ssh", "$"), ("telnet", "$") };
+        for (var id = 1; id <= tasks.Length; id++)
+        {
+            var (name, prompt) = tasks[id - 1];
+            setting.Scripts.Add(new Script { ScriptId = id, ScriptName = name, EndPrompt = prompt });
+            setting.ScriptInfos.Add(new ScriptInfo { ScriptInfoId = id, ScriptId = id, Content = $"echo {name}-ran | tr a-z A-Z", Prompt = prompt });
+            setting.SmartTaskDatas.Add(new SmartTaskData { TaskId = id, Name = name + " task", Timeout = 20, TriggerId = (int)TriggerType.AcFail, ScriptId = id, TargetId = id, UserId = 1 });
+        }
+        var file = new MultipartFormDataContent { { new ByteArrayContent(aes.EncryptCbc(JsonSerializer.SerializeToUtf8Bytes(setting), aes.IV)), "file", "Config.conf" } };
+        Assert.Equal(0, (await (await _server.Client.PostAsync("/SettingFile/ImportSettingFile", file)).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32());
+        for (var i = 0; i < 40 && !(await _server.Client.GetStringAsync("/Header/LayoutHeader")).Contains("UPS-SIM1000"); i++)
+        {
+            await Task.Delay(500);
+        }
+
+        _server.Mains(false);
+        var log = "";
+        for (var i = 0; i < 60 && Regex.Matches(log, "Task Finish").Count < tasks.Length; i++)
+        {
+            await Task.Delay(500);
+            log = await (await _server.Client.PostAsync("/Logger/_TaskView", new FormUrlEncodedContent(new Dictionary<string, string> { ["index"] = "0" }))).Content.ReadAsStringAsync();
+        }
+
+        foreach (var (name, _) in tasks)
+        {
+            var row = Regex.Match(log, $"<td>{name} task</td>.*?</tr>", RegexOptions.Singleline).Value;
+            Assert.Contains("<td>Success</td>", row);
+            var script = WebUtility.HtmlDecode(Regex.Match(row, "href=\"([^\"]+)\"").Groups[1].Value);
+            Assert.Contains($"{name.ToUpper()}-RAN", await _server.Client.GetStringAsync(script));
+        }
+    }
+}
