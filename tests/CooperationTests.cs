@@ -181,6 +181,7 @@ public class SnmpClientTests : IClassFixture<ServerProcess>
         await Task.Delay(1500);
         Assert.False(File.Exists(record));
         await CooperationTests.WaitForAsync(() => Task.FromResult(File.Exists(record)));
+        await Task.Delay(2000);
 
         Assert.Single(File.ReadAllLines(record), line => line.EndsWith("OSShutdown"));
     }
