@@ -2,14 +2,17 @@ using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Http.Json;
 using System.Net.Sockets;
+using System.Text;
 using System.Text.Json;
 using GARBEMEX.Common;
+using GARBEMEX.Models;
+using MimeKit;
 
 namespace Tests;
 
 /// <summary>
 /// Mail notification through a small SMTP server of the test's own on loopback: the test mail,
-/// and the power failure mailed to the receivers who selected it.
+/// the power failure mailed to the receivers who selected it, and the daily mail of the UPS data.
 /// </summary>
 public sealed class MailTests : IClassFixture<ServerProcess>, IDisposable
 {
@@ -131,5 +134,20 @@ public sealed class MailTests : IClassFixture<ServerProcess>, IDisposable
 
         Assert.Contains("Power Failure", await MailToAsync("<selected@example.test>"));
         Assert.DoesNotContain(_mails, m => m.To.Contains("other@example.test"));
+    }
+
+    [Fact]
+    public async Task AStatusReceiverGetsTheUPSDataLogAsCsvAtItsTime()
+    {
+        await _server.InitializeAndSignInAsync();
+        await LogTests.ModifyLogSettingAsync(_server.Client, 1000, 5);
+        var saved = await PostAsync("/SMTP/SaveSMTPData", Server("SMTPDataInfos[0].SMTPDataId", "1", "SMTPDataInfos[0].ReceiverMailAddress", "daily@example.test",
+            "SMTPDataInfos[0].Type", nameof(ReceiverType.Status), "SMTPDataInfos[0].SendMailTime", DateTime.Now.AddSeconds(12).ToString("HH:mm:ss")));
+        Assert.Equal(0, saved.GetProperty("result").GetInt32());
+
+        var mail = MimeMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(await MailToAsync("<daily@example.test>"))));
+        var csv = mail.Attachments.OfType<MimePart>().Single();
+        Assert.StartsWith("UPSDataLog", csv.FileName);
+        Assert.Contains("UPS-SIM1000,SU0000001", new StreamReader(csv.Content.Open()).ReadToEnd());
     }
 }

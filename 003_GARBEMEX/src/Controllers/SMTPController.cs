@@ -196,6 +196,7 @@ namespace GARBEMEX.Controllers
                     _context.SaveChanges();
                     // As after SaveSMTPData, mails go out with the new settings.
                     SMTPManager.SMTPDatas = _context.SMTPDatas.Include(s => s.SMTPDataInfos).ToList();
+                    SMTPManager.SendMailByStatusInitial();
                 }
                 catch (Exception e)
                 {
@@ -785,6 +786,7 @@ namespace GARBEMEX.Controllers
                         // success message set above is still returned.
                         _context.SaveChanges();
                         SMTPManager.SMTPDatas = _context.SMTPDatas.ToList();
+                        SMTPManager.SendMailByStatusInitial();
 
                         if (isGeneralChanged)
                         {

@@ -368,6 +368,7 @@ namespace GARBEMEX.Controllers
                 lock (MvcGARBEMEXContext.DbLock)
                 {
                     SMTPManager.SMTPDatas = _context.SMTPDatas.Include(s => s.SMTPDataInfos).ToList();
+                    SMTPManager.SendMailByStatusInitial();
                 }
             }
 

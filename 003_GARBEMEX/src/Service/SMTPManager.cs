@@ -1,4 +1,7 @@
-using System.Timers;
+using System.Globalization;
+using System.Text;
+using CsvHelper;
+using CsvHelper.Configuration;
 using MailKit.Net.Smtp;
 using MimeKit;
 using GARBEMEX.Common;
@@ -131,18 +134,19 @@ public class SMTPManager
     /// <summary>
     /// Builds and sends one plain-text mail for each receiver whose selection matches the event,
     /// opening a separate SMTP connection per mail. It runs synchronously, so the caller waits for
-    /// every connect, login and send. SMTPDatas must be set before the first call.
+    /// every connect, login and send. SMTPDatas must be set before the first call. Given a
+    /// receiver, only that receiver is mailed, with the csv part attached (the daily mail).
     /// </summary>
-    public static void SendMailByEvent(EventLogger el)
+    public static void SendMailByEvent(EventLogger el, SMTPDataInfo receiver = null, MimePart csv = null)
     {
         foreach (SMTPData data in SMTPDatas)
         {
             foreach (SMTPDataInfo info in data.SMTPDataInfos)
             {
-                bool isSend = false;
-                // Status receivers never get event mail. They are handled only by the timers set
-                // in SendMailByStatusInitial.
-                if (info.Type == ReceiverType.Event)
+                bool isSend = info.ReceiverId == receiver?.ReceiverId;
+                // Status receivers never get event mail. They get only the daily mail that the
+                // timers set in SendMailByStatusInitial hand over with their receiver.
+                if (receiver == null && info.Type == ReceiverType.Event)
                 {
                     if (info.EventSelection == EventSelection.Individual)
                     {
@@ -240,6 +244,8 @@ public class SMTPManager
                     {
                         Text = bodyString
                     };
+                    if (csv != null)
+                        message.Body = new Multipart("mixed") { message.Body, csv };
 
                     try
                     {
@@ -309,8 +315,16 @@ public class SMTPManager
         }
     }
 
+    private static readonly List<Timer> statusTimers = [];
+
+    /// <summary>
+    /// Arms one daily timer per Status receiver, after stopping those of the previous call, so it
+    /// is called again whenever SMTPDatas is reloaded.
+    /// </summary>
     public static void SendMailByStatusInitial()
     {
+        statusTimers.ForEach(t => t.Dispose());
+        statusTimers.Clear();
         foreach (SMTPData data in SMTPDatas)
         {
             foreach (SMTPDataInfo info in data.SMTPDataInfos)
@@ -334,19 +348,55 @@ public class SMTPManager
                     else
                         timeSpan = dayToMSeconds - nowSpan + spanFromTime;
 
-                    // The interval is the delay to the first send. With AutoReset on, every later
-                    // tick fires after that same delay rather than every 24 hours. The timer is
-                    // held only in a local variable.
+                    // The interval is the delay to the first send. The first tick sets it to 24
+                    // hours, so every later tick comes at the same time of day.
                     Timer statMailTimer = new(timeSpan);
-                    statMailTimer.Elapsed += MakeCsvSend;
+                    statMailTimer.Elapsed += (source, e) => { statMailTimer.Interval = dayToMSeconds; MakeCsvSend(info); };
                     statMailTimer.AutoReset = true;
                     statMailTimer.Enabled = true;
+                    statusTimers.Add(statMailTimer);
                 }
             }
         }
     }
 
-    private static void MakeCsvSend(object? source, ElapsedEventArgs e)
+    /// <summary>
+    /// Mails the receiver the UPS data log of the last 24 hours, newest first, as the CSV that the
+    /// UPS data export writes for a day.
+    /// </summary>
+    private static void MakeCsvSend(SMTPDataInfo info)
     {
+        DateTime now = DateTime.Now;
+        List<DataLogger> records;
+        lock (EUPSDataLogContext.DbLock)
+        {
+            using (EUPSDataLogContext dataLogContext = new EUPSDataLogContext())
+            {
+                records = dataLogContext.UPSDataLogs.Where(d => d.DateTime > now.AddDays(-1)).OrderByDescending(d => d.DateTime).ToList();
+            }
+        }
+        MemoryStream stream = new();
+        using (var writer = new StreamWriter(stream, Encoding.UTF8, leaveOpen: true))
+        {
+            using (var csv = new CsvWriter(writer, new CsvConfiguration(CultureInfo.CurrentUICulture) { InjectionOptions = InjectionOptions.Escape }, false))
+            {
+                csv.Context.RegisterClassMap(new DataLoggerMap(CommonDefine.Localizer));
+                csv.WriteRecords(records);
+            }
+        }
+        stream.Position = 0;
+        EventLogger el = new()
+        {
+            DateTime = now,
+            Category = LocalizationDefine[Word.UPSDataLog],
+            Level = Word.Information
+        };
+        SendMailByEvent(el, info, new MimePart("text", "csv")
+        {
+            Content = new MimeContent(stream),
+            ContentDisposition = new ContentDisposition(ContentDisposition.Attachment),
+            ContentTransferEncoding = ContentEncoding.Base64,
+            FileName = "UPSDataLog" + now.ToString("yyyy-MM-dd") + ".csv"
+        });
     }
 }

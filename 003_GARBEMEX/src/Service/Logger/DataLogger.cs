@@ -71,7 +71,7 @@ namespace GARBEMEX.Service.Logger
         /// Column headers are resolved through the localizer at construction, so one map instance
         /// carries a single language.
         /// </summary>
-        public DataLoggerMap(IStringLocalizer<LoggerController> _localizer)
+        public DataLoggerMap(IStringLocalizer _localizer)
         {
             // The database key is kept out of the CSV export.
             Map(d => d.DataLoggerId).Ignore();
