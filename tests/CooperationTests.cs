@@ -46,11 +46,10 @@ public class CooperationTests : IClassFixture<TwoServers>
         await WaitForAsync(async () => (await EventLogAsync(secondary)).Contains("Cooperation Secondary Complete"));
 
         primary.Mains(false);
-        var record = Path.Combine(secondary.Folder, "OSRequests.log");
-        await WaitForAsync(() => Task.FromResult(File.Exists(record)));
+        await secondary.OSRequestsAsync(20);
         await Task.Delay(2000);
 
-        Assert.Single(File.ReadAllLines(record), line => line.EndsWith("OSShutdown"));
+        Assert.Single(await secondary.OSRequestsAsync(0), line => line.EndsWith("OSShutdown"));
         Assert.Contains("Power Failure Message", await EventLogAsync(secondary));
     }
 
@@ -177,13 +176,12 @@ public class SnmpClientTests : IClassFixture<ServerProcess>
             ("delayTime", "3"), ("shutdownMode", "0"), ("confirm", "false"), ("save", "true")));
 
         agent.OnBattery();
-        var record = Path.Combine(_server.Folder, "OSRequests.log");
         await Task.Delay(1500);
-        Assert.False(File.Exists(record));
-        await CooperationTests.WaitForAsync(() => Task.FromResult(File.Exists(record)));
+        Assert.Empty(await _server.OSRequestsAsync(0));
+        await _server.OSRequestsAsync(20);
         await Task.Delay(2000);
 
-        Assert.Single(File.ReadAllLines(record), line => line.EndsWith("OSShutdown"));
+        Assert.Single(await _server.OSRequestsAsync(0), line => line.EndsWith("OSShutdown"));
     }
 }
 

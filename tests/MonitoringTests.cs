@@ -32,14 +32,10 @@ public class MonitoringTests : IClassFixture<ServerProcess>
         var ran = await SetUpPowerFailureAsync(_server);
 
         _server.Mains(false);
-        var record = Path.Combine(_server.Folder, "OSRequests.log");
-        for (var i = 0; i < 60 && !File.Exists(record); i++)
-        {
-            await Task.Delay(500);
-        }
+        await _server.OSRequestsAsync(30);
         await Task.Delay(3000);
 
-        Assert.Single(File.ReadAllLines(record), line => line.EndsWith("OSShutdown"));
+        Assert.Single(await _server.OSRequestsAsync(0), line => line.EndsWith("OSShutdown"));
         Assert.True(File.Exists(ran));
         using var zip = new ZipArchive(await _server.Client.GetStreamAsync("/Logger/ExportEventLogCSVFile"));
         Assert.Contains(zip.Entries, e => new StreamReader(e.Open()).ReadToEnd().Contains("Power Failure"));
@@ -86,7 +82,7 @@ public class PowerRecoveryTests : IClassFixture<ServerProcess>
         _server.Mains(true);
         await Task.Delay(6000);
 
-        Assert.False(File.Exists(Path.Combine(_server.Folder, "OSRequests.log")));
+        Assert.Empty(await _server.OSRequestsAsync(0));
         Assert.Contains("Normal Output", await _server.Client.GetStringAsync("/Header/LayoutHeader"));
     }
 }

@@ -49,12 +49,7 @@ public class ScheduleTests : IClassFixture<ServerProcess>
 
         Assert.Equal(0, await SendAsync("/Scheduler/CreateSchedule", new { title = "Shutdown soon", startDay = due.ToString("yyyy-MM-dd"), startTime = due.ToString("HH:mm"), pattern = 0, action = 0, upsStop = false, upsStopPattern = 1, duration = 720 }));
 
-        var log = Path.Combine(_server.Folder, "OSRequests.log");
-        while (!File.Exists(log) && DateTime.Now < due.AddSeconds(15))
-        {
-            await Task.Delay(500);
-        }
-        Assert.True(File.Exists(log), "no OS shutdown request by " + due.AddSeconds(15));
-        Assert.EndsWith(" OSShutdown", Assert.Single(File.ReadAllLines(log)));
+        var requests = await _server.OSRequestsAsync((int)(due.AddSeconds(15) - DateTime.Now).TotalSeconds);
+        Assert.EndsWith(" OSShutdown", Assert.Single(requests));
     }
 }

@@ -96,6 +96,21 @@ public sealed class ServerProcess : IDisposable
     }
 
     /// <summary>
+    /// The OS shutdown requests the Common stand-in has recorded, waiting up to the given time
+    /// for the first.
+    /// </summary>
+    public async Task<string[]> OSRequestsAsync(int seconds)
+    {
+        var log = Path.Combine(Folder, "OSRequests.log");
+        string[] lines = [];
+        for (var end = DateTime.Now.AddSeconds(seconds); (lines = File.Exists(log) ? File.ReadAllLines(log) : []).Length == 0 && DateTime.Now < end;)
+        {
+            await Task.Delay(200);
+        }
+        return lines;
+    }
+
+    /// <summary>
     /// Switches the simulated mains of the UPS stand-in.
     /// </summary>
     public void Mains(bool on) => File.WriteAllText(Path.Combine(Folder, "UPSStub.ctl"), on ? "mains=on\n" : "mains=off\n");

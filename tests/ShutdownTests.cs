@@ -28,19 +28,6 @@ public static class Shutdown
     /// </summary>
     public static async Task<string> TagAsync(ServerProcess server, string url, string id) =>
         Regex.Match(await server.Client.GetStringAsync(url), $"<[^<>]* id=\"{id}\"[^<>]*>").Value;
-
-    /// <summary>
-    /// The OS shutdown requests recorded so far, waiting up to the given time for the first.
-    /// </summary>
-    public static async Task<string[]> RequestsAsync(ServerProcess server, int seconds)
-    {
-        var log = Path.Combine(server.Folder, "OSRequests.log");
-        for (var tries = 0; !File.Exists(log) && tries < seconds * 5; tries++)
-        {
-            await Task.Delay(200);
-        }
-        return File.Exists(log) ? File.ReadAllLines(log) : [];
-    }
 }
 
 public class ShutdownParameterTests : IClassFixture<ServerProcess>
@@ -98,9 +85,9 @@ public class ShutdownOptionTests : IClassFixture<ServerProcess>
         // UPS event 58 (fan abnormal) is not chosen: no shutdown; event 24 (overload) is.
         var control = Path.Combine(_server.Folder, "UPSStub.ctl");
         File.WriteAllText(control, "event=58\n");
-        Assert.Empty(await Shutdown.RequestsAsync(_server, 4));
+        Assert.Empty(await _server.OSRequestsAsync(4));
         File.WriteAllText(control, "event=24\n");
-        Assert.EndsWith(" OSShutdown", Assert.Single(await Shutdown.RequestsAsync(_server, 10)));
+        Assert.EndsWith(" OSShutdown", Assert.Single(await _server.OSRequestsAsync(10)));
     }
 }
 
@@ -117,11 +104,11 @@ public class ImmediateShutdownTests : IClassFixture<ServerProcess>
 
         var started = await Shutdown.PostAsync(_server, "/Shutdown/ShutdownImmediately", new() { ["waitTime"] = "0" });
         Assert.Equal(0, started.GetProperty("result").GetInt32());
-        Assert.EndsWith(" OSShutdown", Assert.Single(await Shutdown.RequestsAsync(_server, 10)));
+        Assert.EndsWith(" OSShutdown", Assert.Single(await _server.OSRequestsAsync(10)));
 
         var again = await Shutdown.PostAsync(_server, "/Shutdown/ShutdownImmediately", new() { ["waitTime"] = "0" });
         Assert.Equal(-1, again.GetProperty("result").GetInt32());
         await Task.Delay(1000);
-        Assert.Single(await Shutdown.RequestsAsync(_server, 0));
+        Assert.Single(await _server.OSRequestsAsync(0));
     }
 }
