@@ -44,19 +44,34 @@ namespace GARBEMEX.Common
         public static RoleManager RoleManagerInstance { get; set; }
         public static IStringLocalizer Localizer { get; set; }
         public static IHubContext<MessageHub> HubContext { get; set; }
-        public static IconManager IconManagerInstance => IconManager.GetInstance();
-
-        public static DbContextOptions<MvcGARBEMEXContext> GetDbContextOptions() =>
-            new DbContextOptionsBuilder<MvcGARBEMEXContext>().UseSqlite(ConnectionString).Options;
-
-        private static Word UPSErrorWord(int code) => code switch
+        public static IconManager IconManagerInstance
         {
-            (int)UPSLibResult.Unsupported => Word.Unsupported,
-            (int)UPSLibResult.InvalidHandle or (int)UPSLibResult.NotDetectUPS => Word.UpsDisconnect,
-            (int)UPSLibResult.NeedStandBy => Word.NeedAcStandby,
-            (int)UPSLibResult.InvalidArgument or (int)UPSLibResult.OutOfRange => Word.InvalidValue,
-            _ => Word.UnexpectedError,
-        };
+            get { return IconManager.GetInstance(); }
+        }
+
+        public static DbContextOptions<MvcGARBEMEXContext> GetDbContextOptions()
+        {
+            return new DbContextOptionsBuilder<MvcGARBEMEXContext>().UseSqlite(ConnectionString).Options;
+        }
+
+        private static Word UPSErrorWord(int code)
+        {
+            switch (code)
+            {
+                case (int)UPSLibResult.Unsupported:
+                    return Word.Unsupported;
+                case (int)UPSLibResult.InvalidHandle:
+                case (int)UPSLibResult.NotDetectUPS:
+                    return Word.UpsDisconnect;
+                case (int)UPSLibResult.NeedStandBy:
+                    return Word.NeedAcStandby;
+                case (int)UPSLibResult.InvalidArgument:
+                case (int)UPSLibResult.OutOfRange:
+                    return Word.InvalidValue;
+                default:
+                    return Word.UnexpectedError;
+            }
+        }
 
         /// <summary>
         /// Turns an error code of the UPS library into a failed result.
@@ -94,22 +109,75 @@ namespace GARBEMEX.Common
             result.message = MakeSentenceFor_NotNewest(localizer) + "<br>" + MakeSentenceFor_ReloadPage(localizer);
         }
 
-        private static string Sentence<T>(IStringLocalizer<T> localizer, params object[] parts) =>
-            string.Join(" ", parts.Select(p => p is Word w ? (string)localizer[LocalizationDefine[w]] : p?.ToString())
+        private static string Sentence<T>(IStringLocalizer<T> localizer, params object[] parts)
+        {
+            return string.Join(" ", parts.Select(p => p is Word w ? (string)localizer[LocalizationDefine[w]] : p?.ToString())
                 .Where(p => !string.IsNullOrEmpty(p)));
+        }
 
-        public static string MakeSentenceFor_NotNewest<T>(IStringLocalizer<T> localizer) => Sentence(localizer, Word.NotNewest);
-        public static string MakeSentenceFor_ReloadPage<T>(IStringLocalizer<T> localizer) => Sentence(localizer, Word.PleaseReloadPage);
-        public static string MakeSentenceFor_IsUpdated<T>(Word subject, string name, IStringLocalizer<T> localizer) => Sentence(localizer, subject, name, Word.IsUpdated);
-        public static string MakeSentenceFor_IsCreated<T>(Word subject, string name, IStringLocalizer<T> localizer) => Sentence(localizer, subject, name, Word.IsCreated);
-        public static string MakeSentenceFor_IsDeleted<T>(Word subject, string name, IStringLocalizer<T> localizer) => Sentence(localizer, subject, name, Word.IsDeleted);
-        public static string MakeSentenceFor_IsEnabled<T>(Word subject, IStringLocalizer<T> localizer) => Sentence(localizer, subject, Word.IsEnabled);
-        public static string MakeSentenceFor_IsDisabled<T>(Word subject, IStringLocalizer<T> localizer) => Sentence(localizer, subject, Word.IsDisabled);
-        public static string MakeSentenceFor_CannotBeEnabled<T>(Word subject, IStringLocalizer<T> localizer) => Sentence(localizer, subject, Word.CanNotBeEnabled);
-        public static string MakeSentenceFor_CannotBeDisabled<T>(Word subject, IStringLocalizer<T> localizer) => Sentence(localizer, subject, Word.CanNotBeDisabled);
-        public static string MakeSentenceFor_IsUsed<T>(Word subject, IStringLocalizer<T> localizer) => Sentence(localizer, subject, Word.IsUsed);
-        public static string MakeSentenceFor_NotExist<T>(Word subject, IStringLocalizer<T> localizer) => Sentence(localizer, subject, Word.NotExist);
-        public static string MakeSentenceFor_SelectedNotExist<T>(Word subject, IStringLocalizer<T> localizer) => Sentence(localizer, Word.TheSelected, subject, Word.NotExist);
-        public static string MakeSentenceFor_IsAlready<T>(Word subject, Word state, IStringLocalizer<T> localizer) => Sentence(localizer, subject, Word.IsAlready, state);
+        public static string MakeSentenceFor_NotNewest<T>(IStringLocalizer<T> localizer)
+        {
+            return Sentence(localizer, Word.NotNewest);
+        }
+
+        public static string MakeSentenceFor_ReloadPage<T>(IStringLocalizer<T> localizer)
+        {
+            return Sentence(localizer, Word.PleaseReloadPage);
+        }
+
+        public static string MakeSentenceFor_IsUpdated<T>(Word subject, string name, IStringLocalizer<T> localizer)
+        {
+            return Sentence(localizer, subject, name, Word.IsUpdated);
+        }
+
+        public static string MakeSentenceFor_IsCreated<T>(Word subject, string name, IStringLocalizer<T> localizer)
+        {
+            return Sentence(localizer, subject, name, Word.IsCreated);
+        }
+
+        public static string MakeSentenceFor_IsDeleted<T>(Word subject, string name, IStringLocalizer<T> localizer)
+        {
+            return Sentence(localizer, subject, name, Word.IsDeleted);
+        }
+
+        public static string MakeSentenceFor_IsEnabled<T>(Word subject, IStringLocalizer<T> localizer)
+        {
+            return Sentence(localizer, subject, Word.IsEnabled);
+        }
+
+        public static string MakeSentenceFor_IsDisabled<T>(Word subject, IStringLocalizer<T> localizer)
+        {
+            return Sentence(localizer, subject, Word.IsDisabled);
+        }
+
+        public static string MakeSentenceFor_CannotBeEnabled<T>(Word subject, IStringLocalizer<T> localizer)
+        {
+            return Sentence(localizer, subject, Word.CanNotBeEnabled);
+        }
+
+        public static string MakeSentenceFor_CannotBeDisabled<T>(Word subject, IStringLocalizer<T> localizer)
+        {
+            return Sentence(localizer, subject, Word.CanNotBeDisabled);
+        }
+
+        public static string MakeSentenceFor_IsUsed<T>(Word subject, IStringLocalizer<T> localizer)
+        {
+            return Sentence(localizer, subject, Word.IsUsed);
+        }
+
+        public static string MakeSentenceFor_NotExist<T>(Word subject, IStringLocalizer<T> localizer)
+        {
+            return Sentence(localizer, subject, Word.NotExist);
+        }
+
+        public static string MakeSentenceFor_SelectedNotExist<T>(Word subject, IStringLocalizer<T> localizer)
+        {
+            return Sentence(localizer, Word.TheSelected, subject, Word.NotExist);
+        }
+
+        public static string MakeSentenceFor_IsAlready<T>(Word subject, Word state, IStringLocalizer<T> localizer)
+        {
+            return Sentence(localizer, subject, Word.IsAlready, state);
+        }
     }
 }
