@@ -40,6 +40,16 @@ public class ScheduleTests : IClassFixture<ServerProcess>
     }
 
     [Fact]
+    public async Task StartDayCannotBeUnticked()
+    {
+        await _server.InitializeAndSignInAsync();
+        // As the page asks on unticking a weekday; 2030-01-07 is a Monday (1).
+        async Task<int> UntickAsync(int day) => (await (await _server.Client.PostAsync("/Scheduler/CheckDateOfWeek", new FormUrlEncodedContent(new Dictionary<string, string> { ["date"] = "2030-01-07", ["weekDay"] = day.ToString(), ["dateChange"] = "false" }))).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32();
+        Assert.Equal(-1, await UntickAsync(1));
+        Assert.Equal(0, await UntickAsync(2));
+    }
+
+    [Fact]
     public async Task DueScheduleRecordsAnOsShutdownRequest()
     {
         await _server.InitializeAndSignInAsync();

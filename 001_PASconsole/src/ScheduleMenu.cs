@@ -238,7 +238,7 @@ namespace PAS_console
                     case Item.ExecDay:
                         if (s.pattern == Week)
                         {
-                            EditWeekDays(s.weekdays);
+                            await EditWeekDays(s.weekdays, s.startDay);
                         }
                         else if (Choose(Word.ExecDay, s.monthday == LastDayOfMonth, (Word.ExecDay, false), (Word.AlwaysLastDayOfMonth, true)))
                         {
@@ -318,9 +318,10 @@ namespace PAS_console
         }
 
         /// <summary>
-        /// Turns weekdays on and off until 'b'.
+        /// Turns weekdays on and off until 'b'; the server refuses removing the start day's weekday
+        /// (-1).
         /// </summary>
-        private static void EditWeekDays(List<DayOfWeek> weekdays)
+        private static async Task EditWeekDays(List<DayOfWeek> weekdays, string startDay)
         {
             while (true)
             {
@@ -341,9 +342,25 @@ namespace PAS_console
                     weekdays.Sort();
                     return;
                 }
-                if (!weekdays.Remove((DayOfWeek)selected))
+                if (!weekdays.Contains((DayOfWeek)selected))
                 {
                     weekdays.Add((DayOfWeek)selected);
+                    continue;
+                }
+                var form = new Dictionary<string, string> { { "date", startDay }, { "weekDay", selected.ToString() }, { "dateChange", "false" } };
+                using var response = PostAsyncForAuth(UrlOfPA + "/Scheduler/CheckDateOfWeek", new FormUrlEncodedContent(form));
+                if (response == null)
+                {
+                    continue;
+                }
+                if (JsonSerializer.Deserialize<CommonWebResult>(await response.Content.ReadAsStringAsync())?.result == -1)
+                {
+                    Console.WriteLine(g_localizer[LocalizationDefine[Word.CanNotRemoveStartDay]]);
+                    EnterAnyKeyToContinue();
+                }
+                else
+                {
+                    weekdays.Remove((DayOfWeek)selected);
                 }
             }
         }

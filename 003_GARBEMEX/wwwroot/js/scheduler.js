@@ -37,6 +37,18 @@ async function saveSchedule() {
     }
 }
 
+// A new start day ticks its weekday, as the server answers it.
+async function startDayChanged() {
+    const res = await post("/Scheduler/CheckDateOfWeek", { date: value("startDay"), dateChange: true });
+    if (res.result >= 0) document.querySelector(`input[name=weekday][value="${res.result}"]`).checked = true;
+}
+
+// The server refuses unticking the start day's weekday (-1 with its message); the day stays ticked.
+async function weekDayChanged(box) {
+    if (box.checked) return;
+    if (!showResult(await post("/Scheduler/CheckDateOfWeek", { date: value("startDay"), weekDay: box.value, dateChange: false }))) box.checked = true;
+}
+
 async function deleteSchedule(id, question) {
     if (!confirm(question)) return;
     if (showResult(await post("/Scheduler/DeleteSchedule", { id: id }))) reloadScheduleList();
