@@ -44,6 +44,7 @@ public class CooperationTests : IClassFixture<TwoServers>
         Assert.Equal(0, await PostAsync(secondary, "/Cooperation/EnableSecondary", ("ip", "127.0.0.1"), ("port", port), ("shutdownMode", "0"), ("confirm", "true"), ("save", "false")));
         Assert.Contains("id=\"SecondaryEnabletButton\" checked", await secondary.Client.GetStringAsync("/Cooperation"));
         await WaitForAsync(async () => (await EventLogAsync(secondary)).Contains("Cooperation Secondary Complete"));
+        Assert.Contains("127.0.0.1", await secondary.Client.GetStringAsync("/Header/LayoutHeader"));
 
         primary.Mains(false);
         await secondary.OSRequestsAsync(20);
@@ -120,6 +121,31 @@ public class PrimaryPortInUseTests : IClassFixture<ServerProcess>
 
         await CooperationTests.WaitForAsync(async () => (await CooperationTests.EventLogAsync(_server)).Contains("Port Listen Failed"));
         taken.Stop();
+    }
+}
+
+/// <summary>
+/// The role switched from Primary to Secondary and back, as the Cooperation page posts it: the UPS
+/// is let go, then found again.
+/// </summary>
+public class RoleSwitchTests : IClassFixture<ServerProcess>
+{
+    private readonly ServerProcess _server;
+
+    public RoleSwitchTests(ServerProcess server) => _server = server;
+
+    [Fact]
+    public async Task TheUpsComesBackAfterTheRoleLeavesPrimaryAndReturns()
+    {
+        await _server.InitializeAndSignInAsync();
+        await CooperationTests.WaitForAsync(async () => (await _server.Client.GetStringAsync("/Header/LayoutHeader")).Contains("UPS-SIM1000"));
+
+        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", CooperationTests.FreePort().ToString()), ("shutdownMode", "0")));
+        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/ModifyPrimary", ("port", CooperationTests.FreePort().ToString())));
+
+        // Past the 10 s connection timeout a unit left behind would show.
+        await Task.Delay(11000);
+        Assert.Contains("UPS-SIM1000", await _server.Client.GetStringAsync("/Header/LayoutHeader"));
     }
 }
 

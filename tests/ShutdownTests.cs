@@ -98,9 +98,10 @@ public class ImmediateShutdownTests : IClassFixture<ServerProcess>
     public ImmediateShutdownTests(ServerProcess server) => _server = server;
 
     [Fact]
-    public async Task ImmediateShutdownRecordsOneRequest()
+    public async Task ImmediateShutdownRecordsOneRequestEvenWhenTheShutdownProgramIsMissing()
     {
         await Shutdown.SignInWithUpsAsync(_server);
+        await _server.Client.PostAsJsonAsync("/ExternalSetting/ModifySetting", new[] { new { Event = 339, ProgramPath = "/nonexistent/shutdown.sh", Timeout = 10 } });
 
         var started = await Shutdown.PostAsync(_server, "/Shutdown/ShutdownImmediately", new() { ["waitTime"] = "0" });
         Assert.Equal(0, started.GetProperty("result").GetInt32());

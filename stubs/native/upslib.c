@@ -9,6 +9,8 @@
  *   mains change, BatteryLow=5 when the battery drains to the low-detection level,
  *   Testing=10, TestNormal=9, TestFinished=11 after FunctionTest, and OutletXOn/Off
  *   (18..23) after SetOutputOfOutletX switches an outlet.
+ * - FinishOmronUPSLib sends cb(handle, Disconnected=2, NULL) for each connected USB unit,
+ *   then frees every unit.
  * - OpenCOM(path) opens the serial path (e.g. a pty) and makes a unit bound to it
  *   that sends no Connected event; StartEventThreadForCOM starts its events.
  * - Set* refuse a value outside the setting's range (InvalidArgument), else store per unit;
@@ -36,8 +38,8 @@
 
 enum { Success = 0, NotInited = 1, InvalidArgument = 2, Unsupported = 3, InvalidHandle = 4,
        NotDetectUPS = 6, NeedACNormal = 10 };
-enum { EvConnected = 1, EvACFail = 3, EvACRecovery = 4, EvBatteryLow = 5, EvTestNormal = 9,
-       EvTesting = 10, EvTestFinished = 11, EvOutletAOn = 18, EvUpsData = 60 };
+enum { EvConnected = 1, EvDisconnected = 2, EvACFail = 3, EvACRecovery = 4, EvBatteryLow = 5,
+       EvTestNormal = 9, EvTesting = 10, EvTestFinished = 11, EvOutletAOn = 18, EvUpsData = 60 };
 
 typedef struct {
     char InputVoltage[6]; char InputFrequency[5]; char OutputVoltage[6]; char OutputFrequency[5];
@@ -242,6 +244,8 @@ int32_t InitOmronUPSLib(UPSLibCallback cb)
 
 void FinishOmronUPSLib(void)
 {
+    Unit *gone[16];
+    int n = 0;
     pthread_mutex_lock(&mtx);
     int was = running;
     stopping = 1;
@@ -252,6 +256,12 @@ void FinishOmronUPSLib(void)
         if (pthread_equal(worker, pthread_self())) pthread_detach(worker);
         else pthread_join(worker, NULL);
     }
+    pthread_mutex_lock(&mtx);
+    UPSLibCallback cb = callback;
+    for (Unit *u = units; u && n < 16; u = u->next)
+        if (u->connected) gone[n++] = u;
+    pthread_mutex_unlock(&mtx);
+    for (int i = 0; i < n; i++) cb(gone[i], EvDisconnected, NULL);
     pthread_mutex_lock(&mtx);
     while (units) {
         Unit *u = units;
@@ -478,9 +488,10 @@ int32_t IsNotSupportODOS(void *h, int32_t *p) { WITH_UNIT(h, *p = 0); }
 int32_t IsBeepBuzzerSupported(void *h, int32_t *p) { WITH_UNIT(h, *p = 1); }
 int32_t IsDoFunctionTestSupported(void *h, int32_t *p) { WITH_UNIT(h, *p = 1); }
 
-/* No extended battery modules are attached: their queries report NotDetectUPS. */
+/* No extended battery modules are attached: their queries report NotDetectUPS; the trace query
+ * is Unsupported unless the model is a BV100RE one. */
 int32_t GetOutputStatusOfTraceAbility(void *h, TraceAbility *t)
-{ WITH_UNIT(h, (t->UPS = 1, t->EBM1 = t->EBM2 = t->EBM3 = 0)); }
+{ WITH_UNIT(h, if (!strstr(model, "BV100RE")) FAIL(Unsupported); else (t->UPS = 1, t->EBM1 = t->EBM2 = t->EBM3 = 0)); }
 #define NOEBM(name, type) int32_t name(void *h, type p) { (void)p; WITH_UNIT(h, FAIL(NotDetectUPS)); }
 NOEBM(GetEBM1SerialNumber, char **) NOEBM(GetEBM2SerialNumber, char **) NOEBM(GetEBM3SerialNumber, char **)
 NOEBM(GetEBM1FirmwareVersion, char **) NOEBM(GetEBM2FirmwareVersion, char **) NOEBM(GetEBM3FirmwareVersion, char **)

@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using GARBEMEX.Models;
 
@@ -11,15 +12,18 @@ namespace GARBEMEX.Controllers
     public class VersionInfoController : Controller
     {
         private readonly MvcGARBEMEXContext _context;
+        private readonly IHttpContextAccessor _accessor;
 
-        public VersionInfoController(MvcGARBEMEXContext context)
+        public VersionInfoController(MvcGARBEMEXContext context, IHttpContextAccessor accessor)
         {
             _context = context;
+            _accessor = accessor;
         }
 
         [Authorize]
         public IActionResult Index()
         {
+            ViewData["login"] = PrivilegeController.GetLogin(_accessor);
             Models.Version version;
             lock (MvcGARBEMEXContext.DbLock)
             {

@@ -30,8 +30,11 @@ function addUnit(serial, com, model) {
 }
 
 // A serial port's unit is looked for first: the answer carries its model (message) and serial (type).
+// An empty port is not sent.
 async function addCOM() {
-    const com = value("RedundantCOM");
+    const input = document.getElementById("RedundantCOM");
+    if (!input.checkValidity()) return showResult({ message: input.validationMessage });
+    const com = input.value;
     const res = await post("/UPSRedundancy/FindUPSFromCOM", { com: com });
     if (res.result === 0) addUnit(res.type, com, res.message);
     else showResult(res);

@@ -25,7 +25,17 @@ async function exchange(urlIndex, texts, fields) {
 
 const value = id => document.getElementById(id).value;
 
+// A new password holds a lower case letter, an upper case letter, a digit and a symbol, 8 to 32 in all,
+// as the console asks, and its confirmation is the same.
+function checkNewPassword(id, confirmId) {
+    const input = document.getElementById(id), again = document.getElementById(confirmId);
+    if (!/^(?=.*[a-z])(?=.*[A-Z])(?=.*([\W]|_))(?=.*[0-9]).{8,32}$/.test(input.value)) return showResult({ message: input.dataset.format });
+    if (input.value !== again.value) return showResult({ message: again.dataset.notSame });
+    return true;
+}
+
 async function initialize() {
+    if (!checkNewPassword("password", "passwordConfirm")) return;
     const res = await exchange(0, { u: value("loginId"), p: value("password") }, { roleType: value("roleType") });
     if (showResult(res)) location.href = res.type;
 }

@@ -5,11 +5,7 @@ function signInAgain(res) {
 }
 
 async function changePassword() {
-    const input = document.getElementById("newPasswordConfirm");
-    if (value("newPassword") !== input.value) {
-        showResult({ message: input.dataset.notSame });
-        return;
-    }
+    if (!checkNewPassword("newPassword", "newPasswordConfirm")) return;
     signInAgain(await exchange(2, { op: value("oldPassword"), p: value("newPassword") }, {}));
 }
 

@@ -28,10 +28,17 @@ namespace GARBEMEX.Service.LocalProcess
             {
                 return;
             }
-            using var process = Process.Start(new ProcessStartInfo(path) { UseShellExecute = false });
-            if (process != null && timeout > 0)
+            try
             {
-                process.WaitForExit(timeout * 1000);
+                using var process = Process.Start(new ProcessStartInfo(path) { UseShellExecute = false });
+                if (process != null && timeout > 0)
+                {
+                    process.WaitForExit(timeout * 1000);
+                }
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                // A program that can't be started is skipped: the shutdown goes on without it.
             }
         }
 
