@@ -497,9 +497,3 @@ NOEBM(GetEBM1SerialNumber, char **) NOEBM(GetEBM2SerialNumber, char **) NOEBM(Ge
 NOEBM(GetEBM1FirmwareVersion, char **) NOEBM(GetEBM2FirmwareVersion, char **) NOEBM(GetEBM3FirmwareVersion, char **)
 NOEBM(GetEBM1Temperature, EBMTemperature *) NOEBM(GetEBM2Temperature, EBMTemperature *)
 NOEBM(GetEBM3Temperature, EBMTemperature *)
-
-/* Not called by the server. */
-int32_t GetBatteryUnitCount(void *h, int32_t *p) { (void)p; WITH_UNIT(h, FAIL(Unsupported)); }
-int32_t GetBatteryUnitTemperature(void *h, int32_t unit, char **p) { (void)unit; (void)p; WITH_UNIT(h, FAIL(Unsupported)); }
-int32_t GetBatteryUnitVoltage(void *h, int32_t unit, char **p) { (void)unit; (void)p; WITH_UNIT(h, FAIL(Unsupported)); }
-int32_t ForcingBatteryMode(void *h, int32_t enable) { (void)enable; WITH_UNIT(h, FAIL(Unsupported)); }
