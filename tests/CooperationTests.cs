@@ -35,15 +35,15 @@ public class CooperationTests : IClassFixture<TwoServers>
     public async Task APrimaryPassesPowerFailureAndShutdownToItsSecondary()
     {
         var (primary, secondary) = (_servers.Primary, _servers.Secondary);
-        var port = FreePort().ToString();
-        await MonitoringTests.SetUpPowerFailureAsync(primary);
+        var port = ServerProcess.FreePort().ToString();
+        await PowerFailureTests.SetUpPowerFailureAsync(primary);
         Assert.Equal(0, await PostAsync(primary, "/Cooperation/ModifyPrimary", ("port", port)));
         Assert.Equal(0, await PostAsync(primary, "/Cooperation/EnablePrimary", ("port", port), ("confirm", "false"), ("save", "false")));
         await InitializeAsync(secondary, "2");
         Assert.Equal(0, await PostAsync(secondary, "/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", port), ("shutdownMode", "0")));
         Assert.Equal(0, await PostAsync(secondary, "/Cooperation/EnableSecondary", ("ip", "127.0.0.1"), ("port", port), ("shutdownMode", "0"), ("confirm", "true"), ("save", "false")));
         Assert.Contains("id=\"SecondaryEnabletButton\" checked", await secondary.Client.GetStringAsync("/Cooperation"));
-        await WaitForAsync(async () => (await EventLogAsync(secondary)).Contains("Cooperation Secondary Complete"));
+        await ServerProcess.WaitForAsync(async () => (await EventLogAsync(secondary)).Contains("Cooperation Secondary Complete"));
         Assert.Contains("127.0.0.1", await secondary.Client.GetStringAsync("/Header/LayoutHeader"));
 
         primary.Mains(false);
@@ -52,15 +52,6 @@ public class CooperationTests : IClassFixture<TwoServers>
 
         Assert.Single(await secondary.OSRequestsAsync(0), line => line.EndsWith("OSShutdown"));
         Assert.Contains("Power Failure Message", await EventLogAsync(secondary));
-    }
-
-    public static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 
     /// <summary>
@@ -86,18 +77,6 @@ public class CooperationTests : IClassFixture<TwoServers>
         using var zip = new ZipArchive(await server.Client.GetStreamAsync("/Logger/ExportEventLogCSVFile"));
         return string.Concat(zip.Entries.Select(e => new StreamReader(e.Open()).ReadToEnd()));
     }
-
-    public static async Task WaitForAsync(Func<Task<bool>> condition, int seconds = 20)
-    {
-        for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; await Task.Delay(500))
-        {
-            if (await condition())
-            {
-                return;
-            }
-        }
-        Assert.Fail("Waited in vain");
-    }
 }
 
 /// <summary>
@@ -119,7 +98,7 @@ public class PrimaryPortInUseTests : IClassFixture<ServerProcess>
 
         Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/EnablePrimary", ("port", port), ("confirm", "false"), ("save", "true")));
 
-        await CooperationTests.WaitForAsync(async () => (await CooperationTests.EventLogAsync(_server)).Contains("Port Listen Failed"));
+        await ServerProcess.WaitForAsync(async () => (await CooperationTests.EventLogAsync(_server)).Contains("Port Listen Failed"));
         taken.Stop();
     }
 }
@@ -138,10 +117,10 @@ public class RoleSwitchTests : IClassFixture<ServerProcess>
     public async Task TheUpsComesBackAfterTheRoleLeavesPrimaryAndReturns()
     {
         await _server.InitializeAndSignInAsync();
-        await CooperationTests.WaitForAsync(async () => (await _server.Client.GetStringAsync("/Header/LayoutHeader")).Contains("UPS-SIM1000"));
+        await _server.WaitForUpsAsync();
 
-        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", CooperationTests.FreePort().ToString()), ("shutdownMode", "0")));
-        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/ModifyPrimary", ("port", CooperationTests.FreePort().ToString())));
+        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", ServerProcess.FreePort().ToString()), ("shutdownMode", "0")));
+        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/ModifyPrimary", ("port", ServerProcess.FreePort().ToString())));
 
         // Past the 10 s connection timeout a unit left behind would show.
         await Task.Delay(11000);
@@ -173,7 +152,7 @@ public class SecondaryConsoleTests : IClassFixture<ServerProcess>
         Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", "4010"), ("shutdownMode", "0")));
         console.WaitFor("Role Changed To Secondary");
         console.Send("Enter");
-        await CooperationTests.WaitForAsync(() => Task.FromResult(console.WaitFor("Role Changed").Split("Role Changed")[^1].Contains("Login Id:")));
+        await ServerProcess.WaitForAsync(() => Task.FromResult(console.WaitFor("Role Changed").Split("Role Changed")[^1].Contains("Login Id:")));
         console.Send(ServerProcess.LoginId, "Enter", ServerProcess.Password, "Enter");
         console.WaitFor(" 1 Cooperation Shutdown");
         console.Send("1", "Enter");

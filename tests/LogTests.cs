@@ -41,24 +41,16 @@ public class LogTests : IClassFixture<ServerProcess>
     private async Task<string> EventViewAsync() =>
         await (await _server.Client.PostAsync("/Logger/_EventView", new FormUrlEncodedContent(new Dictionary<string, string> { ["index"] = "0" }))).Content.ReadAsStringAsync();
 
-    private static async Task Until(Func<Task<bool>> condition)
-    {
-        for (var tries = 0; tries < 40 && !await condition(); tries++)
-        {
-            await Task.Delay(500);
-        }
-    }
-
     [Fact]
     public async Task PowerEventsAreListedAndDownloaded()
     {
         await _server.InitializeAndSignInAsync();
-        await Until(async () => (await EventViewAsync()).Contains("UPS Connected"));
+        await ServerProcess.WaitForAsync(async () => (await EventViewAsync()).Contains("UPS Connected"));
 
         _server.Mains(false);
-        await Until(async () => (await EventViewAsync()).Contains("Power Failure"));
+        await ServerProcess.WaitForAsync(async () => (await EventViewAsync()).Contains("Power Failure"));
         _server.Mains(true);
-        await Until(async () => (await EventViewAsync()).Contains("Power Recovery"));
+        await ServerProcess.WaitForAsync(async () => (await EventViewAsync()).Contains("Power Recovery"));
 
         var page = await EventViewAsync();
         Assert.Contains("Power Failure: SU0000001", page);

@@ -16,7 +16,7 @@ namespace Tests;
 /// </summary>
 public sealed class MailTests : IClassFixture<ServerProcess>, IDisposable
 {
-    private readonly ServerProcess _server;
+    private ServerProcess _server;
     private readonly TcpListener _smtp = new(IPAddress.Loopback, 0);
     private readonly ConcurrentQueue<(string To, string Text)> _mails = new();
 
@@ -117,6 +117,8 @@ public sealed class MailTests : IClassFixture<ServerProcess>, IDisposable
     [Fact]
     public async Task APowerFailureIsMailedToTheReceiverWhoSelectedItOnly()
     {
+        // On a server of its own: the mains stay off.
+        using var _ = _server = new ServerProcess();
         await _server.InitializeAndSignInAsync();
         // The receiver of other events comes first: its mail, if any, would be sent before the other's.
         var saved = await PostAsync("/SMTP/SaveSMTPData", Server(
@@ -125,10 +127,7 @@ public sealed class MailTests : IClassFixture<ServerProcess>, IDisposable
             "SMTPDataInfos[1].SMTPDataId", "1", "SMTPDataInfos[1].ReceiverMailAddress", "selected@example.test", "SMTPDataInfos[1].EventSelection", "1",
             "SMTPDataInfos[1].UPSEvents", nameof(Word.PowerFailure), "SMTPDataInfos[1].UPSEvents", nameof(Word.PowerRecovery)));
         Assert.Equal(0, saved.GetProperty("result").GetInt32());
-        for (var i = 0; i < 40 && !(await _server.Client.GetStringAsync("/Header/LayoutHeader")).Contains("UPS-SIM1000"); i++)
-        {
-            await Task.Delay(500);
-        }
+        await _server.WaitForUpsAsync();
 
         _server.Mains(false);
 

@@ -1,4 +1,3 @@
-using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Json;
 
@@ -25,6 +24,17 @@ public class MonitoringTests : IClassFixture<ServerProcess>
         var header = await _server.Client.GetStringAsync("/Header/LayoutHeader");
         Assert.Contains("UPS-SIM1000", header);
     }
+}
+
+/// <summary>
+/// A power failure on a server of its own: the started shutdown stays in progress for the rest of
+/// the server's life.
+/// </summary>
+public class PowerFailureTests : IClassFixture<ServerProcess>
+{
+    private readonly ServerProcess _server;
+
+    public PowerFailureTests(ServerProcess server) => _server = server;
 
     [Fact]
     public async Task PowerFailureRunsItsProgramAndRequestsOneOSShutdownAfterTheDelay()
@@ -37,8 +47,6 @@ public class MonitoringTests : IClassFixture<ServerProcess>
 
         Assert.Single(await _server.OSRequestsAsync(0), line => line.EndsWith("OSShutdown"));
         Assert.True(File.Exists(ran));
-        using var zip = new ZipArchive(await _server.Client.GetStreamAsync("/Logger/ExportEventLogCSVFile"));
-        Assert.Contains(zip.Entries, e => new StreamReader(e.Open()).ReadToEnd().Contains("Power Failure"));
     }
 
     /// <summary>
@@ -75,7 +83,7 @@ public class PowerRecoveryTests : IClassFixture<ServerProcess>
     [Fact]
     public async Task MainsBackBeforeTheDelayCancelsTheShutdown()
     {
-        await MonitoringTests.SetUpPowerFailureAsync(_server);
+        await PowerFailureTests.SetUpPowerFailureAsync(_server);
 
         _server.Mains(false);
         await Task.Delay(2500);

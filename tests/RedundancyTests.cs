@@ -28,7 +28,7 @@ public class RedundancyTests : IClassFixture<ServerProcess>
             ("ModelName", "UPS-SIM1000"), ("Serials", "SU0000001"), ("COMs", "USB"), ("Serials", "SU0000002"), ("COMs", "USB")));
 
         Assert.Equal(0, await CooperationTests.PostAsync(_server, "/UPSRedundancy/StartRedundancy"));
-        await CooperationTests.WaitForAsync(async () => (await ViewAsync()).Split("Normal Output").Length == 3);
+        await ServerProcess.WaitForAsync(async () => (await ViewAsync()).Split("Normal Output").Length == 3);
         Assert.Contains("SU0000002", await ViewAsync());
 
         Assert.Equal(0, await CooperationTests.PostAsync(_server, "/UPSRedundancy/StopRedundancy"));

@@ -15,8 +15,11 @@ public class ScheduleTests : IClassFixture<ServerProcess>
     private async Task<int> SendAsync(string url, object schedule) =>
         (await (await _server.Client.PostAsJsonAsync(url, schedule)).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32();
 
-    private async Task<JsonElement[]> ListAsync() =>
-        (await (await _server.Client.PostAsync("/Scheduler/GetScheduleList", null)).Content.ReadFromJsonAsync<JsonElement[]>());
+    /// <summary>
+    /// The listed schedules of this title only: other tests' schedules stay on the shared server.
+    /// </summary>
+    private async Task<JsonElement[]> ListAsync(string title) =>
+        (await (await _server.Client.PostAsync("/Scheduler/GetScheduleList", null)).Content.ReadFromJsonAsync<JsonElement[]>()).Where(s => s.GetProperty("title").GetString() == title).ToArray();
 
     [Fact]
     public async Task ScheduleIsCreatedEditedAndDeleted()
@@ -25,18 +28,18 @@ public class ScheduleTests : IClassFixture<ServerProcess>
         var tomorrow = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
 
         Assert.Equal(0, await SendAsync("/Scheduler/CreateSchedule", new { title = "Weekly test", startDay = tomorrow, startTime = "23:30", pattern = 1, weekdays = new[] { 1, 3 }, action = 1, upsStop = true, upsStopPattern = 1, duration = 720 }));
-        var created = Assert.Single(await ListAsync());
+        var created = Assert.Single(await ListAsync("Weekly test"));
         Assert.Equal("23:30:00", created.GetProperty("startTime").GetString());
 
         var id = created.GetProperty("scheduleId").GetInt32();
         Assert.Equal(0, await SendAsync("/Scheduler/ModifySchedule", new { id, title = "Weekly test", startDay = tomorrow, startTime = "22:15", pattern = 1, weekdays = new[] { 1, 3, 5 }, action = 1, upsStop = true, upsStopPattern = 1, duration = 720 }));
-        var edited = Assert.Single(await ListAsync());
+        var edited = Assert.Single(await ListAsync("Weekly test"));
         Assert.Equal("22:15:00", edited.GetProperty("startTime").GetString());
         Assert.Equal(new[] { 1, 3, 5 }, edited.GetProperty("weekDays").EnumerateArray().Select(d => d.GetInt32()));
 
         var deleted = await _server.Client.PostAsync("/Scheduler/DeleteSchedule", new FormUrlEncodedContent(new Dictionary<string, string> { ["id"] = id.ToString() }));
         Assert.Equal(0, (await deleted.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32());
-        Assert.Empty(await ListAsync());
+        Assert.Empty(await ListAsync("Weekly test"));
     }
 
     [Fact]

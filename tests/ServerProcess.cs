@@ -4,6 +4,7 @@ using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 
@@ -23,10 +24,7 @@ public sealed class ServerProcess : IDisposable
 
     public ServerProcess()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        Url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
-        listener.Stop();
+        Url = $"http://127.0.0.1:{FreePort()}";
         File.WriteAllText(Path.Combine(Folder, "appsettings.json"), "{\"Kestrel\":{\"Endpoints\":{\"Http\":{\"Url\":\"" + Url + "\"}}}}");
         var po = Path.Combine(Folder, "wwwroot", "Localization");
         Directory.CreateDirectory(po);
@@ -93,6 +91,53 @@ public sealed class ServerProcess : IDisposable
     {
         await ExchangeAsync(0, new() { ["u"] = LoginId, ["p"] = Password }, new() { ["roleType"] = "1" });
         await ExchangeAsync(1, new() { ["data1"] = LoginId, ["data2"] = Password });
+    }
+
+    /// <summary>
+    /// First-run setup and sign-in, then the wait for the simulated UPS.
+    /// </summary>
+    public async Task SignInWithUpsAsync()
+    {
+        await InitializeAndSignInAsync();
+        await WaitForUpsAsync();
+    }
+
+    /// <summary>
+    /// Waits until the header shows the simulated UPS's model.
+    /// </summary>
+    public async Task WaitForUpsAsync() => await WaitForAsync(async () => (await Client.GetStringAsync("/Header/LayoutHeader")).Contains("UPS-SIM1000"));
+
+    /// <summary>
+    /// Asks every half second until the condition holds; fails after the given time.
+    /// </summary>
+    public static async Task WaitForAsync(Func<Task<bool>> condition, int seconds = 20)
+    {
+        for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; await Task.Delay(500))
+        {
+            if (await condition())
+            {
+                return;
+            }
+        }
+        Assert.Fail("Waited in vain");
+    }
+
+    /// <summary>
+    /// The start tag of the element with this id on the page.
+    /// </summary>
+    public async Task<string> TagAsync(string url, string id) =>
+        Regex.Match(await Client.GetStringAsync(url), $"<[^<>]* id=\"{id}\"[^<>]*>").Value;
+
+    /// <summary>
+    /// A loopback port free at the time of asking.
+    /// </summary>
+    public static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 
     /// <summary>

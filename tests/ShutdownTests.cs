@@ -1,6 +1,5 @@
 using System.Net.Http.Json;
 using System.Text.Json;
-using System.Text.RegularExpressions;
 
 namespace Tests;
 
@@ -11,23 +10,8 @@ namespace Tests;
 /// </summary>
 public static class Shutdown
 {
-    public static async Task SignInWithUpsAsync(ServerProcess server)
-    {
-        await server.InitializeAndSignInAsync();
-        for (var tries = 0; !(await server.Client.GetStringAsync("/Shutdown")).Contains("id=\"NormalRadio\"") && tries < 50; tries++)
-        {
-            await Task.Delay(200);
-        }
-    }
-
     public static async Task<JsonElement> PostAsync(ServerProcess server, string url, Dictionary<string, string> fields) =>
         await (await server.Client.PostAsync(url, new FormUrlEncodedContent(fields))).Content.ReadFromJsonAsync<JsonElement>();
-
-    /// <summary>
-    /// The start tag of the element with this id on the page.
-    /// </summary>
-    public static async Task<string> TagAsync(ServerProcess server, string url, string id) =>
-        Regex.Match(await server.Client.GetStringAsync(url), $"<[^<>]* id=\"{id}\"[^<>]*>").Value;
 }
 
 public class ShutdownParameterTests : IClassFixture<ServerProcess>
@@ -39,7 +23,7 @@ public class ShutdownParameterTests : IClassFixture<ServerProcess>
     [Fact]
     public async Task SavedParametersReadBack()
     {
-        await Shutdown.SignInWithUpsAsync(_server);
+        await _server.SignInWithUpsAsync();
 
         var saved = await Shutdown.PostAsync(_server, "/ShutDown/SaveThreeConcentMode1Data", new()
         {
@@ -56,9 +40,9 @@ public class ShutdownParameterTests : IClassFixture<ServerProcess>
 
         saved = await Shutdown.PostAsync(_server, "/ShutDown/SaveBackupData", new() { ["Id"] = "1", ["BackupTime"] = "10", ["UpsShutdownMode"] = "1" });
         Assert.Equal(0, saved.GetProperty("result").GetInt32());
-        Assert.DoesNotContain("checked", await Shutdown.TagAsync(_server, "/Shutdown", "NormalRadio"));
-        Assert.Contains("checked", await Shutdown.TagAsync(_server, "/Shutdown/ShutdownDetails", "mode2Radio2"));
-        Assert.Contains("value=\"10\"", await Shutdown.TagAsync(_server, "/Shutdown/ShutdownDetails", "BackupTime"));
+        Assert.DoesNotContain("checked", await _server.TagAsync("/Shutdown", "NormalRadio"));
+        Assert.Contains("checked", await _server.TagAsync("/Shutdown/ShutdownDetails", "mode2Radio2"));
+        Assert.Contains("value=\"10\"", await _server.TagAsync("/Shutdown/ShutdownDetails", "BackupTime"));
     }
 }
 
@@ -71,7 +55,7 @@ public class ShutdownOptionTests : IClassFixture<ServerProcess>
     [Fact]
     public async Task OptionsDecideWhichUpsFaultStartsAShutdown()
     {
-        await Shutdown.SignInWithUpsAsync(_server);
+        await _server.SignInWithUpsAsync();
         string[] options = ["BatteryLow", "UPSFaultDetect", "BatteryDisconnect", "Overload", "OutputVoltageOver", "OutputVoltageLow",
             "OutputShortAbnormal", "DCBusVoltageAbnormal", "TransformerAbnormal", "OverTemperature", "FanAbnormal", "BatteryFault",
             "BatteryReplaceWarning", "BatteryPacketMisconnection", "BatteryOverCharge", "BatteryUnderCharge", "BMSOverCurrent",
@@ -79,8 +63,8 @@ public class ShutdownOptionTests : IClassFixture<ServerProcess>
 
         var saved = await Shutdown.PostAsync(_server, "/ShutDown/SaveShutdownOption", options.ToDictionary(o => o, o => o == "Overload" ? "true" : "false"));
         Assert.Equal(0, saved.GetProperty("result").GetInt32());
-        Assert.Contains("checked", await Shutdown.TagAsync(_server, "/Shutdown/ShutdownOptions", "Overload"));
-        Assert.DoesNotContain("checked", await Shutdown.TagAsync(_server, "/Shutdown/ShutdownOptions", "FanAbnormal"));
+        Assert.Contains("checked", await _server.TagAsync("/Shutdown/ShutdownOptions", "Overload"));
+        Assert.DoesNotContain("checked", await _server.TagAsync("/Shutdown/ShutdownOptions", "FanAbnormal"));
 
         // UPS event 58 (fan abnormal) is not chosen: no shutdown; event 24 (overload) is.
         var control = Path.Combine(_server.Folder, "UPSStub.ctl");
@@ -100,7 +84,7 @@ public class ImmediateShutdownTests : IClassFixture<ServerProcess>
     [Fact]
     public async Task ImmediateShutdownRecordsOneRequestEvenWhenTheShutdownProgramIsMissing()
     {
-        await Shutdown.SignInWithUpsAsync(_server);
+        await _server.SignInWithUpsAsync();
         await _server.Client.PostAsJsonAsync("/ExternalSetting/ModifySetting", new[] { new { Event = 339, ProgramPath = "/nonexistent/shutdown.sh", Timeout = 10 } });
 
         var started = await Shutdown.PostAsync(_server, "/Shutdown/ShutdownImmediately", new() { ["waitTime"] = "0" });

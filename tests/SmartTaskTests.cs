@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Json;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -21,7 +20,7 @@ public sealed class SmartTaskTests : IClassFixture<ServerProcess>, IDisposable
 {
     private const string User = "tasktest", Password = "Task-pass1";
     private readonly ServerProcess _server;
-    private readonly int _sshPort = FreePort(), _telnetPort = FreePort();
+    private readonly int _sshPort = ServerProcess.FreePort(), _telnetPort = ServerProcess.FreePort();
     private readonly Process _sshd, _telnetd;
 
     public SmartTaskTests(ServerProcess server)
@@ -32,15 +31,6 @@ public sealed class SmartTaskTests : IClassFixture<ServerProcess>, IDisposable
         File.WriteAllText(Path.Combine(dir, "config"), $"Port {_sshPort}\nListenAddress 127.0.0.1\nHostKey {dir}/key\nPidFile {dir}/pid\nPasswordAuthentication yes\nUsePAM no\n");
         _sshd = Process.Start("/usr/sbin/sshd", ["-D", "-f", Path.Combine(dir, "config"), "-E", Path.Combine(dir, "log")]);
         _telnetd = Process.Start("socat", [$"TCP-LISTEN:{_telnetPort},bind=127.0.0.1,reuseaddr,fork", "EXEC:/usr/sbin/telnetd,nofork"]);
-    }
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 
     public void Dispose()
@@ -79,10 +69,7 @@ public sealed class SmartTaskTests : IClassFixture<ServerProcess>, IDisposable
         }
         var file = new MultipartFormDataContent { { new ByteArrayContent(aes.EncryptCbc(JsonSerializer.SerializeToUtf8Bytes(setting), aes.IV)), "file", "Config.conf" } };
         Assert.Equal(0, (await (await _server.Client.PostAsync("/SettingFile/ImportSettingFile", file)).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32());
-        for (var i = 0; i < 40 && !(await _server.Client.GetStringAsync("/Header/LayoutHeader")).Contains("UPS-SIM1000"); i++)
-        {
-            await Task.Delay(500);
-        }
+        await _server.WaitForUpsAsync();
 
         _server.Mains(false);
         var log = "";

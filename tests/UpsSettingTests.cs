@@ -1,9 +1,7 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Net.Http.Json;
 using System.Runtime.InteropServices;
 using System.Text.Json;
-using System.Text.RegularExpressions;
 
 namespace Tests;
 
@@ -17,52 +15,37 @@ public class UpsSettingTests : IClassFixture<ServerProcess>
 
     public UpsSettingTests(ServerProcess server) => _server = server;
 
-    private async Task SignInWithUpsAsync()
-    {
-        await _server.InitializeAndSignInAsync();
-        for (var tries = 0; !(await _server.Client.GetStringAsync("/Header/LayoutHeader")).Contains("UPSModel") && tries < 50; tries++)
-        {
-            await Task.Delay(200);
-        }
-    }
-
     private async Task<int> PostAsync(string url, Dictionary<string, string> fields = null)
     {
         var response = await _server.Client.PostAsync(url, new FormUrlEncodedContent(fields ?? []));
         return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32();
     }
 
-    /// <summary>
-    /// The start tag of the element with this id on the page.
-    /// </summary>
-    private async Task<string> TagAsync(string url, string id) =>
-        Regex.Match(await _server.Client.GetStringAsync(url), $"<[^<>]* id=\"{id}\"[^<>]*>").Value;
-
     [Fact]
     public async Task ChangedSettingsReadBackFromTheUps()
     {
-        await SignInWithUpsAsync();
+        await _server.SignInWithUpsAsync();
 
         Assert.Equal(0, await PostAsync("/UpsSetting/SaveBuzzerData", new() { ["data"] = "0" }));
         Assert.Contains("<option value=\"0\" selected>", await _server.Client.GetStringAsync("/UpsSetting/BasicSettingPartial"));
         Assert.Equal(0, await PostAsync("/UpsSetting/SaveDateOfUPSInstallation", new() { ["data"] = "2024-03-15" }));
-        Assert.Contains("value=\"2024-03-15\"", await TagAsync("/UpsSetting/BasicSettingPartial", "upsDate"));
+        Assert.Contains("value=\"2024-03-15\"", await _server.TagAsync("/UpsSetting/BasicSettingPartial", "upsDate"));
         Assert.Equal(0, await PostAsync("/UpsSetting/SaveRbdData", new() { ["rdbData"] = "45" }));
-        Assert.Contains("value=\"45\"", await TagAsync("/UpsSetting/StartSettingPartial", "RBDSet"));
+        Assert.Contains("value=\"45\"", await _server.TagAsync("/UpsSetting/StartSettingPartial", "RBDSet"));
         Assert.Equal(0, await PostAsync("/UpsSetting/SaveColdStartData", new() { ["enable"] = "true" }));
-        Assert.Contains("checked", await TagAsync("/UpsSetting/StartSettingPartial", "ColdStartCheckbox"));
+        Assert.Contains("checked", await _server.TagAsync("/UpsSetting/StartSettingPartial", "ColdStartCheckbox"));
     }
 
     [Fact]
     public async Task OutOfRangeValuesAreRefused()
     {
-        await SignInWithUpsAsync();
+        await _server.SignInWithUpsAsync();
 
         var response = await _server.Client.PostAsync("/UpsSetting/SaveRbdData", new FormUrlEncodedContent(new Dictionary<string, string> { ["rdbData"] = "1000" }));
         var refused = await response.Content.ReadFromJsonAsync<JsonElement>();
         Assert.NotEqual(0, refused.GetProperty("result").GetInt32());
         Assert.NotEmpty(refused.GetProperty("message").GetString());
-        Assert.DoesNotContain("value=\"1000\"", await TagAsync("/UpsSetting/StartSettingPartial", "RBDSet"));
+        Assert.DoesNotContain("value=\"1000\"", await _server.TagAsync("/UpsSetting/StartSettingPartial", "RBDSet"));
 
         var emptyDate = await _server.Client.PostAsync("/UpsSetting/SaveDateOfBatteryReplacement", new FormUrlEncodedContent(new Dictionary<string, string> { ["data"] = "" }));
         Assert.Equal(HttpStatusCode.BadRequest, emptyDate.StatusCode);
@@ -71,16 +54,16 @@ public class UpsSettingTests : IClassFixture<ServerProcess>
     [Fact]
     public async Task ControlCommandsReachTheUps()
     {
-        await SignInWithUpsAsync();
+        await _server.SignInWithUpsAsync();
 
         Assert.Equal(0, await PostAsync("/UpsControl/ExecBeepBuzzer"));
         Assert.Equal(0, await PostAsync("/UpsControl/ExecFunctionTest"));
         // An outlet's enable button is disabled while the outlet is on.
         Assert.Equal(0, await PostAsync("/UpsControl/ControlOutletB", new() { ["enable"] = "false" }));
-        Assert.DoesNotContain("disabled", await TagAsync("/UpsControl", "enableOutletB-btn"));
-        Assert.Contains("disabled", await TagAsync("/UpsControl", "enableOutletC-btn"));
+        Assert.DoesNotContain("disabled", await _server.TagAsync("/UpsControl", "enableOutletB-btn"));
+        Assert.Contains("disabled", await _server.TagAsync("/UpsControl", "enableOutletC-btn"));
         Assert.Equal(0, await PostAsync("/UpsControl/ControlOutletB", new() { ["enable"] = "true" }));
-        Assert.Contains("disabled", await TagAsync("/UpsControl", "enableOutletB-btn"));
+        Assert.Contains("disabled", await _server.TagAsync("/UpsControl", "enableOutletB-btn"));
     }
 
     [DllImport("libc")] private static extern int posix_openpt(int flags);
@@ -92,7 +75,7 @@ public class UpsSettingTests : IClassFixture<ServerProcess>
     [Fact]
     public async Task SerialPathConnectsAfterConfirmAndDisconnects()
     {
-        await SignInWithUpsAsync();
+        await _server.SignInWithUpsAsync();
         // A pseudo terminal stands in for the serial line (O_RDWR | O_NOCTTY).
         var master = posix_openpt(0x2 | 0x100);
         grantpt(master);
@@ -103,11 +86,11 @@ public class UpsSettingTests : IClassFixture<ServerProcess>
             // The USB UPS is active, so the first try asks to confirm.
             Assert.Equal(-3, await PostAsync("/COMConnection/TryConnect", new() { ["com"] = path, ["confirm"] = "true" }));
             Assert.Equal(0, await PostAsync("/COMConnection/TryConnect", new() { ["com"] = path, ["confirm"] = "false" }));
-            Assert.Contains($"value=\"{path}\"", await TagAsync("/COMConnection/COMSetting", "ConnectionType"));
+            Assert.Contains($"value=\"{path}\"", await _server.TagAsync("/COMConnection/COMSetting", "ConnectionType"));
             Assert.Contains($">{path}<", await _server.Client.GetStringAsync("/Header/LayoutHeader"));
 
             Assert.Equal(0, await PostAsync("/COMConnection/TryDisconnect", new() { ["com"] = path }));
-            Assert.Contains("value=\"\"", await TagAsync("/COMConnection/COMSetting", "ConnectionType"));
+            Assert.Contains("value=\"\"", await _server.TagAsync("/COMConnection/COMSetting", "ConnectionType"));
         }
         finally
         {
@@ -129,10 +112,7 @@ public class PortSettingTests : IClassFixture<ServerProcess>
     public async Task ChangePortRewritesAppSettingsAndTheServerMoves()
     {
         await _server.InitializeAndSignInAsync();
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        var port = ServerProcess.FreePort();
 
         var response = await _server.Client.PostAsync("/Others/ChangePort", new FormUrlEncodedContent(new Dictionary<string, string> { ["port"] = port.ToString() }));
         Assert.Equal(0, (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32());
