@@ -1,8 +1,6 @@
 using System.IO.Compression;
 using System.Net;
-using System.Net.Http.Json;
 using System.Net.Sockets;
-using System.Text.Json;
 
 namespace Tests;
 
@@ -37,11 +35,11 @@ public class CooperationTests : IClassFixture<TwoServers>
         var (primary, secondary) = (_servers.Primary, _servers.Secondary);
         var port = ServerProcess.FreePort().ToString();
         await PowerFailureTests.SetUpPowerFailureAsync(primary);
-        Assert.Equal(0, await PostAsync(primary, "/Cooperation/ModifyPrimary", ("port", port)));
-        Assert.Equal(0, await PostAsync(primary, "/Cooperation/EnablePrimary", ("port", port), ("confirm", "false"), ("save", "false")));
-        await InitializeAsync(secondary, "2");
-        Assert.Equal(0, await PostAsync(secondary, "/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", port), ("shutdownMode", "0")));
-        Assert.Equal(0, await PostAsync(secondary, "/Cooperation/EnableSecondary", ("ip", "127.0.0.1"), ("port", port), ("shutdownMode", "0"), ("confirm", "true"), ("save", "false")));
+        Assert.Equal(0, await primary.PostFormAsync("/Cooperation/ModifyPrimary", ("port", port)));
+        Assert.Equal(0, await primary.PostFormAsync("/Cooperation/EnablePrimary", ("port", port), ("confirm", "false"), ("save", "false")));
+        await secondary.InitializeAndSignInAsync("2");
+        Assert.Equal(0, await secondary.PostFormAsync("/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", port), ("shutdownMode", "0")));
+        Assert.Equal(0, await secondary.PostFormAsync("/Cooperation/EnableSecondary", ("ip", "127.0.0.1"), ("port", port), ("shutdownMode", "0"), ("confirm", "true"), ("save", "false")));
         Assert.Contains("id=\"SecondaryEnabletButton\" checked", await secondary.Client.GetStringAsync("/Cooperation"));
         await ServerProcess.WaitForAsync(async () => (await EventLogAsync(secondary)).Contains("Cooperation Secondary Complete"));
         Assert.Contains("127.0.0.1", await secondary.Client.GetStringAsync("/Header/LayoutHeader"));
@@ -52,24 +50,6 @@ public class CooperationTests : IClassFixture<TwoServers>
 
         Assert.Single(await secondary.OSRequestsAsync(0), line => line.EndsWith("OSShutdown"));
         Assert.Contains("Power Failure Message", await EventLogAsync(secondary));
-    }
-
-    /// <summary>
-    /// First-run setup in the given role (1 Primary, 2 Secondary, 3 SNMP client), then sign-in.
-    /// </summary>
-    public static async Task InitializeAsync(ServerProcess server, string roleType)
-    {
-        await server.ExchangeAsync(0, new() { ["u"] = ServerProcess.LoginId, ["p"] = ServerProcess.Password }, new() { ["roleType"] = roleType });
-        await server.ExchangeAsync(1, new() { ["data1"] = ServerProcess.LoginId, ["data2"] = ServerProcess.Password });
-    }
-
-    /// <summary>
-    /// Posts the form fields (a name may repeat) and returns the answer's result.
-    /// </summary>
-    public static async Task<int> PostAsync(ServerProcess server, string url, params (string Name, string Value)[] fields)
-    {
-        var response = await server.Client.PostAsync(url, new FormUrlEncodedContent(fields.Select(f => KeyValuePair.Create(f.Name, f.Value))));
-        return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32();
     }
 
     public static async Task<string> EventLogAsync(ServerProcess server)
@@ -96,7 +76,7 @@ public class PrimaryPortInUseTests : IClassFixture<ServerProcess>
         var port = ((IPEndPoint)taken.LocalEndpoint).Port.ToString();
         await _server.InitializeAndSignInAsync();
 
-        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/EnablePrimary", ("port", port), ("confirm", "false"), ("save", "true")));
+        Assert.Equal(0, await _server.PostFormAsync("/Cooperation/EnablePrimary", ("port", port), ("confirm", "false"), ("save", "true")));
 
         await ServerProcess.WaitForAsync(async () => (await CooperationTests.EventLogAsync(_server)).Contains("Port Listen Failed"));
         taken.Stop();
@@ -116,11 +96,10 @@ public class RoleSwitchTests : IClassFixture<ServerProcess>
     [Fact]
     public async Task TheUpsComesBackAfterTheRoleLeavesPrimaryAndReturns()
     {
-        await _server.InitializeAndSignInAsync();
-        await _server.WaitForUpsAsync();
+        await _server.SignInWithUpsAsync();
 
-        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", ServerProcess.FreePort().ToString()), ("shutdownMode", "0")));
-        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/ModifyPrimary", ("port", ServerProcess.FreePort().ToString())));
+        Assert.Equal(0, await _server.PostFormAsync("/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", ServerProcess.FreePort().ToString()), ("shutdownMode", "0")));
+        Assert.Equal(0, await _server.PostFormAsync("/Cooperation/ModifyPrimary", ("port", ServerProcess.FreePort().ToString())));
 
         // Past the 10 s connection timeout a unit left behind would show.
         await Task.Delay(11000);
@@ -149,7 +128,7 @@ public class SecondaryConsoleTests : IClassFixture<ServerProcess>
 
         // One session a user: the page signs in again (the console is then asked to sign in anew).
         await _server.ExchangeAsync(1, new() { ["data1"] = ServerProcess.LoginId, ["data2"] = ServerProcess.Password });
-        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", "4010"), ("shutdownMode", "0")));
+        Assert.Equal(0, await _server.PostFormAsync("/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", "4010"), ("shutdownMode", "0")));
         console.WaitFor("Role Changed To Secondary");
         console.Send("Enter");
         await ServerProcess.WaitForAsync(() => Task.FromResult(console.WaitFor("Role Changed").Split("Role Changed")[^1].Contains("Login Id:")));
@@ -175,9 +154,9 @@ public class SnmpClientTests : IClassFixture<ServerProcess>
     {
         using var agent = new SnmpAgent();
         var port = agent.Port.ToString();
-        await CooperationTests.InitializeAsync(_server, "3");
-        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/TrySNMPConnect", ("ip", "127.0.0.1"), ("port", port), ("com", "public")));
-        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/Cooperation/EnableSNMPClient", ("ip", "127.0.0.1"), ("port", port), ("com", "public"),
+        await _server.InitializeAndSignInAsync("3");
+        Assert.Equal(0, await _server.PostFormAsync("/Cooperation/TrySNMPConnect", ("ip", "127.0.0.1"), ("port", port), ("com", "public")));
+        Assert.Equal(0, await _server.PostFormAsync("/Cooperation/EnableSNMPClient", ("ip", "127.0.0.1"), ("port", port), ("com", "public"),
             ("delayTime", "3"), ("shutdownMode", "0"), ("confirm", "false"), ("save", "true")));
 
         agent.OnBattery();

@@ -1,7 +1,5 @@
 using System.IO.Compression;
 using System.Net;
-using System.Net.Http.Json;
-using System.Text.Json;
 
 namespace Tests;
 
@@ -18,16 +16,10 @@ public class LogTests : IClassFixture<ServerProcess>
     /// <summary>
     /// Posts the nine log settings as the page and the console do.
     /// </summary>
-    public static async Task<JsonElement> ModifyLogSettingAsync(HttpClient client, int eventNum, int normalInterval = 60)
-    {
-        var fields = new Dictionary<string, string>
-        {
-            ["eventNum"] = eventNum.ToString(), ["historyNum"] = "1000", ["taskNum"] = "1000", ["enableScriptLog"] = "true",
-            ["upsDataWeek"] = "15", ["normalInterval"] = normalInterval.ToString(), ["onBatteryInterval"] = "10",
-            ["ebmWeek"] = "15", ["ebmInterval"] = "60",
-        };
-        return await (await client.PostAsync("/Logger/ModifyLogSetting", new FormUrlEncodedContent(fields))).Content.ReadFromJsonAsync<JsonElement>();
-    }
+    public static Task<int> ModifyLogSettingAsync(ServerProcess server, int eventNum, int normalInterval = 60) =>
+        server.PostFormAsync("/Logger/ModifyLogSetting", ("eventNum", eventNum.ToString()), ("historyNum", "1000"), ("taskNum", "1000"),
+            ("enableScriptLog", "true"), ("upsDataWeek", "15"), ("normalInterval", normalInterval.ToString()), ("onBatteryInterval", "10"),
+            ("ebmWeek", "15"), ("ebmInterval", "60"));
 
     public static async Task<string> LogSettingAsync(HttpClient client) =>
         await (await client.PostAsync("/Logger/_LogSetting", new FormUrlEncodedContent(new Dictionary<string, string> { ["index"] = "0" }))).Content.ReadAsStringAsync();
@@ -73,7 +65,7 @@ public class LogTests : IClassFixture<ServerProcess>
     {
         await _server.InitializeAndSignInAsync();
 
-        Assert.Equal(0, (await ModifyLogSettingAsync(_server.Client, 2000, 5)).GetProperty("result").GetInt32());
+        Assert.Equal(0, await ModifyLogSettingAsync(_server, 2000, 5));
         var setting = await LogSettingAsync(_server.Client);
         Assert.Matches("id=\"EventNum\"[^>]* value=2000 ", setting);
         Assert.Matches("id=\"NormalInterval\"[^>]* value=5 ", setting);

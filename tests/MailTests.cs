@@ -1,9 +1,7 @@
 using System.Collections.Concurrent;
 using System.Net;
-using System.Net.Http.Json;
 using System.Net.Sockets;
 using System.Text;
-using System.Text.Json;
 using GARBEMEX.Common;
 using GARBEMEX.Models;
 using MimeKit;
@@ -80,19 +78,16 @@ public sealed class MailTests : IClassFixture<ServerProcess>, IDisposable
     /// <summary>
     /// The mail server as the page posts it: this test's SMTP server, without encryption.
     /// </summary>
-    private List<KeyValuePair<string, string>> Server(params string[] fields)
+    private (string, string)[] Server(params string[] fields)
     {
-        var form = new List<KeyValuePair<string, string>> { new("Id", "1"), new("User", "ups@example.test"), new("Password", "secret"),
-            new("ServerAddress", "127.0.0.1"), new("Port", ((IPEndPoint)_smtp.LocalEndpoint).Port.ToString()), new("EncrytMethod", "0"), new("Title", "UPS mail") };
+        var form = new List<(string, string)> { ("Id", "1"), ("User", "ups@example.test"), ("Password", "secret"),
+            ("ServerAddress", "127.0.0.1"), ("Port", ((IPEndPoint)_smtp.LocalEndpoint).Port.ToString()), ("EncrytMethod", "0"), ("Title", "UPS mail") };
         for (var i = 0; i < fields.Length; i += 2)
         {
-            form.Add(new(fields[i], fields[i + 1]));
+            form.Add((fields[i], fields[i + 1]));
         }
-        return form;
+        return form.ToArray();
     }
-
-    private async Task<JsonElement> PostAsync(string url, List<KeyValuePair<string, string>> form) =>
-        await (await _server.Client.PostAsync(url, new FormUrlEncodedContent(form))).Content.ReadFromJsonAsync<JsonElement>();
 
     private async Task<string> MailToAsync(string address)
     {
@@ -108,9 +103,8 @@ public sealed class MailTests : IClassFixture<ServerProcess>, IDisposable
     {
         await _server.InitializeAndSignInAsync();
 
-        var res = await PostAsync("/SMTP/_SendTestMail", Server("SMTPDataInfos[0].ReceiverMailAddress", "admin@example.test"));
+        Assert.Equal(0, await _server.PostFormAsync("/SMTP/_SendTestMail", Server("SMTPDataInfos[0].ReceiverMailAddress", "admin@example.test")));
 
-        Assert.Equal(0, res.GetProperty("result").GetInt32());
         Assert.Contains("Send Test Mail", await MailToAsync("<admin@example.test>"));
     }
 
@@ -121,12 +115,11 @@ public sealed class MailTests : IClassFixture<ServerProcess>, IDisposable
         using var _ = _server = new ServerProcess();
         await _server.InitializeAndSignInAsync();
         // The receiver of other events comes first: its mail, if any, would be sent before the other's.
-        var saved = await PostAsync("/SMTP/SaveSMTPData", Server(
+        Assert.Equal(0, await _server.PostFormAsync("/SMTP/SaveSMTPData", Server(
             "SMTPDataInfos[0].SMTPDataId", "1", "SMTPDataInfos[0].ReceiverMailAddress", "other@example.test", "SMTPDataInfos[0].EventSelection", "1",
             "SMTPDataInfos[0].UPSEvents", nameof(Word.OverloadEvent), "SMTPDataInfos[0].UPSEvents", nameof(Word.OverloadEventRecovery),
             "SMTPDataInfos[1].SMTPDataId", "1", "SMTPDataInfos[1].ReceiverMailAddress", "selected@example.test", "SMTPDataInfos[1].EventSelection", "1",
-            "SMTPDataInfos[1].UPSEvents", nameof(Word.PowerFailure), "SMTPDataInfos[1].UPSEvents", nameof(Word.PowerRecovery)));
-        Assert.Equal(0, saved.GetProperty("result").GetInt32());
+            "SMTPDataInfos[1].UPSEvents", nameof(Word.PowerFailure), "SMTPDataInfos[1].UPSEvents", nameof(Word.PowerRecovery))));
         await _server.WaitForUpsAsync();
 
         _server.Mains(false);
@@ -139,10 +132,9 @@ public sealed class MailTests : IClassFixture<ServerProcess>, IDisposable
     public async Task AStatusReceiverGetsTheUPSDataLogAsCsvAtItsTime()
     {
         await _server.InitializeAndSignInAsync();
-        await LogTests.ModifyLogSettingAsync(_server.Client, 1000, 5);
-        var saved = await PostAsync("/SMTP/SaveSMTPData", Server("SMTPDataInfos[0].SMTPDataId", "1", "SMTPDataInfos[0].ReceiverMailAddress", "daily@example.test",
-            "SMTPDataInfos[0].Type", nameof(ReceiverType.Status), "SMTPDataInfos[0].SendMailTime", DateTime.Now.AddSeconds(12).ToString("HH:mm:ss")));
-        Assert.Equal(0, saved.GetProperty("result").GetInt32());
+        await LogTests.ModifyLogSettingAsync(_server, 1000, 5);
+        Assert.Equal(0, await _server.PostFormAsync("/SMTP/SaveSMTPData", Server("SMTPDataInfos[0].SMTPDataId", "1", "SMTPDataInfos[0].ReceiverMailAddress", "daily@example.test",
+            "SMTPDataInfos[0].Type", nameof(ReceiverType.Status), "SMTPDataInfos[0].SendMailTime", DateTime.Now.AddSeconds(12).ToString("HH:mm:ss"))));
 
         var mail = MimeMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(await MailToAsync("<daily@example.test>"))));
         var csv = mail.Attachments.OfType<MimePart>().Single();

@@ -61,12 +61,9 @@ public class PowerFailureTests : IClassFixture<ServerProcess>
         File.WriteAllText(script, $"#!/bin/sh\necho ran >> {ran}\n");
         File.SetUnixFileMode(script, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
         await server.Client.PostAsJsonAsync("/ExternalSetting/ModifySetting", new[] { new { Event = 20003, ProgramPath = script, Timeout = -1 } });
-        var saved = await server.Client.PostAsync("/Shutdown/SaveThreeConcentMode1Data", new FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["Id"] = "1", ["OsShutdownMode"] = "0", ["WaitTime"] = "4", ["UpsShutdownMode"] = "0", ["OsShutdownExpectationTime"] = "1",
-            ["ConcentATime"] = "1", ["ConcentBTime"] = "1", ["ConcentCTime"] = "1",
-        }));
-        Assert.Equal(0, (await saved.Content.ReadFromJsonAsync<System.Text.Json.JsonElement>()).GetProperty("result").GetInt32());
+        Assert.Equal(0, await server.PostFormAsync("/Shutdown/SaveThreeConcentMode1Data",
+            ("Id", "1"), ("OsShutdownMode", "0"), ("WaitTime", "4"), ("UpsShutdownMode", "0"), ("OsShutdownExpectationTime", "1"),
+            ("ConcentATime", "1"), ("ConcentBTime", "1"), ("ConcentCTime", "1")));
         return ran;
     }
 }

@@ -18,20 +18,20 @@ public class RedundancyTests : IClassFixture<ServerProcess>
         await _server.InitializeAndSignInAsync();
         // The UPS stand-in reads the number of units when the library starts again for the group.
         File.WriteAllText(Path.Combine(_server.Folder, "UPSStub.ctl"), "mains=on\nunits=2\n");
-        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/UPSRedundancy/EnableRedundancy", ("enable", "true"), ("forceDisconnect", "true")));
+        Assert.Equal(0, await _server.PostFormAsync("/UPSRedundancy/EnableRedundancy", ("enable", "true"), ("forceDisconnect", "true")));
         var configuration = await (await _server.Client.PostAsync("/UPSRedundancy/Configuration", null)).Content.ReadAsStringAsync();
         Assert.Contains("SU0000002 UPS-SIM1000", configuration);
         // A unit on a serial port is looked for first: its model comes as message, its serial as type.
         var found = await (await _server.Client.PostAsync("/UPSRedundancy/FindUPSFromCOM", new FormUrlEncodedContent([KeyValuePair.Create("com", "/dev/null")]))).Content.ReadFromJsonAsync<JsonElement>();
         Assert.Equal("UPS-SIM1000", found.GetProperty("message").GetString());
-        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/UPSRedundancy/ModifyRedundancy", ("TotalCount", "2"), ("Threshold", "1"),
+        Assert.Equal(0, await _server.PostFormAsync("/UPSRedundancy/ModifyRedundancy", ("TotalCount", "2"), ("Threshold", "1"),
             ("ModelName", "UPS-SIM1000"), ("Serials", "SU0000001"), ("COMs", "USB"), ("Serials", "SU0000002"), ("COMs", "USB")));
 
-        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/UPSRedundancy/StartRedundancy"));
+        Assert.Equal(0, await _server.PostFormAsync("/UPSRedundancy/StartRedundancy"));
         await ServerProcess.WaitForAsync(async () => (await ViewAsync()).Split("Normal Output").Length == 3);
         Assert.Contains("SU0000002", await ViewAsync());
 
-        Assert.Equal(0, await CooperationTests.PostAsync(_server, "/UPSRedundancy/StopRedundancy"));
+        Assert.Equal(0, await _server.PostFormAsync("/UPSRedundancy/StopRedundancy"));
         Assert.Equal(3, (await ViewAsync()).Split("Not Connected").Length);
     }
 

@@ -37,8 +37,7 @@ public class ScheduleTests : IClassFixture<ServerProcess>
         Assert.Equal("22:15:00", edited.GetProperty("startTime").GetString());
         Assert.Equal(new[] { 1, 3, 5 }, edited.GetProperty("weekDays").EnumerateArray().Select(d => d.GetInt32()));
 
-        var deleted = await _server.Client.PostAsync("/Scheduler/DeleteSchedule", new FormUrlEncodedContent(new Dictionary<string, string> { ["id"] = id.ToString() }));
-        Assert.Equal(0, (await deleted.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32());
+        Assert.Equal(0, await _server.PostFormAsync("/Scheduler/DeleteSchedule", ("id", id.ToString())));
         Assert.Empty(await ListAsync("Weekly test"));
     }
 
@@ -47,7 +46,7 @@ public class ScheduleTests : IClassFixture<ServerProcess>
     {
         await _server.InitializeAndSignInAsync();
         // As the page asks on unticking a weekday; 2030-01-07 is a Monday (1).
-        async Task<int> UntickAsync(int day) => (await (await _server.Client.PostAsync("/Scheduler/CheckDateOfWeek", new FormUrlEncodedContent(new Dictionary<string, string> { ["date"] = "2030-01-07", ["weekDay"] = day.ToString(), ["dateChange"] = "false" }))).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32();
+        Task<int> UntickAsync(int day) => _server.PostFormAsync("/Scheduler/CheckDateOfWeek", ("date", "2030-01-07"), ("weekDay", day.ToString()), ("dateChange", "false"));
         Assert.Equal(-1, await UntickAsync(1));
         Assert.Equal(0, await UntickAsync(2));
     }

@@ -85,12 +85,21 @@ public sealed class ServerProcess : IDisposable
     public const string LoginId = "Admin", Password = "Pass-word1";
 
     /// <summary>
-    /// First-run setup as a Primary, then sign-in.
+    /// First-run setup in the given role (1 Primary, 2 Secondary, 3 SNMP client), then sign-in.
     /// </summary>
-    public async Task InitializeAndSignInAsync()
+    public async Task InitializeAndSignInAsync(string roleType = "1")
     {
-        await ExchangeAsync(0, new() { ["u"] = LoginId, ["p"] = Password }, new() { ["roleType"] = "1" });
+        await ExchangeAsync(0, new() { ["u"] = LoginId, ["p"] = Password }, new() { ["roleType"] = roleType });
         await ExchangeAsync(1, new() { ["data1"] = LoginId, ["data2"] = Password });
+    }
+
+    /// <summary>
+    /// Posts the form fields as the pages do (a name may repeat) and returns the answer's result.
+    /// </summary>
+    public async Task<int> PostFormAsync(string url, params (string Name, string Value)[] fields)
+    {
+        var response = await Client.PostAsync(url, new FormUrlEncodedContent(fields.Select(f => KeyValuePair.Create(f.Name, f.Value))));
+        return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32();
     }
 
     /// <summary>

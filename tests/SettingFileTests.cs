@@ -23,7 +23,7 @@ public class SettingFileTests : IClassFixture<ServerProcess>
     {
         await _server.InitializeAndSignInAsync();
         var file = await _server.Client.GetByteArrayAsync("/SettingFile/ExportSettingFile");
-        await LogTests.ModifyLogSettingAsync(_server.Client, 3000);
+        await LogTests.ModifyLogSettingAsync(_server, 3000);
         Assert.Matches("id=\"EventNum\"[^>]* value=3000 ", await LogTests.LogSettingAsync(_server.Client));
 
         Assert.Equal(0, (await ImportAsync(file)).GetProperty("result").GetInt32());

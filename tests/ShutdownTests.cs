@@ -1,5 +1,4 @@
 using System.Net.Http.Json;
-using System.Text.Json;
 
 namespace Tests;
 
@@ -8,12 +7,6 @@ namespace Tests;
 /// OSRequests.log. Each job that starts a shutdown has a server of its own, because a started
 /// shutdown stays in progress for the rest of the server's life.
 /// </summary>
-public static class Shutdown
-{
-    public static async Task<JsonElement> PostAsync(ServerProcess server, string url, Dictionary<string, string> fields) =>
-        await (await server.Client.PostAsync(url, new FormUrlEncodedContent(fields))).Content.ReadFromJsonAsync<JsonElement>();
-}
-
 public class ShutdownParameterTests : IClassFixture<ServerProcess>
 {
     private readonly ServerProcess _server;
@@ -25,21 +18,17 @@ public class ShutdownParameterTests : IClassFixture<ServerProcess>
     {
         await _server.SignInWithUpsAsync();
 
-        var saved = await Shutdown.PostAsync(_server, "/ShutDown/SaveThreeConcentMode1Data", new()
-        {
-            ["Id"] = "1", ["OsShutdownMode"] = "0", ["WaitTime"] = "90", ["ConcentATime"] = "4", ["ConcentBTime"] = "5", ["ConcentCTime"] = "6",
-            ["UpsShutdownMode"] = "0", ["CloseConcentATiming"] = "0", ["CloseConcentBTiming"] = "1", ["CloseConcentCTiming"] = "0",
-            ["AComments"] = "servers", ["BComments"] = "", ["CComments"] = "", ["OsShutdownExpectationTime"] = "7",
-        });
-        Assert.Equal(0, saved.GetProperty("result").GetInt32());
+        Assert.Equal(0, await _server.PostFormAsync("/ShutDown/SaveThreeConcentMode1Data",
+            ("Id", "1"), ("OsShutdownMode", "0"), ("WaitTime", "90"), ("ConcentATime", "4"), ("ConcentBTime", "5"), ("ConcentCTime", "6"),
+            ("UpsShutdownMode", "0"), ("CloseConcentATiming", "0"), ("CloseConcentBTiming", "1"), ("CloseConcentCTiming", "0"),
+            ("AComments", "servers"), ("BComments", ""), ("CComments", ""), ("OsShutdownExpectationTime", "7")));
         var details = await _server.Client.GetStringAsync("/Shutdown/ShutdownDetails");
         Assert.Contains("id=\"WaitTime\" min=\"0\" max=\"36000\" required value=\"90\"", details);
         Assert.Contains("id=\"ExpectedTime\" min=\"0\" max=\"30\" required value=\"7\"", details);
         Assert.Contains("id=\"AComments\" value=\"servers\"", details);
         Assert.Matches("id=\"CloseConcentBTiming\">\\s*<option value=\"0\" >[^<]*</option>\\s*<option value=\"1\" selected>", details);
 
-        saved = await Shutdown.PostAsync(_server, "/ShutDown/SaveBackupData", new() { ["Id"] = "1", ["BackupTime"] = "10", ["UpsShutdownMode"] = "1" });
-        Assert.Equal(0, saved.GetProperty("result").GetInt32());
+        Assert.Equal(0, await _server.PostFormAsync("/ShutDown/SaveBackupData", ("Id", "1"), ("BackupTime", "10"), ("UpsShutdownMode", "1")));
         Assert.DoesNotContain("checked", await _server.TagAsync("/Shutdown", "NormalRadio"));
         Assert.Contains("checked", await _server.TagAsync("/Shutdown/ShutdownDetails", "mode2Radio2"));
         Assert.Contains("value=\"10\"", await _server.TagAsync("/Shutdown/ShutdownDetails", "BackupTime"));
@@ -61,8 +50,7 @@ public class ShutdownOptionTests : IClassFixture<ServerProcess>
             "BatteryReplaceWarning", "BatteryPacketMisconnection", "BatteryOverCharge", "BatteryUnderCharge", "BMSOverCurrent",
             "BMSInternalError", "ChargerFail", "BMSCellOverVoltage", "BMSCellUnderVoltage"];
 
-        var saved = await Shutdown.PostAsync(_server, "/ShutDown/SaveShutdownOption", options.ToDictionary(o => o, o => o == "Overload" ? "true" : "false"));
-        Assert.Equal(0, saved.GetProperty("result").GetInt32());
+        Assert.Equal(0, await _server.PostFormAsync("/ShutDown/SaveShutdownOption", options.Select(o => (o, o == "Overload" ? "true" : "false")).ToArray()));
         Assert.Contains("checked", await _server.TagAsync("/Shutdown/ShutdownOptions", "Overload"));
         Assert.DoesNotContain("checked", await _server.TagAsync("/Shutdown/ShutdownOptions", "FanAbnormal"));
 
@@ -87,12 +75,10 @@ public class ImmediateShutdownTests : IClassFixture<ServerProcess>
         await _server.SignInWithUpsAsync();
         await _server.Client.PostAsJsonAsync("/ExternalSetting/ModifySetting", new[] { new { Event = 339, ProgramPath = "/nonexistent/shutdown.sh", Timeout = 10 } });
 
-        var started = await Shutdown.PostAsync(_server, "/Shutdown/ShutdownImmediately", new() { ["waitTime"] = "0" });
-        Assert.Equal(0, started.GetProperty("result").GetInt32());
+        Assert.Equal(0, await _server.PostFormAsync("/Shutdown/ShutdownImmediately", ("waitTime", "0")));
         Assert.EndsWith(" OSShutdown", Assert.Single(await _server.OSRequestsAsync(10)));
 
-        var again = await Shutdown.PostAsync(_server, "/Shutdown/ShutdownImmediately", new() { ["waitTime"] = "0" });
-        Assert.Equal(-1, again.GetProperty("result").GetInt32());
+        Assert.Equal(-1, await _server.PostFormAsync("/Shutdown/ShutdownImmediately", ("waitTime", "0")));
         await Task.Delay(1000);
         Assert.Single(await _server.OSRequestsAsync(0));
     }

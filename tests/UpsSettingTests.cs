@@ -15,24 +15,18 @@ public class UpsSettingTests : IClassFixture<ServerProcess>
 
     public UpsSettingTests(ServerProcess server) => _server = server;
 
-    private async Task<int> PostAsync(string url, Dictionary<string, string> fields = null)
-    {
-        var response = await _server.Client.PostAsync(url, new FormUrlEncodedContent(fields ?? []));
-        return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32();
-    }
-
     [Fact]
     public async Task ChangedSettingsReadBackFromTheUps()
     {
         await _server.SignInWithUpsAsync();
 
-        Assert.Equal(0, await PostAsync("/UpsSetting/SaveBuzzerData", new() { ["data"] = "0" }));
+        Assert.Equal(0, await _server.PostFormAsync("/UpsSetting/SaveBuzzerData", ("data", "0")));
         Assert.Contains("<option value=\"0\" selected>", await _server.Client.GetStringAsync("/UpsSetting/BasicSettingPartial"));
-        Assert.Equal(0, await PostAsync("/UpsSetting/SaveDateOfUPSInstallation", new() { ["data"] = "2024-03-15" }));
+        Assert.Equal(0, await _server.PostFormAsync("/UpsSetting/SaveDateOfUPSInstallation", ("data", "2024-03-15")));
         Assert.Contains("value=\"2024-03-15\"", await _server.TagAsync("/UpsSetting/BasicSettingPartial", "upsDate"));
-        Assert.Equal(0, await PostAsync("/UpsSetting/SaveRbdData", new() { ["rdbData"] = "45" }));
+        Assert.Equal(0, await _server.PostFormAsync("/UpsSetting/SaveRbdData", ("rdbData", "45")));
         Assert.Contains("value=\"45\"", await _server.TagAsync("/UpsSetting/StartSettingPartial", "RBDSet"));
-        Assert.Equal(0, await PostAsync("/UpsSetting/SaveColdStartData", new() { ["enable"] = "true" }));
+        Assert.Equal(0, await _server.PostFormAsync("/UpsSetting/SaveColdStartData", ("enable", "true")));
         Assert.Contains("checked", await _server.TagAsync("/UpsSetting/StartSettingPartial", "ColdStartCheckbox"));
     }
 
@@ -56,13 +50,13 @@ public class UpsSettingTests : IClassFixture<ServerProcess>
     {
         await _server.SignInWithUpsAsync();
 
-        Assert.Equal(0, await PostAsync("/UpsControl/ExecBeepBuzzer"));
-        Assert.Equal(0, await PostAsync("/UpsControl/ExecFunctionTest"));
+        Assert.Equal(0, await _server.PostFormAsync("/UpsControl/ExecBeepBuzzer"));
+        Assert.Equal(0, await _server.PostFormAsync("/UpsControl/ExecFunctionTest"));
         // An outlet's enable button is disabled while the outlet is on.
-        Assert.Equal(0, await PostAsync("/UpsControl/ControlOutletB", new() { ["enable"] = "false" }));
+        Assert.Equal(0, await _server.PostFormAsync("/UpsControl/ControlOutletB", ("enable", "false")));
         Assert.DoesNotContain("disabled", await _server.TagAsync("/UpsControl", "enableOutletB-btn"));
         Assert.Contains("disabled", await _server.TagAsync("/UpsControl", "enableOutletC-btn"));
-        Assert.Equal(0, await PostAsync("/UpsControl/ControlOutletB", new() { ["enable"] = "true" }));
+        Assert.Equal(0, await _server.PostFormAsync("/UpsControl/ControlOutletB", ("enable", "true")));
         Assert.Contains("disabled", await _server.TagAsync("/UpsControl", "enableOutletB-btn"));
     }
 
@@ -84,12 +78,12 @@ public class UpsSettingTests : IClassFixture<ServerProcess>
         try
         {
             // The USB UPS is active, so the first try asks to confirm.
-            Assert.Equal(-3, await PostAsync("/COMConnection/TryConnect", new() { ["com"] = path, ["confirm"] = "true" }));
-            Assert.Equal(0, await PostAsync("/COMConnection/TryConnect", new() { ["com"] = path, ["confirm"] = "false" }));
+            Assert.Equal(-3, await _server.PostFormAsync("/COMConnection/TryConnect", ("com", path), ("confirm", "true")));
+            Assert.Equal(0, await _server.PostFormAsync("/COMConnection/TryConnect", ("com", path), ("confirm", "false")));
             Assert.Contains($"value=\"{path}\"", await _server.TagAsync("/COMConnection/COMSetting", "ConnectionType"));
             Assert.Contains($">{path}<", await _server.Client.GetStringAsync("/Header/LayoutHeader"));
 
-            Assert.Equal(0, await PostAsync("/COMConnection/TryDisconnect", new() { ["com"] = path }));
+            Assert.Equal(0, await _server.PostFormAsync("/COMConnection/TryDisconnect", ("com", path)));
             Assert.Contains("value=\"\"", await _server.TagAsync("/COMConnection/COMSetting", "ConnectionType"));
         }
         finally
@@ -114,8 +108,7 @@ public class PortSettingTests : IClassFixture<ServerProcess>
         await _server.InitializeAndSignInAsync();
         var port = ServerProcess.FreePort();
 
-        var response = await _server.Client.PostAsync("/Others/ChangePort", new FormUrlEncodedContent(new Dictionary<string, string> { ["port"] = port.ToString() }));
-        Assert.Equal(0, (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32());
+        Assert.Equal(0, await _server.PostFormAsync("/Others/ChangePort", ("port", port.ToString())));
         Assert.Contains($"127.0.0.1:{port}", File.ReadAllText(Path.Combine(_server.Folder, "appsettings.json")));
         string page = null;
         for (var tries = 0; page == null && tries < 20; tries++)
