@@ -520,7 +520,7 @@ static class CommonDefine
         // Only the last path segment of the Content-Disposition name is kept, so a name the server
         // sends cannot point outside the chosen folder. An empty name, "." or ".." falls back to
         // the default.
-        string fileName = Path.GetFileName(response.Content.Headers.ContentDisposition?.FileName);
+        string fileName = Path.GetFileName(response.Content.Headers.ContentDisposition?.FileName?.Trim('"'));
         if (string.IsNullOrEmpty(fileName) || fileName == "." || fileName == "..")
             return defaultFileName;
         return fileName;
@@ -1234,6 +1234,7 @@ static class CommonDefine
                     }
                     catch (HttpRequestException eLogin)
                     {
+                        ret = 0;
                         Console.WriteLine(eLogin.Message);
                         EnterAnyKeyToContinue();
                     }
