@@ -512,8 +512,8 @@ namespace PAS_console
                         displayText = node.Attributes["disabled"] == null ? CommonDefine.g_localizer[LocalizationDefine[Word.Off]] : CommonDefine.g_localizer[LocalizationDefine[Word.On]];
                         break;
                     default:
-                        // For plain inputs the "value" attribute must exist on the node.
-                        displayText = node.Attributes["value"].Value;
+                        // For plain inputs the "value" attribute is shown; a missing one is shown as empty.
+                        displayText = node.Attributes["value"]?.Value ?? string.Empty;
                         break;
                 }
             }
