@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.SignalR.Client;
 using PAS_console;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace PAS_console
 {
@@ -118,7 +119,23 @@ namespace PAS_console
 
             // Waits up to 2 seconds for the connection to start and continues even if it has not
             // connected by then.
-            hubConnection.StartAsync().Wait(2000);
+            StartWithRetryAsync().Wait(2000);
+        }
+
+        private async Task StartWithRetryAsync()
+        {
+            while (true)
+            {
+                try
+                {
+                    await hubConnection.StartAsync();
+                    return;
+                }
+                catch
+                {
+                    await Task.Delay(2000);
+                }
+            }
         }
 
         public SignalRCondition WaitMainSignal()
