@@ -136,6 +136,7 @@ public static class Program
                     break;
                 }
                 isLogined = true;
+                continue;
             }
 
             Menu entry = Menu.None;
