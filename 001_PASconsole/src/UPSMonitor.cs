@@ -54,13 +54,12 @@ namespace PAS_console
                         }
                         #endregion
                         #region parse html
-                        // These four elements must exist; a missing one throws
-                        // NullReferenceException, which the HttpRequestException handler does not
-                        // catch.
-                        string ups_model = doc.GetElementbyId("UPSModel").InnerText;
-                        string ups_work = doc.GetElementbyId("UPSWorkStatus").InnerText;
-                        string battery = doc.GetElementbyId("BatteryStatus").InnerText;
-                        string ups_connect = doc.GetElementbyId("UPSConnectionType").InnerText;
+                        // These four elements are expected; a missing one is shown as an
+                        // empty line.
+                        string ups_model = doc.GetElementbyId("UPSModel")?.InnerText ?? string.Empty;
+                        string ups_work = doc.GetElementbyId("UPSWorkStatus")?.InnerText ?? string.Empty;
+                        string battery = doc.GetElementbyId("BatteryStatus")?.InnerText ?? string.Empty;
+                        string ups_connect = doc.GetElementbyId("UPSConnectionType")?.InnerText ?? string.Empty;
                         // Optional elements give null, and null lines are skipped when drawing.
                         string? output_status = doc.GetElementbyId("OutputStatus")?.InnerText.Replace("&nbsp;", " ");
                         if (!string.IsNullOrEmpty(output_status))
@@ -116,7 +115,7 @@ namespace PAS_console
                         }
                     }
                 }
-                catch (HttpRequestException ex)
+                catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
                 {
                     // A failure before anything is drawn shows the raw error; after that, the
                     // cursor moves below the drawn block and a timeout message is shown.
