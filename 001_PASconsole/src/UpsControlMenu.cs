@@ -168,9 +168,9 @@ namespace PAS_console
             var responseTask = Program.client.PostAsync(CommonDefine.UrlOfPA + "/UpsControl/ExecFunctionTest", null, cts.Token);
             try
             {
-                // Reading Result blocks until the POST completes; a 401 prompts login and sends
+                // Awaiting the POST waits until it completes; a 401 prompts login and sends
                 // the request again.
-                responseTask.Result.EnsureSuccessStatusCode();
+                (await responseTask).EnsureSuccessStatusCode();
             }
             catch (HttpRequestException ex)
             {
@@ -200,6 +200,12 @@ namespace PAS_console
                     CommonDefine.EnterAnyKeyToContinue();
                     return Menu.UPSContorl;
                 }
+            }
+            catch (TaskCanceledException ex)
+            {
+                Console.WriteLine(ex.Message);
+                CommonDefine.EnterAnyKeyToContinue();
+                return Menu.UPSContorl;
             }
             Console.WriteLine(CommonDefine.g_localizer[LocalizationDefine[Word.FunctionTestExecuted]] + Environment.NewLine);
             Console.WriteLine(CommonDefine.g_localizer[LocalizationDefine[Word.EnterEscToCancel]]);
