@@ -242,6 +242,9 @@ namespace PAS_console
                     case Menu.EBM3ReplaceDate:
                         await EBM3ReplaceDateSetMenu(doc.GetElementbyId("ebm3Date").Attributes["value"].Value);
                         break;
+                    // Choosing ReadFailed does nothing and the loop fetches the page again.
+                    case Menu.ReadFailed:
+                        break;
                     default:
                         return m;
                 }
