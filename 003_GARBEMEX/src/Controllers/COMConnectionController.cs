@@ -178,13 +178,14 @@ namespace GARBEMEX.Controllers
             if (rc == 0)
             {
                 // _instance is set before the event thread starts. On failure the instance is
-                // deleted by its handle, while _instance is still set here.
+                // deleted by its handle and _instance is cleared.
                 _instance = UPSInstance.NewUPSInstance(ptr, "COM", com);
                 rc = OmronUPSApi.StartEventThreadForCOM(ptr);
                 if (rc != 0)
                 {
                     CommonDefine.ConvertUPSErrorCode(rc, err, _localizer);
                     UPSInstance.DeleteUPSInstance(ptr);
+                    _instance = null;
                     return Json(err);
                 }
 
@@ -216,9 +217,10 @@ namespace GARBEMEX.Controllers
                     }
                     catch (DbUpdateException)
                     {
-                        // When saving fails the port is closed and the USB fallback is started, so
-                        // the supply stays reachable without a stored serial link.
-                        OmronUPSApi.CloseCOM(ptr);
+                        // When saving fails the serial instance is deleted and the USB fallback is
+                        // started, so the supply stays reachable without a stored serial link.
+                        UPSInstance.DeleteUPSInstance(ptr);
+                        _instance = null;
                         Task.Run(() =>
                         {
                             FindUSB();
@@ -393,6 +395,7 @@ namespace GARBEMEX.Controllers
                     {
                         CommonDefine.ConvertUPSErrorLog(rc, "");
                         UPSInstance.DeleteUPSInstance(ptr);
+                        _instance = null;
                         // After a failed event-thread start the instance is deleted and the whole
                         // open is tried again.
                         continue;
