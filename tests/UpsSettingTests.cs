@@ -107,9 +107,13 @@ public class PortSettingTests : IClassFixture<ServerProcess>
     {
         await _server.InitializeAndSignInAsync();
         var port = ServerProcess.FreePort();
+        // A section beside Kestrel's, which the change must keep.
+        var settings = Path.Combine(_server.Folder, "appsettings.json");
+        File.WriteAllText(settings, File.ReadAllText(settings).Replace("{\"Kestrel\"", "{\"Logging\":{\"LogLevel\":{\"Default\":\"Warning\"}},\"Kestrel\""));
 
         Assert.Equal(0, await _server.PostFormAsync("/Others/ChangePort", ("port", port.ToString())));
-        Assert.Contains($"127.0.0.1:{port}", File.ReadAllText(Path.Combine(_server.Folder, "appsettings.json")));
+        Assert.Contains($"127.0.0.1:{port}", File.ReadAllText(settings));
+        Assert.Contains("\"Logging\":{\"LogLevel\":{\"Default\":\"Warning\"}}", File.ReadAllText(settings));
         string page = null;
         for (var tries = 0; page == null && tries < 20; tries++)
         {

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -185,7 +186,9 @@ namespace GARBEMEX.Controllers
 
                 appSettings.Kestrel.Endpoints.Http.Url = pattern.Replace(appSettings.Kestrel.Endpoints.Http.Url, ":" + port.ToString());
 
-                string changed = JsonSerializer.Serialize(appSettings);
+                JsonNode root = JsonNode.Parse(json);
+                root["Kestrel"]["Endpoints"]["Http"]["Url"] = appSettings.Kestrel.Endpoints.Http.Url;
+                string changed = root.ToJsonString();
 
                 System.IO.File.WriteAllText("appsettings.json", changed);
 
