@@ -142,26 +142,29 @@ namespace GARBEMEX.Controllers
 
             CommonWebResult res = new CommonWebResult();
 
-            long now = Environment.TickCount64;
-            if (startTick > 0 && now - startTick > 300000)
+            lock (MvcGARBEMEXContext.DbLock)
             {
-                retryCount = 0;
-                lockTick = 0;
-                startTick = 0;
-            }
-            if (lockTick != 0 && now - lockTick > 120000)
-            {
-                retryCount = 0;
-                lockTick = 0;
-                startTick = 0;
-            }
+                long now = Environment.TickCount64;
+                if (startTick > 0 && now - startTick > 300000)
+                {
+                    retryCount = 0;
+                    lockTick = 0;
+                    startTick = 0;
+                }
+                if (lockTick != 0 && now - lockTick > 120000)
+                {
+                    retryCount = 0;
+                    lockTick = 0;
+                    startTick = 0;
+                }
 
-            if (retryCount > 2)
-            {
-                res.result = -1;
-                res.type = _localizer[LocalizationDefine[Word.Error]];
-                res.message = _localizer[LocalizationDefine[Word.LoginTimesOver]];
-                return Json(res);
+                if (retryCount > 2)
+                {
+                    res.result = -1;
+                    res.type = _localizer[LocalizationDefine[Word.Error]];
+                    res.message = _localizer[LocalizationDefine[Word.LoginTimesOver]];
+                    return Json(res);
+                }
             }
 
             byte[] username, password;
@@ -220,6 +223,14 @@ namespace GARBEMEX.Controllers
 
             lock (MvcGARBEMEXContext.DbLock)
             {
+                if (retryCount > 2)
+                {
+                    res.result = -1;
+                    res.type = _localizer[LocalizationDefine[Word.Error]];
+                    res.message = _localizer[LocalizationDefine[Word.LoginTimesOver]];
+                    return Json(res);
+                }
+
                 List<UserInfo> userList = _context.UserInfos
                                 .Where(ui => Object.Equals(ui.UserName, username) && Object.Equals(ui.Password, password)).ToList();
 
