@@ -190,8 +190,7 @@ namespace GARBEMEX.Controllers
                 try
                 {
                     // The posted object graph, including any receivers, is inserted as-is.
-                    // Failures are only written to the console, and success is returned
-                    // regardless.
+                    // Failures are written to the console and returned as an error.
                     _context.Add(data);
                     _context.SaveChanges();
                     // As after SaveSMTPData, mails go out with the new settings.
@@ -201,6 +200,12 @@ namespace GARBEMEX.Controllers
                 catch (Exception e)
                 {
                     Console.WriteLine(e.Message);
+                    return Json(new CommonWebResult
+                    {
+                        result = -1,
+                        type = _localizer[LocalizationDefine[Word.Error]],
+                        message = _localizer[LocalizationDefine[Word.DatabaseError]]
+                    });
                 }
             }
             var result = new CommonWebResult
@@ -740,6 +745,10 @@ namespace GARBEMEX.Controllers
 
                                     sendEachDatas.Add(sendIndividualDatas);
                                 }
+                                else if (sendIndividualDatas.Count > 0)
+                                {
+                                    sendEachDatas.Add(sendIndividualDatas);
+                                }
                                 else
                                 {
                                     // The null keeps this receiver's slot in sendEachDatas, so
@@ -782,8 +791,8 @@ namespace GARBEMEX.Controllers
                     {
                         // After a successful save, the SMTPManager cache is reloaded from the
                         // database so that sending uses the new settings. History is written only
-                        // after SaveChanges succeeds. A DbUpdateException skips both, but the
-                        // success message set above is still returned.
+                        // after SaveChanges succeeds. A DbUpdateException skips both and
+                        // replaces the success message set above with an error.
                         _context.SaveChanges();
                         SMTPManager.SMTPDatas = _context.SMTPDatas.ToList();
                         SMTPManager.SendMailByStatusInitial();
@@ -828,6 +837,9 @@ namespace GARBEMEX.Controllers
                     catch (DbUpdateException e)
                     {
                         Console.WriteLine(e.Message);
+                        result.result = -1;
+                        result.type = _localizer[LocalizationDefine[Word.Error]];
+                        result.message = _localizer[LocalizationDefine[Word.DatabaseError]];
                     }
                 }
                 else
