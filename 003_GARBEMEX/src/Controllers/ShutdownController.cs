@@ -255,7 +255,7 @@ namespace GARBEMEX.Controllers
                             Content = string.Empty,
                             Type = Word.Change,
                             Datas = historyDatas,
-                            UserName = Request.Cookies[$"{Response.HttpContext.Connection.RemoteIpAddress}"] == null ? string.Empty : Request.Cookies[$"{Response.HttpContext.Connection.RemoteIpAddress}"]
+                            UserName = PrivilegeController.GetLogin(_accessor)
                         });
                     }
                     catch (DbUpdateException)
@@ -614,7 +614,7 @@ namespace GARBEMEX.Controllers
                             Content = string.Empty,
                             Type = Word.Change,
                             Datas = historyDatas,
-                            UserName = Request.Cookies[$"{Response.HttpContext.Connection.RemoteIpAddress}"] == null ? string.Empty : Request.Cookies[$"{Response.HttpContext.Connection.RemoteIpAddress}"]
+                            UserName = PrivilegeController.GetLogin(_accessor)
                         });
                     }
                     catch (DbUpdateException)
@@ -749,6 +749,8 @@ namespace GARBEMEX.Controllers
                     }
                 }
 
+                isShutdownModeChange = true;
+
                 if (BackupTime == 0)
                 {
                     historyDatas.Add(new HistoryData
@@ -816,7 +818,7 @@ namespace GARBEMEX.Controllers
                             Content = string.Empty,
                             Type = Word.Change,
                             Datas = historyDatas,
-                            UserName = Request.Cookies[$"{Response.HttpContext.Connection.RemoteIpAddress}"] == null ? string.Empty : Request.Cookies[$"{Response.HttpContext.Connection.RemoteIpAddress}"]
+                            UserName = PrivilegeController.GetLogin(_accessor)
                         });
                     }
                     catch (DbUpdateException)
@@ -841,7 +843,7 @@ namespace GARBEMEX.Controllers
                             Content = string.Empty,
                             Type = Word.Change,
                             Datas = historyDatas,
-                            UserName = Request.Cookies[$"{Response.HttpContext.Connection.RemoteIpAddress}"] == null ? string.Empty : Request.Cookies[$"{Response.HttpContext.Connection.RemoteIpAddress}"]
+                            UserName = PrivilegeController.GetLogin(_accessor)
                         });
                     }
                     else
@@ -1739,7 +1741,7 @@ namespace GARBEMEX.Controllers
                             Content = string.Empty,
                             Type = Word.Change,
                             Datas = historyDatas,
-                            UserName = Request.Cookies[$"{Response.HttpContext.Connection.RemoteIpAddress}"] == null ? string.Empty : Request.Cookies[$"{Response.HttpContext.Connection.RemoteIpAddress}"]
+                            UserName = PrivilegeController.GetLogin(_accessor)
                         });
                     }
                     catch (DbUpdateException)
@@ -1794,7 +1796,7 @@ namespace GARBEMEX.Controllers
                     Content = LocalizationDefine[Word.InitiateAnImmediateShutdown],
                     IsContentWord = true,
                     Type = Word.Execute,
-                    UserName = Request.Cookies[$"{Response.HttpContext.Connection.RemoteIpAddress}"] == null ? string.Empty : Request.Cookies[$"{Response.HttpContext.Connection.RemoteIpAddress}"]
+                    UserName = PrivilegeController.GetLogin(_accessor)
                 });
 
                 UpsShutdown.Shutdown(false, waitTime, UPSRedundant.IsRedundancyStarted ? UPSInstance.GetShutdownUPSs(null) : null);
