@@ -225,6 +225,7 @@ namespace GARBEMEX.Service.CooperationShutdown
 
         public void StopListenGARBEMEX()
         {
+            Thread? listenThread = null;
             lock (ClientLock)
             {
                 if (IsRunning)
@@ -233,8 +234,14 @@ namespace GARBEMEX.Service.CooperationShutdown
                     Listener.Stop();
                     AutoResetEventStopListen.Set();
                     AutoResetEvent.Set();
-                    this._startListenThread.Join();
-
+                    listenThread = this._startListenThread;
+                }
+            }
+            if (listenThread != null)
+            {
+                listenThread.Join();
+                lock (ClientLock)
+                {
                     foreach (var item in Clients)
                     {
                         item.Key.Close();
@@ -267,6 +274,9 @@ namespace GARBEMEX.Service.CooperationShutdown
                         Byte[] bytes = BitConverter.GetBytes(cipheredByteArray.Length);
                         stream.Write(bytes);
                         stream.Write(cipheredByteArray);
+                    }
+                    catch (CryptographicException)
+                    {
                     }
                     catch (IOException)
                     {
