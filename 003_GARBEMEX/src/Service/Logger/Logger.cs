@@ -506,6 +506,7 @@ namespace GARBEMEX.Service.Logger
 
                     // decrypt the file
                     var tmpStr = string.Empty;
+                    var decryptedAll = new List<byte>();
                     // 2048-bit key gives 256-byte blocks; every ciphertext chunk written by
                     // Encrypt is exactly this size, so the file is read back in 256-byte steps.
                     int keySizeInBytes = keySize / 8;
@@ -515,12 +516,13 @@ namespace GARBEMEX.Service.Logger
                         var curKeyLen = curLen > keySizeInBytes ? keySizeInBytes : curLen;
                         var curByteBuffer = encryptFile.Skip(i).Take(keySizeInBytes).ToArray();
 
-                        // Each block decrypts on its own and the UTF-8 text is appended; a
-                        // multi-byte character split across two 211-byte chunks can decode
-                        // wrongly, since blocks are not joined as bytes first.
+                        // Each block decrypts on its own and its bytes are collected; the UTF-8
+                        // text is decoded once after all blocks are joined as bytes, so a
+                        // multi-byte character split across two 211-byte chunks stays whole.
                         var decryptedBytes = rsaCryptoServiceProvider.Decrypt(curByteBuffer, RSAEncryptionPadding.OaepSHA1);
-                        tmpStr += System.Text.Encoding.UTF8.GetString(decryptedBytes);
+                        decryptedAll.AddRange(decryptedBytes);
                     }
+                    tmpStr = System.Text.Encoding.UTF8.GetString(decryptedAll.ToArray());
 
 
                     // Any failure here or above (bad key, wrong padding, truncated block, bad
