@@ -33,6 +33,9 @@ public class SSH
     // プロンプト完了ロックオブジェクト
     System.Threading.Semaphore _pool = new System.Threading.Semaphore(0, 10);
 
+    // 受信データ変換用のデコーダ（チャンクをまたぐ文字を保持する）
+    System.Text.Decoder _decoder = null!;
+
     //　受信スレッドが実行中かのフラグ
     public bool IsRunning = false;
 
@@ -63,10 +66,13 @@ public class SSH
 
         lock (sshLock)
         {
+            var chars = new char[sshs[channel]._decoder.GetCharCount(msg, 0, len)];
+            sshs[channel]._decoder.GetChars(msg, 0, len, chars, 0);
+            var text = new string(chars);
             if (sshs[channel].Interactive)
             {
                 bool bEnd = false;
-                var r = sshs[channel].Enc.GetString(msg).TrimEnd(' ');
+                var r = text.TrimEnd(' ');
                 if (r.Length >= sshs[channel].EndSign.Length)
                 {
                     for (var i = 0 - sshs[channel].EndSign.Length; i < 0; i++)
@@ -87,7 +93,7 @@ public class SSH
                     sshs[channel].ReleaseOne();
                 }
             }
-            sshs[channel].Message += sshs[channel].Enc.GetString(msg);
+            sshs[channel].Message += text;
         }
         return len;
     }
@@ -145,6 +151,7 @@ public class SSH
         {
             this.Enc = System.Text.Encoding.GetEncoding(65001);
         }
+        this._decoder = this.Enc.GetDecoder();
 
         this.session = SSHLib.ssh_new();
         if (this.session == IntPtr.Zero)
