@@ -124,9 +124,9 @@ namespace GARBEMEX.Service.SSH
 
             // 送信する順序に項目をソート（番号順）
             var orderList = script.Scripts.OrderBy(s => s.Order).ToList();
-            // OrderBy followed by ToList never returns null, so this branch always runs; an empty
-            // script list throws at ElementAt(0) instead.
-            if (orderList != null)
+            // An empty script list skips this branch, because ElementAt(0) needs at least one
+            // line; the channel and session are still released below.
+            if (orderList.Count > 0)
             {
                 TaskManager.ConvertParameter(orderList, param);
 
