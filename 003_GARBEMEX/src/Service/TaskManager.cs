@@ -170,14 +170,9 @@ namespace GARBEMEX.Service
                     }
                     catch
                     {
-                        // The shutdown program still runs here, even though the tasks could not be
-                        // read.
-                        Task? triggerTask = Task.Run(shutdownProcess);
-                        if (triggerTask != null)
-                        {
-                            triggerTask.Wait();
-                        }
-                        return;
+                        // The shutdown program still runs alone below, after the lock is released,
+                        // even though the tasks could not be read.
+                        taskdata = null;
                     }
                 }
             }
