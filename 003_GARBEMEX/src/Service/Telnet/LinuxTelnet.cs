@@ -242,16 +242,22 @@ namespace GARBEMEX.Service.Telnet
                     ret = AppError.ConnectionError;
                 }
             }
-            // IsRunning is cleared before the stream closes so that the read thread stops. Join
-            // waits for that thread before the handle is removed from Clients.
-            IsRunning = false;
-            TelnetLib.telnet_free(TelnetHandle);
-            Stream.Close();
-            Client.Close();
-            readThread.Join();
-            lock (ClientsLock)
+            finally
             {
-                Clients.Remove(TelnetHandle);
+                // IsRunning is cleared before the stream closes so that the read thread stops. Join
+                // waits for that thread before the handle is freed and removed from Clients.
+                IsRunning = false;
+                Stream.Close();
+                Client.Close();
+                if (readThread.IsAlive)
+                {
+                    readThread.Join();
+                }
+                lock (ClientsLock)
+                {
+                    TelnetLib.telnet_free(TelnetHandle);
+                    Clients.Remove(TelnetHandle);
+                }
             }
 
             return ret;
