@@ -102,53 +102,56 @@ public class Telnet
         {
             bf[i] = *(buffer + i);
         }
-        if (Clients[telnet].IsLogin == true)
+        lock (ClientsLock)
         {
-            string data = Encoding.UTF8.GetString(bf);
-            if (data.TrimEnd().EndsWith(Clients[telnet].LoginPrompt))
+            if (Clients[telnet].IsLogin == true)
             {
-                string[] datas = data.Split('\n');
-                var lastData = datas.Last();
-                Clients[telnet].LoginPrompt = lastData;
-                Clients[telnet].ReleaseOne();
-                Clients[telnet].IsLogin = false;
-                Clients[telnet].IsPassword = true;
-                Clients[telnet].Message += data;
-            }
-        }
-        else if (Clients[telnet].IsPassword == true)
-        {
-            string data = Encoding.UTF8.GetString(bf);
-            if (data.TrimEnd().EndsWith(Clients[telnet].PasswordPrompt))
-            {
-                Clients[telnet].ReleaseOne();
-                Clients[telnet].IsPassword = false;
-                Clients[telnet].Message += data + System.Environment.NewLine;
-            }
-        }
-        else
-        {
-            Clients[telnet].Message += Clients[telnet].Enc.GetString(bf);
-            if (Clients[telnet].IsLoginSuccess == false)
-            {
-                if (Clients[telnet].Message.TrimEnd(' ').EndsWith(Clients[telnet].EndSign))
+                string data = Encoding.UTF8.GetString(bf);
+                if (data.TrimEnd().EndsWith(Clients[telnet].LoginPrompt))
                 {
-                    Clients[telnet].IsLoginSuccess = true;
+                    string[] datas = data.Split('\n');
+                    var lastData = datas.Last();
+                    Clients[telnet].LoginPrompt = lastData;
                     Clients[telnet].ReleaseOne();
+                    Clients[telnet].IsLogin = false;
+                    Clients[telnet].IsPassword = true;
+                    Clients[telnet].Message += data;
                 }
-                else
+            }
+            else if (Clients[telnet].IsPassword == true)
+            {
+                string data = Encoding.UTF8.GetString(bf);
+                if (data.TrimEnd().EndsWith(Clients[telnet].PasswordPrompt))
                 {
-                    if (Clients[telnet].Message.EndsWith(Clients[telnet].LoginPrompt))
-                    {
-                        Clients[telnet].ReleaseOne();
-                    }
+                    Clients[telnet].ReleaseOne();
+                    Clients[telnet].IsPassword = false;
+                    Clients[telnet].Message += data + System.Environment.NewLine;
                 }
             }
             else
             {
-                if (Clients[telnet].Message.TrimEnd(' ').EndsWith(Clients[telnet].EndSign))
+                Clients[telnet].Message += Clients[telnet].Enc.GetString(bf);
+                if (Clients[telnet].IsLoginSuccess == false)
                 {
-                    Clients[telnet].ReleaseOne();
+                    if (Clients[telnet].Message.TrimEnd(' ').EndsWith(Clients[telnet].EndSign))
+                    {
+                        Clients[telnet].IsLoginSuccess = true;
+                        Clients[telnet].ReleaseOne();
+                    }
+                    else
+                    {
+                        if (Clients[telnet].Message.EndsWith(Clients[telnet].LoginPrompt))
+                        {
+                            Clients[telnet].ReleaseOne();
+                        }
+                    }
+                }
+                else
+                {
+                    if (Clients[telnet].Message.TrimEnd(' ').EndsWith(Clients[telnet].EndSign))
+                    {
+                        Clients[telnet].ReleaseOne();
+                    }
                 }
             }
         }
@@ -162,7 +165,10 @@ public class Telnet
         {
             bf[i] = *(buffer + i);
         }
-        Clients[telnet].Stream.Write(bf, 0, bf.Length);
+        lock (ClientsLock)
+        {
+            Clients[telnet].Stream.Write(bf, 0, bf.Length);
+        }
     }
     #endregion
 }
@@ -367,15 +373,20 @@ public class WinTelnet : Telnet
                 err1 = AppError.ConnectionError;
             }
         }
-
-        this.IsRunning = false;
-        TelnetLib.telnet_free(this.TelnetHandle);
-        this.Stream.Close();
-        this.Client.Close();
-        telnetThread.Join();
-        lock (ClientsLock)
+        finally
         {
-            Clients.Remove(this.TelnetHandle);
+            this.IsRunning = false;
+            this.Stream.Close();
+            this.Client.Close();
+            if (telnetThread.IsAlive)
+            {
+                telnetThread.Join();
+            }
+            TelnetLib.telnet_free(this.TelnetHandle);
+            lock (ClientsLock)
+            {
+                Clients.Remove(this.TelnetHandle);
+            }
         }
 
         return err1;
