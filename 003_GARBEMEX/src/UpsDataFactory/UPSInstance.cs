@@ -416,7 +416,10 @@ namespace GARBEMEX.UpsDataFactory
         /// <param name="instance">Instance of UPS.</param>
         private static void addInstance(ref UPSInstance instance)
         {
-            _UPSList[instance._UPSHandle] = instance;
+            lock (_listLock)
+            {
+                _UPSList[instance._UPSHandle] = instance;
+            }
             string conType = instance.ConnectionType;
             if (OmronUPSApi.GetSerialNumber(instance._UPSHandle, out string serial) == 0)
             {
@@ -690,7 +693,10 @@ namespace GARBEMEX.UpsDataFactory
                     {
                         ApplicationLogger.OutputEventLog(CommonDefine.Localizer[Localization.LocalizationDefine[Word.ConnectionError]], EventLogEntryType.Warning, 2010);
                     }
-                    _UPSList.Remove(handle);
+                    lock (_listLock)
+                    {
+                        _UPSList.Remove(handle);
+                    }
                     PowerAttendant.Models.UPSRedundant.Instances[index] = null;
                 }
             }
