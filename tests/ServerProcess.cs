@@ -20,6 +20,8 @@ public sealed class ServerProcess : IDisposable
     public string Folder { get; } = Directory.CreateTempSubdirectory("garbemex").FullName;
     public string Url { get; }
     public HttpClient Client { get; }
+    /// <summary>The server's error output, where the UPS stand-in prints the stop requests it gets.</summary>
+    public System.Collections.Concurrent.ConcurrentQueue<string> ErrorLines { get; } = new();
     private readonly Process _process;
 
     public ServerProcess()
@@ -46,7 +48,7 @@ public sealed class ServerProcess : IDisposable
         info.Environment["COMMONSTUB_RECORD"] = Path.Combine(Folder, "OSRequests.log");
         _process = Process.Start(info);
         _process.OutputDataReceived += (_, _) => { };
-        _process.ErrorDataReceived += (_, _) => { };
+        _process.ErrorDataReceived += (_, e) => ErrorLines.Enqueue(e.Data ?? "");
         _process.BeginOutputReadLine();
         _process.BeginErrorReadLine();
         Client = new HttpClient(new HttpClientHandler { UseCookies = true, AllowAutoRedirect = true }) { BaseAddress = new Uri(Url) };

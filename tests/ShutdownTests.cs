@@ -82,4 +82,24 @@ public class ImmediateShutdownTests : IClassFixture<ServerProcess>
         await Task.Delay(1000);
         Assert.Single(await _server.OSRequestsAsync(0));
     }
+
+    [Fact]
+    public async Task AManualShutdownCancelledByThePowerRecoveryLeavesTheNextPowerFailureItsNormalUpsStop()
+    {
+        // On a server of its own: a shutdown runs to its end.
+        using var server = new ServerProcess();
+        await PowerFailureTests.SetUpPowerFailureAsync(server);
+        Assert.Equal(0, await server.PostFormAsync("/Shutdown/ShutdownImmediately", ("waitTime", "60")));
+        server.Mains(false);
+        await Task.Delay(2500);
+        server.Mains(true);
+        await Task.Delay(3000);
+
+        server.Mains(false);
+        Assert.Single(await server.OSRequestsAsync(30));
+        await Task.Delay(2000);
+
+        Assert.Contains(server.ErrorLines, line => line.StartsWith("[upsstub] Shutdown "));
+        Assert.DoesNotContain(server.ErrorLines, line => line.StartsWith("[upsstub] ShutdownManualReboot "));
+    }
 }

@@ -585,6 +585,7 @@ namespace GARBEMEX
                         // hide=true abandons the countdown: the delay flag and IsShutdowning are
                         // cleared so a new power failure can start a fresh delay.
                         _delayStarted = false;
+                        _UPSManualShutdown = false;
                         CommonDefine.RoleManagerInstance.IsShutdowning = false;
                         _stopWatch.Stop();
                         _elapsedTime -= _stopWatch.Elapsed;
