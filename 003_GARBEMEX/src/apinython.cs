@@ -28,8 +28,8 @@ public struct ssh_channel_callbacks_struct
     /// userdata) and returning an int; the target must be a static method, since a managed delegate
     /// cannot go in this slot.
     /// </summary>
-    public unsafe delegate*<IntPtr, IntPtr, byte*, int, int, IntPtr, int> channel_data_function;
-    public unsafe delegate*<IntPtr, IntPtr, IntPtr, void> channel_eof_function;
+    public unsafe delegate* unmanaged<IntPtr, IntPtr, byte*, int, int, IntPtr, int> channel_data_function;
+    public unsafe delegate* unmanaged<IntPtr, IntPtr, IntPtr, void> channel_eof_function;
     /// <summary>
     /// Slots without a handler stay IntPtr; leaving one as IntPtr.Zero leaves that callback unset.
     /// </summary>

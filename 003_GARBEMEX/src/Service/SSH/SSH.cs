@@ -48,6 +48,7 @@ public class SSH
 
     // コールバック関数
     // SSHのチャンネルからメッセージを受け取る
+    [UnmanagedCallersOnly]
     public unsafe static int channel_data_callback(
         IntPtr session,
         IntPtr channel,
@@ -98,6 +99,7 @@ public class SSH
         return len;
     }
     // SSHチャンネルのEoFを受け取る
+    [UnmanagedCallersOnly]
     public unsafe static void channel_eof_callback(
         System.IntPtr session,
         System.IntPtr channel,
