@@ -221,7 +221,7 @@ namespace GARBEMEX.Controllers
                             IsDataWord = false
                         }
                     ],
-                    UserName = Request.Cookies[COOKIE_USERNAME] == null ? string.Empty : Request.Cookies[COOKIE_USERNAME]
+                    UserName = PrivilegeController.GetLogin(_accessor)
                 });
 
                 return Json(res);
@@ -302,7 +302,7 @@ namespace GARBEMEX.Controllers
                                 IsContentWord = true,
                                 Type = Word.Change,
                                 Datas = datas,
-                                UserName = Request.Cookies[COOKIE_USERNAME] == null ? string.Empty : Request.Cookies[COOKIE_USERNAME]
+                                UserName = PrivilegeController.GetLogin(_accessor)
                             });
                         }
                         catch (DbUpdateException)
