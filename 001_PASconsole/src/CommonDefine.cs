@@ -1271,11 +1271,10 @@ static class CommonDefine
     {
         try
         {
-            // Blocks on the task with Wait; a failure surfaces as AggregateException, which this
-            // catch does not match. Only the HttpRequestException from EnsureSuccessStatusCode is
-            // handled here.
+            // Blocks on the task; a failed request throws its own HttpRequestException, which is
+            // handled here like the one from EnsureSuccessStatusCode.
             Task<HttpResponseMessage> responseTask = Program.client.GetAsync(path);
-            responseTask.Wait();
+            responseTask.GetAwaiter().GetResult();
             var response = responseTask.Result;    
             response.EnsureSuccessStatusCode();
             return response;
@@ -1313,7 +1312,7 @@ static class CommonDefine
         try
         {
             Task<HttpResponseMessage> responseTask = Program.client.GetAsync(path);
-            responseTask.Wait();
+            responseTask.GetAwaiter().GetResult();
             var response = responseTask.Result;    
             response.EnsureSuccessStatusCode();
             return response;
@@ -1346,7 +1345,7 @@ static class CommonDefine
         try
         {
             Task<HttpResponseMessage> responseTask = Program.client.PostAsync(path, form);
-            responseTask.Wait();
+            responseTask.GetAwaiter().GetResult();
             var response = responseTask.Result;    
             response.EnsureSuccessStatusCode();
             return response;
