@@ -60,11 +60,13 @@ public sealed class SmartTaskTests : IClassFixture<ServerProcess>, IDisposable
         setting.Targets[0].NewLine = (int)NewLineCode.LF;
         setting.Targets.AddRange([Remote(2, ConnectionType.SSH2, _sshPort), Remote(3, ConnectionType.Telnet, _telnetPort)]);
         var tasks = new[] { ("here", Environment.UserName == "root" ? "# " : "$ "), ("ssh", "$"), ("telnet", "$") };
+        // Output longer than one block of the encrypted script log, in characters of three bytes each.
+        var text = string.Concat(Enumerable.Repeat("停電", 150));
         for (var id = 1; id <= tasks.Length; id++)
         {
             var (name, prompt) = tasks[id - 1];
             setting.Scripts.Add(new Script { ScriptId = id, ScriptName = name, EndPrompt = prompt });
-            setting.ScriptInfos.Add(new ScriptInfo { ScriptInfoId = id, ScriptId = id, Content = $"echo {name}-ran | tr a-z A-Z", Prompt = prompt });
+            setting.ScriptInfos.Add(new ScriptInfo { ScriptInfoId = id, ScriptId = id, Content = $"echo {name}-ran {text} | tr a-z A-Z", Prompt = prompt });
             setting.SmartTaskDatas.Add(new SmartTaskData { TaskId = id, Name = name + " task", Timeout = 20, TriggerId = (int)TriggerType.AcFail, ScriptId = id, TargetId = id, UserId = 1 });
         }
         var file = new MultipartFormDataContent { { new ByteArrayContent(aes.EncryptCbc(JsonSerializer.SerializeToUtf8Bytes(setting), aes.IV)), "file", "Config.conf" } };
@@ -84,7 +86,7 @@ public sealed class SmartTaskTests : IClassFixture<ServerProcess>, IDisposable
             var row = Regex.Match(log, $"<td>{name} task</td>.*?</tr>", RegexOptions.Singleline).Value;
             Assert.Contains("<td>Success</td>", row);
             var script = WebUtility.HtmlDecode(Regex.Match(row, "href=\"([^\"]+)\"").Groups[1].Value);
-            Assert.Contains($"{name.ToUpper()}-RAN", await _server.Client.GetStringAsync(script));
+            Assert.Contains($"{name.ToUpper()}-RAN {text}", await _server.Client.GetStringAsync(script));
         }
     }
 }

@@ -427,7 +427,7 @@ namespace GARBEMEX.Controllers
             {
                 rsa.FromXmlString(Logger.TLPri);
                 byte[] cipher = System.IO.File.ReadAllBytes(path);
-                string content = string.Empty;
+                var content = new List<byte>();
                 // The file is a sequence of RSA blocks, each the size of the key in bytes. A
                 // keySize of 2048 would give 256-byte blocks, so a 768-byte file would decrypt as
                 // 3 blocks.
@@ -438,12 +438,12 @@ namespace GARBEMEX.Controllers
                     // length that is not a whole number of blocks, or a wrong key, makes Decrypt
                     // throw.
                     var deciphered = rsa.Decrypt(cipher.Skip(i).Take(keySize).ToArray(), RSAEncryptionPadding.OaepSHA1);
-                    // Each block is turned into text on its own before joining. This assumes the
-                    // writer split the text so that no UTF-8 character crosses a block boundary.
-                    content += Encoding.UTF8.GetString(deciphered);
+                    // The blocks are joined as bytes, since the writer splits the UTF-8 text
+                    // into 211-byte chunks that a character may cross.
+                    content.AddRange(deciphered);
 
                 }
-                return File(Encoding.UTF8.GetBytes(content), "text/plain", filename);
+                return File(content.ToArray(), "text/plain", filename);
             }
         }
 
