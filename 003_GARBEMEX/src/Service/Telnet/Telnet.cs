@@ -22,6 +22,9 @@ public class Telnet
     // 文字変換オブジェクト
     public System.Text.Encoding Enc { get; set; } = null!;
 
+    // 受信データ変換用のデコーダ（チャンクをまたぐ文字を保持する）
+    System.Text.Decoder? _decoder;
+
     // ログイン状態(改行時)
     public bool IsLogin { get; set; } = false;
 
@@ -130,7 +133,10 @@ public class Telnet
             }
             else
             {
-                Clients[telnet].Message += Clients[telnet].Enc.GetString(bf);
+                var decoder = Clients[telnet]._decoder ??= Clients[telnet].Enc.GetDecoder();
+                var chars = new char[decoder.GetCharCount(bf, 0, bf.Length)];
+                decoder.GetChars(bf, 0, bf.Length, chars, 0);
+                Clients[telnet].Message += new string(chars);
                 if (Clients[telnet].IsLoginSuccess == false)
                 {
                     if (Clients[telnet].Message.TrimEnd(' ').EndsWith(Clients[telnet].EndSign))
