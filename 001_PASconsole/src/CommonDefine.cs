@@ -1274,8 +1274,7 @@ static class CommonDefine
             // Blocks on the task; a failed request throws its own HttpRequestException, which is
             // handled here like the one from EnsureSuccessStatusCode.
             Task<HttpResponseMessage> responseTask = Program.client.GetAsync(path);
-            responseTask.GetAwaiter().GetResult();
-            var response = responseTask.Result;    
+            var response = responseTask.GetAwaiter().GetResult();
             response.EnsureSuccessStatusCode();
             return response;
         }
@@ -1312,8 +1311,7 @@ static class CommonDefine
         try
         {
             Task<HttpResponseMessage> responseTask = Program.client.GetAsync(path);
-            responseTask.GetAwaiter().GetResult();
-            var response = responseTask.Result;    
+            var response = responseTask.GetAwaiter().GetResult();
             response.EnsureSuccessStatusCode();
             return response;
         }
@@ -1345,8 +1343,7 @@ static class CommonDefine
         try
         {
             Task<HttpResponseMessage> responseTask = Program.client.PostAsync(path, form);
-            responseTask.GetAwaiter().GetResult();
-            var response = responseTask.Result;    
+            var response = responseTask.GetAwaiter().GetResult();
             response.EnsureSuccessStatusCode();
             return response;
         }
