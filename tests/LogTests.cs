@@ -1,5 +1,12 @@
 using System.IO.Compression;
 using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using GARBEMEX.Common;
+using GARBEMEX.Models;
+using GARBEMEX.Service.Logger;
+using Microsoft.EntityFrameworkCore;
 
 namespace Tests;
 
@@ -50,6 +57,33 @@ public class LogTests : IClassFixture<ServerProcess>
         var csv = await CsvAsync("/Logger/ExportEventLogCSVFile");
         Assert.Contains("Power Failure: SU0000001", csv);
         Assert.Contains("Power Recovery: SU0000001", csv);
+    }
+
+    /// <summary>
+    /// The history log, newest first, decrypted with its key from the server's database.
+    /// </summary>
+    private List<HistoryLogger> History()
+    {
+        using var db = new MvcGARBEMEXContext(new DbContextOptionsBuilder<MvcGARBEMEXContext>().UseSqlite("Data Source=" + Path.Combine(_server.Folder, "Config")).Options);
+        using var rsa = new RSACryptoServiceProvider();
+        rsa.FromXmlString(db.RSAKeys.Single(k => k.Name == "HistoryLog").Pri);
+        var log = File.ReadAllBytes(Path.Combine(_server.Folder, "bin", "Logs", "HistoryLog"));
+        return JsonSerializer.Deserialize<List<HistoryLogger>>(log.Chunk(256).SelectMany(block => rsa.Decrypt(block, RSAEncryptionPadding.OaepSHA1)).ToArray());
+    }
+
+    [Fact]
+    public async Task HistoryNamesTheSignedInUserNotAUserNameCookie()
+    {
+        await _server.InitializeAndSignInAsync();
+        var request = new HttpRequestMessage(HttpMethod.Post, "/Cooperation/ModifyPrimary") { Content = new FormUrlEncodedContent([KeyValuePair.Create("port", ServerProcess.FreePort().ToString())]) };
+        request.Headers.Add("Cookie", "UserName=x1");
+        await _server.Client.SendAsync(request);
+
+        // The signed-in name is the login ID in Base64.
+        var admin = Convert.ToBase64String(Encoding.UTF8.GetBytes(ServerProcess.LoginId));
+        var history = History();
+        Assert.Equal((Word.CooperationShutdown, admin), (history[0].Category, history[0].UserName));
+        Assert.Equal(admin, history.First(h => h.Type == Word.Login).UserName);
     }
 
     [Fact]

@@ -200,7 +200,7 @@ namespace GARBEMEX.Controllers
                         IsContentWord = true,
                         Type = Word.Change,
                         Datas = datas,
-                        UserName = Request.Cookies[HttpContextString.UserCookie] == null ? string.Empty : Request.Cookies[HttpContextString.UserCookie]
+                        UserName = PrivilegeController.GetLogin(_accessor)
                     });
 
                     // The role is written again after a successful save; on this path it matches
@@ -369,7 +369,7 @@ namespace GARBEMEX.Controllers
                                 IsDataWord = true
                             }
                         },
-                        UserName = Request.Cookies[HttpContextString.UserCookie] == null ? string.Empty : Request.Cookies[HttpContextString.UserCookie]
+                        UserName = PrivilegeController.GetLogin(_accessor)
                     });
 
                     CooperationCommon.LoggingCooperationEvent(Word.PrimaryModeStart, string.Empty, Word.Information);
@@ -467,7 +467,7 @@ namespace GARBEMEX.Controllers
                                 IsDataWord = true
                             }
                         },
-                        UserName = Request.Cookies[HttpContextString.UserCookie] == null ? string.Empty : Request.Cookies[HttpContextString.UserCookie]
+                        UserName = PrivilegeController.GetLogin(_accessor)
                     });
                 }
                 else
@@ -676,7 +676,7 @@ namespace GARBEMEX.Controllers
                         IsContentWord = true,
                         Type = Word.Change,
                         Datas = datas,
-                        UserName = Request.Cookies[HttpContextString.UserCookie] == null ? string.Empty : Request.Cookies[HttpContextString.UserCookie]
+                        UserName = PrivilegeController.GetLogin(_accessor)
                     });
 
                     CommonDefine.RoleManagerInstance.RoleType = set.RoleType;
@@ -846,7 +846,7 @@ namespace GARBEMEX.Controllers
                                 IsDataWord = true
                             }
                         },
-                        UserName = Request.Cookies[HttpContextString.UserCookie] == null ? string.Empty : Request.Cookies[HttpContextString.UserCookie]
+                        UserName = PrivilegeController.GetLogin(_accessor)
                     });
 
                     CooperationCommon.LoggingCooperationEvent(Word.SecondaryModeStart, string.Empty, Word.Information);
@@ -942,7 +942,7 @@ namespace GARBEMEX.Controllers
                                 IsDataWord = true
                             }
                         },
-                        UserName = Request.Cookies[HttpContextString.UserCookie] == null ? string.Empty : Request.Cookies[HttpContextString.UserCookie]
+                        UserName = PrivilegeController.GetLogin(_accessor)
                     });
                 }
                 else
@@ -1301,7 +1301,7 @@ namespace GARBEMEX.Controllers
                         IsContentWord = true,
                         Type = Word.Change,
                         Datas = datas,
-                        UserName = Request.Cookies[HttpContextString.UserCookie] == null ? string.Empty : Request.Cookies[HttpContextString.UserCookie]
+                        UserName = PrivilegeController.GetLogin(_accessor)
                     });
                     CommonDefine.RoleManagerInstance.RoleType = set.RoleType;
                 }
@@ -1475,7 +1475,7 @@ namespace GARBEMEX.Controllers
                                 IsDataWord = true
                             }
                         },
-                        UserName = Request.Cookies[HttpContextString.UserCookie] == null ? string.Empty : Request.Cookies[HttpContextString.UserCookie]
+                        UserName = PrivilegeController.GetLogin(_accessor)
                     });
 
                     CooperationCommon.LoggingCooperationEvent(Word.SNMPModeStart, string.Empty, Word.Information);
@@ -1568,7 +1568,7 @@ namespace GARBEMEX.Controllers
                                 IsDataWord = true
                             }
                         },
-                        UserName = Request.Cookies[HttpContextString.UserCookie] == null ? string.Empty : Request.Cookies[HttpContextString.UserCookie]
+                        UserName = PrivilegeController.GetLogin(_accessor)
                     });
                 }
                 else

@@ -194,7 +194,7 @@ namespace GARBEMEX.Controllers
                         Content = LocalizationDefine[Word.LoginFailedTimeout],
                         IsContentWord = true,
                         Type = Word.Login,
-                        UserName = Request.Cookies[COOKIE_USERNAME] == null ? string.Empty : Request.Cookies[COOKIE_USERNAME]
+                        UserName = string.Empty
                     });
                     return Json(res);
                 }
@@ -263,7 +263,7 @@ namespace GARBEMEX.Controllers
                             Content = LocalizationDefine[Word.LoginFailedAbnormal],
                             IsContentWord = true,
                             Type = Word.Login,
-                            UserName = Request.Cookies[COOKIE_USERNAME] == null ? string.Empty : Request.Cookies[COOKIE_USERNAME]
+                            UserName = Convert.ToBase64String(username)
                         });
                     }
                 }
@@ -284,7 +284,7 @@ namespace GARBEMEX.Controllers
                         Content = LocalizationDefine[Word.LoginFailedUserPassword],
                         IsContentWord = true, 
                         Type = Word.Login,
-                        UserName = Request.Cookies[COOKIE_USERNAME] == null ? string.Empty : Request.Cookies[COOKIE_USERNAME]
+                        UserName = Convert.ToBase64String(username)
                     });
                 }
             }
@@ -311,7 +311,7 @@ namespace GARBEMEX.Controllers
                     Content = LocalizationDefine[Word.Logined],
                     IsContentWord = true,
                     Type = Word.Login,
-                    UserName = Request.Cookies[COOKIE_USERNAME] == null ? string.Empty : Request.Cookies[COOKIE_USERNAME]
+                    UserName = Convert.ToBase64String(username)
                 });
             }
 
@@ -321,6 +321,7 @@ namespace GARBEMEX.Controllers
         [HttpPost]
         public async Task<IActionResult> LogoutAct()
         {
+            string login = GetLogin(_accessor);
             await HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
 
             Logger.LoggingHistory(new HistoryLogger()
@@ -330,7 +331,7 @@ namespace GARBEMEX.Controllers
                 Content = LocalizationDefine[Word.HasLogout],
                 IsContentWord = true,
                 Type = Word.Login,
-                UserName = Request.Cookies[COOKIE_USERNAME] == null ? string.Empty : Request.Cookies[COOKIE_USERNAME]
+                UserName = login
             });
 
             return Ok();
