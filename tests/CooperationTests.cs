@@ -5,12 +5,13 @@ using System.Net.Sockets;
 namespace Tests;
 
 /// <summary>
-/// Two servers side by side, each in its own folder with its own program copy.
+/// Two servers side by side, each in its own folder with its own program copy; the secondary
+/// can hibernate.
 /// </summary>
 public sealed class TwoServers : IDisposable
 {
     public ServerProcess Primary { get; } = new();
-    public ServerProcess Secondary { get; } = new();
+    public ServerProcess Secondary { get; } = new(hibernate: true);
 
     public void Dispose()
     {
@@ -56,6 +57,33 @@ public class CooperationTests : IClassFixture<TwoServers>
     {
         using var zip = new ZipArchive(await server.Client.GetStreamAsync("/Logger/ExportEventLogCSVFile"));
         return string.Concat(zip.Entries.Select(e => new StreamReader(e.Open()).ReadToEnd()));
+    }
+}
+
+/// <summary>
+/// A secondary enabled on its first setup, its settings saved with the enable: it hibernates as
+/// chosen when its primary shuts down.
+/// </summary>
+public class FirstSetupSecondaryTests : IClassFixture<TwoServers>
+{
+    private readonly TwoServers _servers;
+
+    public FirstSetupSecondaryTests(TwoServers servers) => _servers = servers;
+
+    [Fact]
+    public async Task ASecondaryEnabledOnItsFirstSetupTakesTheChosenShutdownMode()
+    {
+        var (primary, secondary) = (_servers.Primary, _servers.Secondary);
+        var port = ServerProcess.FreePort().ToString();
+        await PowerFailureTests.SetUpPowerFailureAsync(primary);
+        Assert.Equal(0, await primary.PostFormAsync("/Cooperation/EnablePrimary", ("port", port), ("confirm", "false"), ("save", "true")));
+        await secondary.InitializeAndSignInAsync("2");
+        Assert.Equal(0, await secondary.PostFormAsync("/Cooperation/EnableSecondary", ("ip", "127.0.0.1"), ("port", port), ("shutdownMode", "1"), ("confirm", "true"), ("save", "false")));
+        await ServerProcess.WaitForAsync(async () => (await CooperationTests.EventLogAsync(secondary)).Contains("Cooperation Secondary Complete"));
+
+        primary.Mains(false);
+
+        Assert.Single(await secondary.OSRequestsAsync(30), line => line.EndsWith("OSHibernate"));
     }
 }
 

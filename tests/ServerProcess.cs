@@ -24,7 +24,14 @@ public sealed class ServerProcess : IDisposable
     public System.Collections.Concurrent.ConcurrentQueue<string> ErrorLines { get; } = new();
     private readonly Process _process;
 
-    public ServerProcess()
+    public ServerProcess() : this(false)
+    {
+    }
+
+    /// <summary>
+    /// A server whose Common stand-in reports hibernation as supported, if asked.
+    /// </summary>
+    internal ServerProcess(bool hibernate)
     {
         Url = $"http://127.0.0.1:{FreePort()}";
         File.WriteAllText(Path.Combine(Folder, "appsettings.json"), "{\"Kestrel\":{\"Endpoints\":{\"Http\":{\"Url\":\"" + Url + "\"}}}}");
@@ -46,6 +53,10 @@ public sealed class ServerProcess : IDisposable
         };
         info.Environment["UPSSTUB_CONTROL"] = Path.Combine(Folder, "UPSStub.ctl");
         info.Environment["COMMONSTUB_RECORD"] = Path.Combine(Folder, "OSRequests.log");
+        if (hibernate)
+        {
+            info.Environment["COMMONSTUB_HIBERNATE"] = "1";
+        }
         _process = Process.Start(info);
         _process.OutputDataReceived += (_, _) => { };
         _process.ErrorDataReceived += (_, e) => ErrorLines.Enqueue(e.Data ?? "");

@@ -795,11 +795,12 @@ namespace GARBEMEX.Controllers
                 if (save)
                 {
                     // The second StartClient argument is false on every path shown; the new client
-                    // gets only the address and port, and the shutdown mode is saved afterwards.
+                    // gets the posted address, port and shutdown mode.
                     CommonDefine.RoleManagerInstance.StartClient(new CooperationSetting
                     {
                         HostAddress = ip,
-                        HostPort = port
+                        HostPort = port,
+                        ClientShutdownMode = (ShutdownData.OSShutdownMode)shutdownMode
                     },
                     false);
 
@@ -1418,15 +1419,15 @@ namespace GARBEMEX.Controllers
 
                 if (save)
                 {
-                    // The client starts with the new address, port, community and delay, packed
-                    // into bytes the same way the database stores them. The shutdown mode is saved
-                    // afterwards by the helper.
+                    // The client starts with the new address, port, community, shutdown mode and
+                    // delay, packed into bytes the same way the database stores them.
                     CommonDefine.RoleManagerInstance.StartSnmpClient(new CooperationSetting
                     {
                         SNMPIPAddress = ip,
                         SNMPPort = port,
                         SNMPCommunity = com,
-                        SnmpDelayTime = BitConverter.GetBytes(delayTime)
+                        SnmpDelayTime = BitConverter.GetBytes(delayTime),
+                        SNMPShutdownMode = (ShutdownData.OSShutdownMode)shutdownMode
                     },
                     false);
 
