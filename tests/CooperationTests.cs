@@ -109,6 +109,26 @@ public class PrimaryPortInUseTests : IClassFixture<ServerProcess>
         await ServerProcess.WaitForAsync(async () => (await CooperationTests.EventLogAsync(_server)).Contains("Port Listen Failed"));
         taken.Stop();
     }
+
+    [Fact]
+    public async Task ATryOfAPortThatIsNoPrimaryAnswersAbnormalData()
+    {
+        var ssh = new TcpListener(IPAddress.Loopback, 0);
+        ssh.Start();
+        _ = Task.Run(async () =>
+        {
+            using var peer = await ssh.AcceptTcpClientAsync();
+            await peer.GetStream().WriteAsync("SSH-2.0-OpenSSH_9.2p1 Debian-2\r\n"u8.ToArray());
+            await Task.Delay(3000);
+        });
+        await _server.InitializeAndSignInAsync();
+
+        var reply = await _server.Client.PostAsync("/Cooperation/TrySecondaryConnect", new FormUrlEncodedContent([
+            KeyValuePair.Create("ip", "127.0.0.1"), KeyValuePair.Create("port", ((IPEndPoint)ssh.LocalEndpoint).Port.ToString())]));
+
+        Assert.Contains("Cooperation Data Abnormal", await reply.Content.ReadAsStringAsync());
+        ssh.Stop();
+    }
 }
 
 /// <summary>

@@ -1050,13 +1050,18 @@ namespace GARBEMEX.Controllers
                     if (stream.Read(responseBytes, 0, CooperationServer.InitialLength) > 0)
                     {
                         string getData = Encoding.ASCII.GetString(responseBytes);
-                        // A reply that differs from TryConnectString leaves res at its default
-                        // values with no message.
+                        // A reply that differs from TryConnectString is abnormal data.
                         if (getData == CooperationServer.TryConnectString)
                         {
                             res.result = 0;
                             res.type = _localizer[LocalizationDefine[Word.Information]];
                             res.message = _localizer[LocalizationDefine[Word.CooperationConnected]] + "<br>" + ip + ":" + port;
+                        }
+                        else
+                        {
+                            res.result = -1;
+                            res.type = _localizer[LocalizationDefine[Word.Error]];
+                            res.message = _localizer[LocalizationDefine[Word.CooperationDataAbnormal]];
                         }
                     }
                     else
