@@ -153,6 +153,20 @@ public class RoleSwitchTests : IClassFixture<ServerProcess>
         await Task.Delay(11000);
         Assert.Contains("UPS-SIM1000", await _server.Client.GetStringAsync("/Header/LayoutHeader"));
     }
+
+    [Fact]
+    public async Task SavingAnotherRoleDisablesTheEnabledPrimaryAndStopsItsHost()
+    {
+        var port = ServerProcess.FreePort();
+        await _server.InitializeAndSignInAsync();
+        Assert.Equal(0, await _server.PostFormAsync("/Cooperation/EnablePrimary", ("port", port.ToString()), ("confirm", "false"), ("save", "true")));
+
+        Assert.Equal(0, await _server.PostFormAsync("/Cooperation/ModifySecondary", ("ip", "127.0.0.1"), ("port", "4010"), ("shutdownMode", "0")));
+
+        Assert.DoesNotContain("id=\"SecondaryEnabletButton\" checked", await _server.Client.GetStringAsync("/Cooperation"));
+        Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", port).Dispose());
+        Assert.Equal(0, await _server.PostFormAsync("/Cooperation/ModifyPrimary", ("port", port.ToString())));
+    }
 }
 
 /// <summary>

@@ -128,21 +128,15 @@ namespace GARBEMEX.Controllers
                     changed = true;
                 }
 
-                // Switching into primary mode first brings up UPS handling: it re-initialises
-                // redundancy if that is running, or else starts the UPS library when redundancy is
-                // off. The secondary and SNMP helpers undo this with FinishRedundancy or
-                // UPSLibFinish when they leave primary mode.
+                // Switching into primary mode disables the role that was enabled; after the save
+                // it brings up UPS handling: it re-initialises redundancy if that is running, or
+                // else starts the UPS library when redundancy is off. The secondary and SNMP
+                // helpers undo this with FinishRedundancy or UPSLibFinish when they leave primary
+                // mode.
+                RoleType oldRole = set.RoleType;
+                bool oldEnabled = set.Enabled;
                 if (set.RoleType != RoleType.Primary)
                 {
-                    if (PowerAttendant.Models.UPSRedundant.IsRedundancyStarted)
-                    {
-                        PowerAttendant.Models.UPSRedundant.InitialRedundancy();
-                    }
-                    else if (!PowerAttendant.Models.UPSRedundant.IsRedundancy)
-                    {
-                        RoleManager.UPSLibInitial(true);
-                    }
-
                     // The before-word defaults to PrimaryMode, but that default is never used
                     // because this branch runs only when the role is not already primary.
                     Word beforeWord = Word.PrimaryMode;
@@ -164,12 +158,7 @@ namespace GARBEMEX.Controllers
                     });
 
                     set.RoleType = RoleType.Primary;
-                    // The running role manager and connected pages learn of the new role before
-                    // SaveChanges; if the save fails, they already show the new role while the
-                    // database still holds the old one.
-                    CommonDefine.RoleManagerInstance.RoleType = RoleType.Primary;
-
-                    MessageHub.RoleChanged(set.RoleType);
+                    set.Enabled = false;
 
                     changed = true;
                 }
@@ -203,9 +192,31 @@ namespace GARBEMEX.Controllers
                         UserName = PrivilegeController.GetLogin(_accessor)
                     });
 
-                    // The role is written again after a successful save; on this path it matches
-                    // the value set above.
+                    // The running role manager and connected pages learn of the new role only after
+                    // a successful save; the role that was enabled stops as DisableSecondary and
+                    // DisableSNMPClient stop it.
                     CommonDefine.RoleManagerInstance.RoleType = set.RoleType;
+                    if (oldRole != set.RoleType)
+                    {
+                        if (oldEnabled && oldRole == RoleType.Secondary)
+                        {
+                            CommonDefine.RoleManagerInstance.StopClient();
+                        }
+                        else if (oldEnabled)
+                        {
+                            CommonDefine.RoleManagerInstance.StopSnmpClient();
+                        }
+                        if (PowerAttendant.Models.UPSRedundant.IsRedundancyStarted)
+                        {
+                            PowerAttendant.Models.UPSRedundant.InitialRedundancy();
+                        }
+                        else if (!PowerAttendant.Models.UPSRedundant.IsRedundancy)
+                        {
+                            RoleManager.UPSLibInitial(true);
+                        }
+
+                        MessageHub.RoleChanged(set.RoleType);
+                    }
                 }
                 catch (DbUpdateException e)
                 {
@@ -612,22 +623,16 @@ namespace GARBEMEX.Controllers
                     changed = true;
                 }
 
-                // Leaving primary mode shuts down the UPS handling that primary mode started,
-                // either by finishing redundancy or by finishing the UPS library.
+                // Leaving a role disables it; after the save, leaving primary mode shuts down the
+                // UPS handling that primary mode started, either by finishing redundancy or by
+                // finishing the UPS library.
+                RoleType oldRole = set.RoleType;
+                bool oldEnabled = set.Enabled;
                 if (set.RoleType != RoleType.Secondary)
                 {
                     Word beforeWord = Word.SecondaryMode;
                     if (set.RoleType == RoleType.Primary)
                     {
-                        if (PowerAttendant.Models.UPSRedundant.IsRedundancyStarted)
-                        {
-                            PowerAttendant.Models.UPSRedundant.FinishRedundancy();
-                        }
-                        else if (!PowerAttendant.Models.UPSRedundant.IsRedundancy)
-                        {
-                            RoleManager.UPSLibFinish(true);
-                        }
-
                         beforeWord = Word.PrimaryMode;
                     }
 
@@ -645,9 +650,7 @@ namespace GARBEMEX.Controllers
                     });
 
                     set.RoleType = RoleType.Secondary;
-                    CommonDefine.RoleManagerInstance.RoleType = RoleType.Secondary;
-
-                    MessageHub.RoleChanged(set.RoleType);
+                    set.Enabled = false;
 
                     changed = true;
                 }
@@ -679,7 +682,33 @@ namespace GARBEMEX.Controllers
                         UserName = PrivilegeController.GetLogin(_accessor)
                     });
 
+                    // The role changes only after a successful save; the role that was enabled
+                    // stops as DisablePrimary and DisableSNMPClient stop it.
                     CommonDefine.RoleManagerInstance.RoleType = set.RoleType;
+                    if (oldRole != set.RoleType)
+                    {
+                        if (oldEnabled && oldRole == RoleType.Primary)
+                        {
+                            CommonDefine.RoleManagerInstance.StopHost();
+                        }
+                        else if (oldEnabled)
+                        {
+                            CommonDefine.RoleManagerInstance.StopSnmpClient();
+                        }
+                        if (oldRole == RoleType.Primary)
+                        {
+                            if (PowerAttendant.Models.UPSRedundant.IsRedundancyStarted)
+                            {
+                                PowerAttendant.Models.UPSRedundant.FinishRedundancy();
+                            }
+                            else if (!PowerAttendant.Models.UPSRedundant.IsRedundancy)
+                            {
+                                RoleManager.UPSLibFinish(true);
+                            }
+                        }
+
+                        MessageHub.RoleChanged(set.RoleType);
+                    }
                 }
                 catch (DbUpdateException e)
                 {
@@ -1243,22 +1272,15 @@ namespace GARBEMEX.Controllers
                     changed = true;
                 }
 
-                // As with secondary mode, leaving primary mode here finishes the UPS redundancy or
-                // UPS library that primary mode started.
+                // As with secondary mode, leaving a role disables it, and after the save leaving
+                // primary mode finishes the UPS redundancy or UPS library that primary mode started.
+                RoleType oldRole = set.RoleType;
+                bool oldEnabled = set.Enabled;
                 if (set.RoleType != RoleType.SNMPClient)
                 {
                     Word beforeWord = Word.SNMPMode;
                     if (set.RoleType == RoleType.Primary)
                     {
-                        if (PowerAttendant.Models.UPSRedundant.IsRedundancyStarted)
-                        {
-                            PowerAttendant.Models.UPSRedundant.FinishRedundancy();
-                        }
-                        else if (!PowerAttendant.Models.UPSRedundant.IsRedundancy)
-                        {
-                            RoleManager.UPSLibFinish(true);
-                        }
-
                         beforeWord = Word.PrimaryMode;
                     }
 
@@ -1276,9 +1298,7 @@ namespace GARBEMEX.Controllers
                     });
 
                     set.RoleType = RoleType.SNMPClient;
-                    CommonDefine.RoleManagerInstance.RoleType = RoleType.SNMPClient;
-
-                    MessageHub.RoleChanged(set.RoleType);
+                    set.Enabled = false;
 
                     changed = true;
                 }
@@ -1310,6 +1330,30 @@ namespace GARBEMEX.Controllers
                         UserName = PrivilegeController.GetLogin(_accessor)
                     });
                     CommonDefine.RoleManagerInstance.RoleType = set.RoleType;
+                    if (oldRole != set.RoleType)
+                    {
+                        if (oldEnabled && oldRole == RoleType.Primary)
+                        {
+                            CommonDefine.RoleManagerInstance.StopHost();
+                        }
+                        else if (oldEnabled)
+                        {
+                            CommonDefine.RoleManagerInstance.StopClient();
+                        }
+                        if (oldRole == RoleType.Primary)
+                        {
+                            if (PowerAttendant.Models.UPSRedundant.IsRedundancyStarted)
+                            {
+                                PowerAttendant.Models.UPSRedundant.FinishRedundancy();
+                            }
+                            else if (!PowerAttendant.Models.UPSRedundant.IsRedundancy)
+                            {
+                                RoleManager.UPSLibFinish(true);
+                            }
+                        }
+
+                        MessageHub.RoleChanged(set.RoleType);
+                    }
                 }
                 catch (DbUpdateException e)
                 {
