@@ -178,15 +178,23 @@ namespace GARBEMEX.Controllers
             if (rc == 0)
             {
                 // _instance is set before the event thread starts. On failure the instance is
-                // deleted by its handle and _instance is cleared.
-                _instance = UPSInstance.NewUPSInstance(ptr, "COM", com);
-                rc = OmronUPSApi.StartEventThreadForCOM(ptr);
-                if (rc != 0)
+                // deleted by its handle, _instance is cleared and the USB fallback is started, as
+                // the instance it replaced is gone.
+                lock (_connectionLock)
                 {
-                    CommonDefine.ConvertUPSErrorCode(rc, err, _localizer);
-                    UPSInstance.DeleteUPSInstance(ptr);
-                    _instance = null;
-                    return Json(err);
+                    _instance = UPSInstance.NewUPSInstance(ptr, "COM", com);
+                    rc = OmronUPSApi.StartEventThreadForCOM(ptr);
+                    if (rc != 0)
+                    {
+                        CommonDefine.ConvertUPSErrorCode(rc, err, _localizer);
+                        UPSInstance.DeleteUPSInstance(ptr);
+                        _instance = null;
+                        Task.Run(() =>
+                        {
+                            FindUSB();
+                        });
+                        return Json(err);
+                    }
                 }
 
                 List<HistoryData> hds = new();
@@ -219,8 +227,11 @@ namespace GARBEMEX.Controllers
                     {
                         // When saving fails the serial instance is deleted and the USB fallback is
                         // started, so the supply stays reachable without a stored serial link.
-                        UPSInstance.DeleteUPSInstance(ptr);
-                        _instance = null;
+                        lock (_connectionLock)
+                        {
+                            UPSInstance.DeleteUPSInstance(ptr);
+                            _instance = null;
+                        }
                         Task.Run(() =>
                         {
                             FindUSB();
@@ -262,11 +273,11 @@ namespace GARBEMEX.Controllers
                 return Json(err);
             }
 
-            // _connectionLock is taken before DbLock, the same order Find uses when it reads under
-            // DbLock and then connects. Reversing it here could deadlock against the retry loop.
-            lock (_connectionLock)
+            // DbLock is taken before _connectionLock, the same order as the cooperation settings,
+            // which hold DbLock and reach FinishCOM. Reversing it here could deadlock against them.
+            lock (MvcGARBEMEXContext.DbLock)
             {
-                lock (MvcGARBEMEXContext.DbLock)
+                lock (_connectionLock)
                 {
                     var con = _context.COMConnections.Where(COM => COM.COMString == com);
                     if ((con != null) && (con.Count() != 0))
