@@ -35,5 +35,20 @@ public class RedundancyTests : IClassFixture<ServerProcess>
         Assert.Equal(3, (await ViewAsync()).Split("Not Connected").Length);
     }
 
+    [Fact]
+    public async Task LeavingRedundancyStopsTheRunningGroup()
+    {
+        await _server.InitializeAndSignInAsync();
+        File.WriteAllText(Path.Combine(_server.Folder, "UPSStub.ctl"), "mains=on\nunits=2\n");
+        Assert.Equal(0, await _server.PostFormAsync("/UPSRedundancy/EnableRedundancy", ("enable", "true"), ("forceDisconnect", "true")));
+        Assert.Equal(0, await _server.PostFormAsync("/UPSRedundancy/ModifyRedundancy", ("TotalCount", "2"), ("Threshold", "1"),
+            ("ModelName", "UPS-SIM1000"), ("Serials", "SU0000001"), ("COMs", "USB"), ("Serials", "SU0000002"), ("COMs", "USB")));
+        Assert.Equal(0, await _server.PostFormAsync("/UPSRedundancy/StartRedundancy"));
+
+        Assert.Equal(0, await _server.PostFormAsync("/UPSRedundancy/EnableRedundancy", ("enable", "false"), ("forceDisconnect", "true")));
+
+        Assert.DoesNotContain("Redundancy Working", await ViewAsync());
+    }
+
     private async Task<string> ViewAsync() => await (await _server.Client.PostAsync("/UPSRedundancy/RedundancyView", null)).Content.ReadAsStringAsync();
 }

@@ -201,6 +201,11 @@ namespace PowerAttendant.Controllers
                 if (record != null)
                 {
                     record.enabled = enable;
+                    // Leaving redundancy stops the group as well.
+                    if (!enable)
+                    {
+                        record.started = false;
+                    }
                     try
                     {
                         _context.SaveChanges();
@@ -246,9 +251,9 @@ namespace PowerAttendant.Controllers
             
             
             // The monitoring library is switched only after a successful save: entering redundancy
-            // finishes the single-unit library, and leaving it starts that library again. Running
-            // this outside the lock keeps the database lock from being held during the library
-            // calls.
+            // finishes the single-unit library, and leaving it stops a running group before it
+            // starts that library again. Running this outside the lock keeps the database lock
+            // from being held during the library calls.
             if (Result.result == 0)
             {
                 if (enable)
@@ -257,6 +262,11 @@ namespace PowerAttendant.Controllers
                 }
                 else
                 {
+                    if (UPSRedundant.IsRedundancyStarted)
+                    {
+                        UPSRedundant.FinishRedundancy();
+                        UPSRedundant.IsRedundancyStarted = false;
+                    }
                     RoleManager.UPSLibInitial(true);
                 }
             }
