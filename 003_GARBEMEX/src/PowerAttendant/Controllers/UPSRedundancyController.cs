@@ -275,8 +275,9 @@ namespace PowerAttendant.Controllers
         }
         /// <summary>
         /// Saves the redundant group's configuration. Each field that differs is copied onto the
-        /// stored row and, where it has a static mirror, onto UPSRedundant's globals. History
-        /// entries are collected and written only once the save succeeds.
+        /// stored row and, once the save succeeds, where it has a static mirror, onto
+        /// UPSRedundant's globals. History entries are collected and written only once the save
+        /// succeeds.
         /// </summary>
         [HttpPost]
         [Authorize]
@@ -306,7 +307,6 @@ namespace PowerAttendant.Controllers
                     {
                         modify = true;
                         record.Threshold = configuration.Threshold;
-                        UPSRedundant.GlobalThreshold = configuration.Threshold;
 
                         string tmp = string.Empty;
                         // Example of the history text: a threshold of 2 becomes "2", then the
@@ -333,26 +333,22 @@ namespace PowerAttendant.Controllers
                     {
                         COMsSerials = true;
                         record.COMs = configuration.COMs;
-                        UPSRedundant.GlobalCOMs = configuration.COMs;
                     }
                     else if (!record.COMs.SequenceEqual(configuration.COMs))
                     {
                         COMsSerials = true;
                         record.COMs = configuration.COMs;
-                        UPSRedundant.GlobalCOMs = configuration.COMs;
                     }
 
                     if (record.Serials.Count != configuration.Serials.Count)
                     {
                         COMsSerials = true;
                         record.Serials = configuration.Serials;
-                        UPSRedundant.GlobalSerials = configuration.Serials;
                     }
                     else if (!record.Serials.SequenceEqual(configuration.Serials))
                     {
                         COMsSerials = true;
                         record.Serials = configuration.Serials;
-                        UPSRedundant.GlobalSerials = configuration.Serials;
                     }
 
                     if (COMsSerials)
@@ -397,8 +393,6 @@ namespace PowerAttendant.Controllers
                             IsDataWord = false
                         });
                         record.ModelName = configuration.ModelName;
-
-                        UPSRedundant.GlobalModelName = configuration.ModelName;
                     }
                     // 主UPS 
                     // 如果原本沒有設定序號，聯機中又不改的話就會崩，所以...
@@ -422,9 +416,13 @@ namespace PowerAttendant.Controllers
                         {
                             _context.SaveChanges();
 
-                            // The static lead serial is updated only after the save succeeds, so
-                            // it matches the stored row.
+                            // The static lead serial and group values are updated only after the
+                            // save succeeds, so they match the stored row.
                             UPSRedundant.MainUPSSerial = record.ActiveUPSSerial;
+                            UPSRedundant.GlobalThreshold = record.Threshold;
+                            UPSRedundant.GlobalCOMs = record.COMs;
+                            UPSRedundant.GlobalSerials = record.Serials;
+                            UPSRedundant.GlobalModelName = record.ModelName;
                             Result.type = _localizer[LocalizationDefine[Word.Information]];
                             Result.message = CommonDefine.MakeSentenceFor_IsUpdated<UpsControlController>(Word.RedundantConfigurationSetting, string.Empty, _localizer);
                             
@@ -653,12 +651,11 @@ namespace PowerAttendant.Controllers
                     if (record.Serials.Contains(Serial))
                     {
                         record.ActiveUPSSerial = Serial;
-                        // The static lead serial is assigned before SaveChanges, so it is already
-                        // changed even when the save throws.
-                        UPSRedundant.MainUPSSerial = Serial;
                         try
                         {
                             _context.SaveChanges();
+                            // The static lead serial changes only after the save succeeds.
+                            UPSRedundant.MainUPSSerial = Serial;
 
                             // 如果有變更，記在歷史紀錄
                             Logger.LoggingHistory(new HistoryLogger
