@@ -307,6 +307,11 @@ namespace GARBEMEX.Controllers
 								}
 								else
 								{
+									// Saving after the command means a refused command returns
+									// early with nothing written, and the stored row changes only
+									// after the unit accepted the new state; history follows the save.
+									db.SaveChanges();
+
 									var historyDatas = new List<HistoryData>();
 
 									historyDatas.Add(new HistoryData {
@@ -324,11 +329,6 @@ namespace GARBEMEX.Controllers
 										Datas = historyDatas,
 										UserName = PrivilegeController.GetLogin(this._accessor)
 									});
-
-									// Saving last means a refused command returns early with
-									// nothing written, and the stored row changes only after the
-									// unit accepted the new state.
-									db.SaveChanges();
 								}
 							}
 							catch(InvalidOperationException)
@@ -462,6 +462,8 @@ namespace GARBEMEX.Controllers
 								}
 								else
 								{
+									db.SaveChanges();
+
 									var historyDatas = new List<HistoryData>();
 
 									historyDatas.Add(new HistoryData {
@@ -479,8 +481,6 @@ namespace GARBEMEX.Controllers
 										Datas = historyDatas,
 										UserName = PrivilegeController.GetLogin(this._accessor)
 									});
-
-									db.SaveChanges();
 								}
 							}
 							catch(InvalidOperationException)

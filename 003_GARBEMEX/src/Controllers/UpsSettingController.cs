@@ -309,6 +309,10 @@ namespace GARBEMEX.Controllers
                                 }
                                 else
                                 {
+                                    // The database is saved only after the device accepted the
+                                    // value. If this save throws, the generic catch restores the
+                                    // old delay on the device.
+                                    _context.SaveChanges();
                                     var datas = new List<HistoryData>();
                                     datas.Add(new HistoryData() { DataName = LocalizationDefine[Word.OBD], After = concentB.ToString(), IsDataWord = false });
                                     Logger.LoggingHistory(new HistoryLogger()
@@ -321,10 +325,6 @@ namespace GARBEMEX.Controllers
                                         Datas = datas,
                                         UserName = PrivilegeController.GetLogin(_accessor)
                                     });
-                                    // The database is saved only after the device accepted the
-                                    // value. If this save throws, the generic catch restores the
-                                    // old delay on the device.
-                                    _context.SaveChanges();
                                 }
                             }
                             catch (InvalidOperationException)
@@ -427,6 +427,9 @@ namespace GARBEMEX.Controllers
                                 }
                                 else
                                 {
+                                    // If this save throws, the generic catch writes the previous
+                                    // delay back to the device.
+                                    _context.SaveChanges();
                                     var datas = new List<HistoryData>();
                                     datas.Add(new HistoryData() { DataName = LocalizationDefine[Word.OCD], After = concentC.ToString(), IsDataWord = false });
                                     Logger.LoggingHistory(new HistoryLogger()
@@ -439,9 +442,6 @@ namespace GARBEMEX.Controllers
                                         Datas = datas,
                                         UserName = PrivilegeController.GetLogin(_accessor)
                                     });
-                                    // If this save throws, the generic catch writes the previous
-                                    // delay back to the device.
-                                    _context.SaveChanges();
                                 }
                             }
                             catch (InvalidOperationException)
