@@ -50,5 +50,28 @@ public class RedundancyTests : IClassFixture<ServerProcess>
         Assert.DoesNotContain("Redundancy Working", await ViewAsync());
     }
 
+    [Fact]
+    public async Task AScheduledShutdownThatStopsBothUnitsIsTheOnlyShutdownSequence()
+    {
+        // On a server of its own: the shutdown runs to its end.
+        using var server = new ServerProcess();
+        await PowerFailureTests.SetUpPowerFailureAsync(server);
+        File.WriteAllText(Path.Combine(server.Folder, "UPSStub.ctl"), "mains=on\nunits=2\n");
+        Assert.Equal(0, await server.PostFormAsync("/UPSRedundancy/EnableRedundancy", ("enable", "true"), ("forceDisconnect", "true")));
+        Assert.Equal(0, await server.PostFormAsync("/UPSRedundancy/ModifyRedundancy", ("TotalCount", "2"), ("Threshold", "1"),
+            ("ModelName", "UPS-SIM1000"), ("Serials", "SU0000001"), ("COMs", "USB"), ("Serials", "SU0000002"), ("COMs", "USB")));
+        Assert.Equal(0, await server.PostFormAsync("/UPSRedundancy/StartRedundancy"));
+        await ServerProcess.WaitForAsync(async () => (await (await server.Client.PostAsync("/UPSRedundancy/RedundancyView", null)).Content.ReadAsStringAsync()).Split("Normal Output").Length == 3);
+
+        // OS shutdown and the UPS stopped at once (pattern 0); the mains then go off.
+        Assert.Single(await ScheduleTests.ShutdownSoonAsync(server, true, 0));
+        server.Mains(false);
+        await Task.Delay(10000);
+
+        Assert.Single(await server.OSRequestsAsync(0));
+        Assert.Equal(2, server.ErrorLines.Count(line => line.StartsWith("[upsstub] ShutdownManualReboot ")));
+        Assert.DoesNotContain(server.ErrorLines, line => line.StartsWith("[upsstub] Shutdown "));
+    }
+
     private async Task<string> ViewAsync() => await (await _server.Client.PostAsync("/UPSRedundancy/RedundancyView", null)).Content.ReadAsStringAsync();
 }

@@ -55,13 +55,20 @@ public class ScheduleTests : IClassFixture<ServerProcess>
     public async Task DueScheduleRecordsAnOsShutdownRequest()
     {
         await _server.InitializeAndSignInAsync();
-        // Schedules have minute resolution: the next whole minute, or the one after when it is too near.
+        var requests = await ShutdownSoonAsync(_server, false, 1);
+        Assert.EndsWith(" OSShutdown", Assert.Single(requests));
+    }
+
+    /// <summary>
+    /// A one-off OS shutdown schedule (with or without the UPS stop of this pattern) at the next
+    /// whole minute, or the one after when it is too near; returns the OS requests recorded by then.
+    /// </summary>
+    public static async Task<string[]> ShutdownSoonAsync(ServerProcess server, bool upsStop, int upsStopPattern)
+    {
         var now = DateTime.Now;
         var due = now.AddSeconds(-now.Second).AddMinutes(now.Second > 50 ? 2 : 1);
-
-        Assert.Equal(0, await SendAsync("/Scheduler/CreateSchedule", new { title = "Shutdown soon", startDay = due.ToString("yyyy-MM-dd"), startTime = due.ToString("HH:mm"), pattern = 0, action = 0, upsStop = false, upsStopPattern = 1, duration = 720 }));
-
-        var requests = await _server.OSRequestsAsync((int)(due.AddSeconds(15) - DateTime.Now).TotalSeconds);
-        Assert.EndsWith(" OSShutdown", Assert.Single(requests));
+        var schedule = new { title = "Shutdown soon", startDay = due.ToString("yyyy-MM-dd"), startTime = due.ToString("HH:mm"), pattern = 0, action = 0, upsStop, upsStopPattern, duration = 720 };
+        Assert.Equal(0, (await (await server.Client.PostAsJsonAsync("/Scheduler/CreateSchedule", schedule)).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32());
+        return await server.OSRequestsAsync((int)(due.AddSeconds(15) - DateTime.Now).TotalSeconds);
     }
 }

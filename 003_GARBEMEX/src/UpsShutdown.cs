@@ -499,11 +499,24 @@ namespace GARBEMEX
         }
 
         /// <summary>
-        /// Shuts down every redundant line with no start-flag check, so it can run even while
-        /// another sequence is going.
+        /// Shuts down every redundant line, whatever the shutdown priority; like the other
+        /// sequences it claims _shutdownStarted and warns the linked clients first.
         /// </summary>
         public static void ForceShutdownAllUPSs(ShutdownParameter s)
         {
+            lock (_lock)
+            {
+                if (_shutdownStarted)
+                {
+                    return;
+                }
+                else
+                {
+                    _shutdownStarted = true;
+                }
+            }
+            var roleManager = CommonDefine.RoleManagerInstance;
+            if (roleManager.Enabled) roleManager.SendToAllClient(new CooperationData() { Event = Word.CooperationShutdownMessage });
             foreach (var instance in PowerAttendant.Models.UPSRedundant.Instances)
             {
                 if (instance != null)
