@@ -49,28 +49,23 @@ public sealed class SmartTaskTests : IClassFixture<ServerProcess>, IDisposable
     public async Task APowerFailureRunsTheImportedTasksHereOverSshAndOverTelnet()
     {
         await _server.InitializeAndSignInAsync();
-        using var aes = Aes.Create();
-        using (var db = new MvcGARBEMEXContext(new DbContextOptionsBuilder<MvcGARBEMEXContext>().UseSqlite($"Data Source={Path.Combine(_server.Folder, "Config")}").Options))
-        {
-            (aes.Key, aes.IV) = (db.AesDatas.First().Key, db.AesDatas.First().Iv);
-        }
-        var setting = JsonSerializer.Deserialize<SettingFileController.FullSetting>(aes.DecryptCbc(await _server.Client.GetByteArrayAsync("/SettingFile/ExportSettingFile"), aes.IV));
-        // Target 1 is this machine: its shell prompts "$ " ("# " for root). The remote prompts are matched without the space;
-        // the scripts hold no prompt sign, which the remote echo would show.
-        setting.Targets[0].NewLine = (int)NewLineCode.LF;
-        setting.Targets.AddRange([Remote(2, ConnectionType.SSH2, _sshPort), Remote(3, ConnectionType.Telnet, _telnetPort)]);
         var tasks = new[] { ("here", Environment.UserName == "root" ? "# " : "$ "), ("ssh", "$"), ("telnet", "$") };
         // Output longer than one block of the encrypted script log, in characters of three bytes each.
         var text = string.Concat(Enumerable.Repeat("停電", 150));
-        for (var id = 1; id <= tasks.Length; id++)
+        await ImportAsync(_server, setting =>
         {
-            var (name, prompt) = tasks[id - 1];
-            setting.Scripts.Add(new Script { ScriptId = id, ScriptName = name, EndPrompt = prompt });
-            setting.ScriptInfos.Add(new ScriptInfo { ScriptInfoId = id, ScriptId = id, Content = $"echo {name}-ran {text} | tr a-z A-Z", Prompt = prompt });
-            setting.SmartTaskDatas.Add(new SmartTaskData { TaskId = id, Name = name + " task", Timeout = 20, TriggerId = (int)TriggerType.AcFail, ScriptId = id, TargetId = id, UserId = 1 });
-        }
-        var file = new MultipartFormDataContent { { new ByteArrayContent(aes.EncryptCbc(JsonSerializer.SerializeToUtf8Bytes(setting), aes.IV)), "file", "Config.conf" } };
-        Assert.Equal(0, (await (await _server.Client.PostAsync("/SettingFile/ImportSettingFile", file)).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32());
+            // Target 1 is this machine: its shell prompts "$ " ("# " for root). The remote prompts are matched without the space;
+            // the scripts hold no prompt sign, which the remote echo would show.
+            setting.Targets[0].NewLine = (int)NewLineCode.LF;
+            setting.Targets.AddRange([Remote(2, ConnectionType.SSH2, _sshPort), Remote(3, ConnectionType.Telnet, _telnetPort)]);
+            for (var id = 1; id <= tasks.Length; id++)
+            {
+                var (name, prompt) = tasks[id - 1];
+                setting.Scripts.Add(new Script { ScriptId = id, ScriptName = name, EndPrompt = prompt });
+                setting.ScriptInfos.Add(new ScriptInfo { ScriptInfoId = id, ScriptId = id, Content = $"echo {name}-ran {text} | tr a-z A-Z", Prompt = prompt });
+                setting.SmartTaskDatas.Add(new SmartTaskData { TaskId = id, Name = name + " task", Timeout = 20, TriggerId = (int)TriggerType.AcFail, ScriptId = id, TargetId = id, UserId = 1 });
+            }
+        });
         await _server.WaitForUpsAsync();
 
         _server.Mains(false);
@@ -88,5 +83,38 @@ public sealed class SmartTaskTests : IClassFixture<ServerProcess>, IDisposable
             var script = WebUtility.HtmlDecode(Regex.Match(row, "href=\"([^\"]+)\"").Groups[1].Value);
             Assert.Contains($"{name.ToUpper()}-RAN {text}", await _server.Client.GetStringAsync(script));
         }
+    }
+
+    [Fact]
+    public async Task AShutdownTaskThatThrowsEndsAndTheScheduledOsShutdownGoesOn()
+    {
+        // On a server of its own: the shutdown runs to its end.
+        using var server = new ServerProcess();
+        await server.InitializeAndSignInAsync();
+        // A start delay of more seconds than a wait takes in milliseconds makes the task throw.
+        await ImportAsync(server, setting =>
+        {
+            setting.Scripts.Add(new Script { ScriptId = 1, ScriptName = "late", EndPrompt = "$ " });
+            setting.ScriptInfos.Add(new ScriptInfo { ScriptInfoId = 1, ScriptId = 1, Content = "true", Prompt = "$ " });
+            setting.SmartTaskDatas.Add(new SmartTaskData { TaskId = 1, Name = "late task", Timeout = 20, StartDelay = 3_000_000, TriggerId = (int)TriggerType.Shutdown, ScriptId = 1, TargetId = 1, UserId = 1 });
+        });
+
+        Assert.EndsWith(" OSShutdown", Assert.Single(await ScheduleTests.ShutdownSoonAsync(server, false, 1)));
+    }
+
+    /// <summary>
+    /// The server's settings file, changed as given and imported again, as the settings page does it.
+    /// </summary>
+    private static async Task ImportAsync(ServerProcess server, Action<SettingFileController.FullSetting> change)
+    {
+        using var aes = Aes.Create();
+        using (var db = new MvcGARBEMEXContext(new DbContextOptionsBuilder<MvcGARBEMEXContext>().UseSqlite($"Data Source={Path.Combine(server.Folder, "Config")}").Options))
+        {
+            (aes.Key, aes.IV) = (db.AesDatas.First().Key, db.AesDatas.First().Iv);
+        }
+        var setting = JsonSerializer.Deserialize<SettingFileController.FullSetting>(aes.DecryptCbc(await server.Client.GetByteArrayAsync("/SettingFile/ExportSettingFile"), aes.IV));
+        change(setting);
+        var file = new MultipartFormDataContent { { new ByteArrayContent(aes.EncryptCbc(JsonSerializer.SerializeToUtf8Bytes(setting), aes.IV)), "file", "Config.conf" } };
+        Assert.Equal(0, (await (await server.Client.PostAsync("/SettingFile/ImportSettingFile", file)).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetInt32());
     }
 }

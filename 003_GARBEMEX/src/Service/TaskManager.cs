@@ -235,7 +235,14 @@ namespace GARBEMEX.Service
 
             if (tasklist.Count > 0)
             {
-                Task.WaitAll(tasklist.ToArray());
+                try
+                {
+                    Task.WaitAll(tasklist.ToArray());
+                }
+                catch (AggregateException)
+                {
+                    // A task that threw has ended with its fault; the shutdown goes on.
+                }
             }
         }
 
