@@ -582,7 +582,7 @@ namespace GARBEMEX
         /// <summary>
         /// 停電情報画面上の一時中断にてダイアログを表示します。一時中断ボタンを押下した時に処理します
         /// </summary>
-        /// <param name="hide">"true":一時中断 "false":継続</param>
+        /// <param name="hide">true abandons the countdown; false pauses it for ShutdownContinue</param>
         public static void ShutdownWaitTimeInterrupt(bool hide = true, UPSInstance recovery = null)
         {
             lock (_lock)

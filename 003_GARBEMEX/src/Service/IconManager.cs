@@ -167,14 +167,14 @@ namespace GARBEMEX.Service
                     }
                     if (icon2 != IconEvent.UPSAbnormal)
                     {
-                        // Battery output takes precedence over failures. With a threshold of 1,
-                        // two of three units on battery show the battery icon even if another has
-                        // failed.
-                        if (batteryCount > UPSRedundant.GlobalThreshold)
+                        // Battery output takes precedence over failures. A count shows once it
+                        // reaches the threshold, as the shutdown starts then: with a threshold of
+                        // 1, one unit on battery shows the battery icon even if another has failed.
+                        if (batteryCount >= UPSRedundant.GlobalThreshold)
                         {
                             icon2 = IconEvent.UPSBattery;
                         }
-                        else if (hasFaildCount > UPSRedundant.GlobalThreshold || hasFaildCount + shutdownCount > UPSRedundant.GlobalThreshold)
+                        else if (hasFaildCount >= UPSRedundant.GlobalThreshold || hasFaildCount + shutdownCount >= UPSRedundant.GlobalThreshold)
                         {
                             icon2 = IconEvent.UPSAbnormal;
                         }
@@ -246,7 +246,7 @@ namespace GARBEMEX.Service
                     UpdateIcon();
                     break;
                 case IconEvent.StopCountdown:
-                    UpsShutdown.ShutdownWaitTimeInterrupt();
+                    UpsShutdown.ShutdownWaitTimeInterrupt(false);
                     break;
                 case IconEvent.StartCountdown:
                     UpsShutdown.ShutdownContinue();
