@@ -1148,12 +1148,12 @@ namespace GARBEMEX.UpsDataFactory
                                     }
                                 }
 
-                                // The tray icon returns to normal only when no redundant unit is
-                                // still listed as timed out.
+                                // The tray icon leaves the disconnected state only when no redundant
+                                // unit is still listed as timed out.
                                 if (PowerAttendant.Models.UPSRedundant.TimeoutSerials.Count == 0)
                                 {
                                     iconManager = IconManager.GetInstance();
-                                    iconManager.SendIconEvent(IconManager.IconEvent.UPSNormal, "");
+                                    iconManager.UpdateIcon();
                                 }
                             }
                             else if(!PowerAttendant.Models.UPSRedundant.IsRedundancy)
@@ -1180,16 +1180,7 @@ namespace GARBEMEX.UpsDataFactory
                                     ApplicationLogger.OutputEventLog(CommonDefine.Localizer[Localization.LocalizationDefine[Word.ConnectionEstablished]], EventLogEntryType.Information, 1002);
                                 }
                                 iconManager = IconManager.GetInstance();
-                                // After a reconnection, the icon reflects UPSStatus only; battery
-                                // and EBM flags are not considered on this path.
-                                if (UPSStatus == 0)
-                                {
-                                    iconManager.SendIconEvent(IconManager.IconEvent.UPSNormal, "");
-                                }
-                                else
-                                {
-                                    iconManager.SendIconEvent(IconManager.IconEvent.UPSAbnormal, "");
-                                }                               
+                                iconManager.UpdateIcon();
                             }
                         }
                         // 将非托管内存中的数据转换为托管对象
