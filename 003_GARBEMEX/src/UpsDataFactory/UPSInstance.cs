@@ -537,6 +537,12 @@ namespace GARBEMEX.UpsDataFactory
 
             if (success)
             {
+                // A reconnected unit is no longer timed out either; taken before, not inside,
+                // _reDundancyListLock, which DispatchUPSEvent takes inside _internalLock.
+                lock (_internalLock)
+                {
+                    PowerAttendant.Models.UPSRedundant.TimeoutSerials.Remove(serialNum);
+                }
                 lock (_reDundancyListLock)
                 {
                     instance = new UPSInstance(handle, connectiontype, com);
@@ -895,7 +901,11 @@ namespace GARBEMEX.UpsDataFactory
                     IconManager iconManager = IconManager.GetInstance();
                     iconManager.SendIconEvent(IconManager.IconEvent.Disconnected, "");
 
-                    PowerAttendant.Models.UPSRedundant.TimeoutSerials.Add(PowerAttendant.Models.UPSRedundant.GlobalSerials[index]);
+                    // DispatchUPSEvent reads and removes the list under _internalLock.
+                    lock (_internalLock)
+                    {
+                        PowerAttendant.Models.UPSRedundant.TimeoutSerials.Add(PowerAttendant.Models.UPSRedundant.GlobalSerials[index]);
+                    }
                 }
             }
         }
@@ -3202,16 +3212,19 @@ namespace GARBEMEX.UpsDataFactory
         {
             _isRedundancyOSShutdowning = false;
             _redundancyOSShutdownTrigger = false;
-            foreach (var item in _UPSList.Values)
+            lock (_listLock)
             {
-                item._acFailHappened = false;
-                item.redundancyDelayStarted = false;
-                item.redundancyShutdownStarted = false;
-                if (item._redundancyDelayTimer != null && item._redundancyDelayTimer.Enabled)
+                foreach (var item in _UPSList.Values)
                 {
-                    item._redundancyDelayTimer.Stop();
-                    item._redundancyDelayTimer.Dispose();
-                    item._redundancyDelayTimer = null;
+                    item._acFailHappened = false;
+                    item.redundancyDelayStarted = false;
+                    item.redundancyShutdownStarted = false;
+                    if (item._redundancyDelayTimer != null && item._redundancyDelayTimer.Enabled)
+                    {
+                        item._redundancyDelayTimer.Stop();
+                        item._redundancyDelayTimer.Dispose();
+                        item._redundancyDelayTimer = null;
+                    }
                 }
             }
         }
