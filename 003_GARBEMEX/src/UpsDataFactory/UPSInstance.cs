@@ -2721,6 +2721,9 @@ namespace GARBEMEX.UpsDataFactory
                 //狀況2:剛達到要關機了，但是有UPS還有電 跟 和重開的門檻相反
                 //總共關機
                 //
+                // From now on, a unit whose own delayed stop fires ends the wait for every unit
+                // not yet shut down (ShutdownUPS, case 2) instead of stopping alone.
+                _redundancyOSShutdownTrigger = true;
                 instances.Add(this);
                 UpsShutdown.Shutdown(true, 0, instances);
                 // Set icon.
@@ -2850,6 +2853,7 @@ namespace GARBEMEX.UpsDataFactory
                 //所以他不會關掉顯示icon,在重開機後才在去設定
                 //
                 StopShutdownUPS();
+                _redundancyOSShutdownTrigger = false;
                 UpsShutdown.ShutdownWaitTimeInterrupt(true, this);
                 if (!reconnect)
                 {
