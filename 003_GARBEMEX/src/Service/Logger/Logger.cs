@@ -331,14 +331,14 @@ namespace GARBEMEX.Service.Logger
         /// </summary>
         public static void StartMonitorUPSData()
         {
+            // Read before _dataLock: UPSInstance takes _dataLock while it holds its list lock.
+            UPSInstance? ups = UPSInstance.GetUPSInstance();
             lock (_dataLock)
             {
                 if (_MonitorStart == false)
                 {
                     if (!UPSRedundant.IsRedundancy)
                     {
-                        UPSInstance? ups;
-                        ups = UPSInstance.GetUPSInstance();
                         if (ups == null)
                         {
                             return;
@@ -385,14 +385,14 @@ namespace GARBEMEX.Service.Logger
         /// </summary>
         public static void StartMonitorEBMData()
         {
+            // Read before _ebmLock: UPSInstance takes _ebmLock while it holds its list lock.
+            UPSInstance? ups = UPSInstance.GetUPSInstance();
             lock (_ebmLock)
             {
                 if (_EBMMonitorStart == false)
                 {
                     if (!UPSRedundant.IsRedundancy)
                     {
-                        UPSInstance? ups;
-                        ups = UPSInstance.GetUPSInstance();
                         if (ups == null)
                         {
                             return;
