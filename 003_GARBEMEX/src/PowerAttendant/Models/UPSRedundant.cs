@@ -75,7 +75,11 @@ namespace PowerAttendant.Models
                 if (OmronUPSApi.GetSerialNumber(handle, out string serial) == 0 && GlobalSerials.Contains(serial)
                     && UPSInstance.NewUPSInstanceForRedundant(handle, "COM", serial, com))
                 {
-                    OmronUPSApi.StartEventThreadForCOM(handle);
+                    // A unit whose events can't start is deleted, as the COM connection page does.
+                    if (OmronUPSApi.StartEventThreadForCOM(handle) != 0)
+                    {
+                        UPSInstance.DeleteUPSInstanceForRedundant(handle);
+                    }
                 }
                 else
                 {
