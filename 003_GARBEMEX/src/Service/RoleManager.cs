@@ -733,7 +733,7 @@ namespace GARBEMEX.Service
                                 break;
                         }
                         // AutoReset is false, so each timer fires once. Recurring schedules get
-                        // their next wait when InitialSchedule runs again.
+                        // their next wait from ExecuteSchedule when they fire.
                         System.Timers.Timer timer = new System.Timers.Timer() { AutoReset = false };
                         double sec = difference.TotalMilliseconds;
                         double remain = 0;
@@ -937,6 +937,16 @@ namespace GARBEMEX.Service
                         return;
                     }
                 }
+            }
+            // A weekly or monthly schedule gets its next run armed before this one's action runs.
+            DateTime now = DateTime.Now;
+            if (schedule.Pattern == SchedulePattern.Week)
+            {
+                AddSchedule(id, GetNextWeekDateTime(schedule, ref now) - now);
+            }
+            else if (schedule.Pattern == SchedulePattern.Month)
+            {
+                AddSchedule(id, GetNextMonthDateTime(schedule, now.Year, now.Month) - now);
             }
             roleManager = CommonDefine.RoleManagerInstance;
             switch (schedule.Action) // スケジュールの動作区分
