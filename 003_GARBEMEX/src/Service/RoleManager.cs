@@ -996,7 +996,7 @@ namespace GARBEMEX.Service
                                         {
                                             DateTime = DateTime.Now,
                                             Category = Localization.LocalizationDefine[Word.Schedule],
-                                            Data = schedule.Title,
+                                            Data = msg,
                                             EventMessage = Localization.LocalizationDefine[FunctionTestBySchedule],
                                             EventNum = FunctionTestBySchedule,
                                             Level = Information,
@@ -1008,7 +1008,7 @@ namespace GARBEMEX.Service
                                         {
                                             DateTime = DateTime.Now,
                                             Category = Localization.LocalizationDefine[Word.Schedule],
-                                            Data = schedule.Title,
+                                            Data = msg,
                                             EventMessage = Localization.LocalizationDefine[FunctionTestByScheduleUnsupported],
                                             EventNum = FunctionTestByScheduleUnsupported,
                                             Level = Warning,
@@ -1020,7 +1020,7 @@ namespace GARBEMEX.Service
                                         {
                                             DateTime = DateTime.Now,
                                             Category = Localization.LocalizationDefine[Word.Schedule],
-                                            Data = schedule.Title,
+                                            Data = msg,
                                             EventMessage = Localization.LocalizationDefine[FunctionTestByScheduleFailed],
                                             EventNum = FunctionTestByScheduleFailed,
                                             Level = Warning,
