@@ -42,6 +42,15 @@ public class ScheduleTests : IClassFixture<ServerProcess>
     }
 
     [Fact]
+    public async Task AMonthDayEarlierThanTodayIsMovedOnToNextMonth()
+    {
+        await _server.InitializeAndSignInAsync();
+        var next = DateTime.Today.AddMonths(1);
+        // Day 1 is earlier than today's day on every day but the first.
+        Assert.Equal(0, await SendAsync("/Scheduler/CreateSchedule", new { title = "Monthly test", startDay = new DateTime(next.Year, next.Month, 1).ToString("yyyy-MM-dd"), startTime = "23:30", pattern = 2, monthday = 1, action = 1, upsStop = true, upsStopPattern = 1, duration = 720 }));
+    }
+
+    [Fact]
     public async Task StartDayCannotBeUnticked()
     {
         await _server.InitializeAndSignInAsync();

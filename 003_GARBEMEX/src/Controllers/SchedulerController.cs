@@ -322,13 +322,10 @@ namespace GARBEMEX.Controllers
                         // Monthly schedules are always marked as started. Whether the first run is
                         // valid depends only on today's day of the month.
                         newSchedule.DoStart = true;
-                        // A month day earlier than today is rejected with -3 instead of being
-                        // moved on to next month.
+                        // A month day earlier than today is moved on to next month.
                         if (newSchedule.MonthDay < now.Day)
                         {
-                            result.result = -3;
-                            result.message = _localizer[LocalizationDefine[Word.StartTimeIsNotValid]];
-                            return Json(result);
+                            startAfter = ScheduleManager.GetNextMonthDateTime(newSchedule, now.Year, now.Month) - now;
                         }
                         else if (newSchedule.MonthDay == now.Day)
                         {
