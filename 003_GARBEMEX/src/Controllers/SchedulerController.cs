@@ -351,6 +351,10 @@ namespace GARBEMEX.Controllers
                                 return Json(result);
                             }
                         }
+                        // StartDate keeps the day of the first run, which ModifySchedule and
+                        // InitialSchedule arm while DoStart is set; the start day entry records it.
+                        newSchedule.StartDate = (now + startAfter).Date;
+                        datas[1].After = newSchedule.StartDate.ToString("yyyy/MM/dd");
                     }
                     break;
                 default:
@@ -751,6 +755,13 @@ namespace GARBEMEX.Controllers
                                     datas.Add(new HistoryData { DataName = LocalizationDefine[Word.IfTheDayNotExist293031], Before = LocalizationDefine[group.DoLastDay ? Word.On : Word.Off], After = LocalizationDefine[schedule.doLastDay ? Word.On : Word.Off], IsDataWord = true });
                                     group.DoLastDay = schedule.doLastDay;
                                 }
+                            }
+                            // A started schedule's first run is on its month day, as
+                            // CreateSchedule arms it, and StartDate keeps that day.
+                            if (group.DoStart && group.MonthDay != now.Day)
+                            {
+                                startAfter = ScheduleManager.GetNextMonthDateTime(group, now.Year, group.MonthDay < now.Day ? now.Month : now.Month - 1) - now;
+                                group.StartDate = (now + startAfter).Date;
                             }
                             // For a schedule without DoStart, the next run is recomputed from
                             // today: next month's occurrence if the day has passed, today's start
