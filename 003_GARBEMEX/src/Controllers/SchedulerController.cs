@@ -394,7 +394,7 @@ namespace GARBEMEX.Controllers
                         unitGroup += LocalizationDefine[Word.h] + LocalizationDefine[Word.Split];
                         unitGroup += newSchedule.RestartTime % 60 + LocalizationDefine[Word.Split];
                         unitGroup += LocalizationDefine[Word.m];
-                        datas.Add(new HistoryData { DataName = LocalizationDefine[Word.UPSStopDuration], After = unitGroup, IsUnitGroup = true, IsDataWord = false });
+                        datas.Add(new HistoryData { DataName = LocalizationDefine[Word.UPSStopDuration], After = unitGroup, IsUnitGroup = true, IsDataWord = true });
                     }
                     else
                     {
@@ -855,7 +855,7 @@ namespace GARBEMEX.Controllers
                                 unitGroup += LocalizationDefine[Word.h] + LocalizationDefine[Word.Split];
                                 unitGroup += group.RestartTime % 60 + LocalizationDefine[Word.Split];
                                 unitGroup += LocalizationDefine[Word.m];
-                                datas.Add(new HistoryData { DataName = LocalizationDefine[Word.UPSStopDuration], After = unitGroup, IsUnitGroup = true, IsDataWord = false });
+                                datas.Add(new HistoryData { DataName = LocalizationDefine[Word.UPSStopDuration], After = unitGroup, IsUnitGroup = true, IsDataWord = true });
                             }
                             else
                             {
@@ -910,7 +910,7 @@ namespace GARBEMEX.Controllers
                                 unitGroup += LocalizationDefine[Word.h] + LocalizationDefine[Word.Split];
                                 unitGroup += group.RestartTime % 60 + LocalizationDefine[Word.Split];
                                 unitGroup += LocalizationDefine[Word.m];
-                                datas.Add(new HistoryData { DataName = LocalizationDefine[Word.UPSStopDuration], After = unitGroup, IsUnitGroup = true, IsDataWord = false });
+                                datas.Add(new HistoryData { DataName = LocalizationDefine[Word.UPSStopDuration], After = unitGroup, IsUnitGroup = true, IsDataWord = true });
                             }
                             else
                             {
@@ -957,7 +957,7 @@ namespace GARBEMEX.Controllers
                                 after += LocalizationDefine[Word.h] + LocalizationDefine[Word.Split];
                                 after += group.RestartTime % 60 + LocalizationDefine[Word.Split];
                                 after += LocalizationDefine[Word.m];
-                                datas.Add(new HistoryData { DataName = LocalizationDefine[Word.UPSStopDuration], After = after, IsUnitGroup = true, IsDataWord = false });
+                                datas.Add(new HistoryData { DataName = LocalizationDefine[Word.UPSStopDuration], After = after, IsUnitGroup = true, IsDataWord = true });
                             }
                         }
                         else if (group.UPSStopPattern == ScheduleUPSStopPattern.After)
@@ -985,7 +985,7 @@ namespace GARBEMEX.Controllers
                                 after += LocalizationDefine[Word.h] + LocalizationDefine[Word.Split];
                                 after += schedule.duration % 60 + LocalizationDefine[Word.Split];
                                 after += LocalizationDefine[Word.m];
-                                datas.Add(new HistoryData { DataName = LocalizationDefine[Word.UPSStopDuration], Before = before, After = after, IsUnitGroup = true, IsDataWord = false });
+                                datas.Add(new HistoryData { DataName = LocalizationDefine[Word.UPSStopDuration], Before = before, After = after, IsUnitGroup = true, IsDataWord = true });
                                 group.RestartTime = schedule.duration;
                             }
                         }
