@@ -73,28 +73,36 @@ namespace GARBEMEX.Controllers
             result.type = _localizer[LocalizationDefine[Word.Information]];
             result.message = _localizer[LocalizationDefine[Word.SendOK]];
 
+            // With no receiver posted, nothing is sent, and that is answered as a failed send.
+            if (data.SMTPDataInfos == null)
+            {
+                result.result = -1;
+                result.type = _localizer[LocalizationDefine[Word.Error]];
+                result.message = _localizer[LocalizationDefine[Word.SendNG]];
+                return Json(result);
+            }
             // Each receiver gets its own connection and message, so one bad address or send
             // failure does not stop the others. The loop continues and collects every failing
             // address into the message.
             foreach (SMTPDataInfo item in data.SMTPDataInfos)
             {
-                MimeMessage mail = new MimeMessage();
-                // MailboxAddress.Parse throws on a malformed address. These lines are outside the
-                // try block, so a bad sender or receiver address aborts the request instead of
-                // being reported per receiver.
-                mail.From.Add(MailboxAddress.Parse(data.User));
-                mail.To.Add(MailboxAddress.Parse(item.ReceiverMailAddress));
-                mail.Subject = data.Title;
-                // The body starts with the local send time in the general ("G") format, followed
-                // by the localized test text.
-                string strMailBody = DateTime.Now.ToString("G") + Environment.NewLine + _localizer[LocalizationDefine[Word.SendTestMail]];
-                mail.Body = new TextPart(MimeKit.Text.TextFormat.Plain)
-                {
-                    Text = strMailBody
-                };
-
                 try
                 {
+                    MimeMessage mail = new MimeMessage();
+                    // MailboxAddress.Parse throws on a malformed address. These lines are inside
+                    // the try block, so a bad sender or receiver address is reported per receiver
+                    // like a failed send.
+                    mail.From.Add(MailboxAddress.Parse(data.User));
+                    mail.To.Add(MailboxAddress.Parse(item.ReceiverMailAddress));
+                    mail.Subject = data.Title;
+                    // The body starts with the local send time in the general ("G") format,
+                    // followed by the localized test text.
+                    string strMailBody = DateTime.Now.ToString("G") + Environment.NewLine + _localizer[LocalizationDefine[Word.SendTestMail]];
+                    mail.Body = new TextPart(MimeKit.Text.TextFormat.Plain)
+                    {
+                        Text = strMailBody
+                    };
+
                     using (SmtpClient smtp = new SmtpClient())
                     {
                         // The timeout is in milliseconds, so a connect, authenticate or send step
