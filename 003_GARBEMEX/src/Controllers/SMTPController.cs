@@ -171,10 +171,19 @@ namespace GARBEMEX.Controllers
                     SMTPData umc = _context.SMTPDatas.Include(s => s.SMTPDataInfos).Single(s => s.Id == id);
                     _context.SMTPDatas.Remove(umc);
                     _context.SaveChanges();
+                    // As after CreateSMTPData, mails go out with the remaining settings.
+                    SMTPManager.SMTPDatas = _context.SMTPDatas.Include(s => s.SMTPDataInfos).ToList();
+                    SMTPManager.SendMailByStatusInitial();
                 }
                 catch (Exception e)
                 {
                     Console.WriteLine(e.Message);
+                    return Json(new CommonWebResult
+                    {
+                        result = -1,
+                        type = _localizer[LocalizationDefine[Word.Error]],
+                        message = _localizer[LocalizationDefine[Word.DatabaseError]]
+                    });
                 }
             }
             CommonWebResult result = new CommonWebResult()
