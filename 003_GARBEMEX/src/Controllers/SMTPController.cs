@@ -280,7 +280,7 @@ namespace GARBEMEX.Controllers
                 {
                     try
                     {
-                        Word both = this.convertEventToWord(eve, false);
+                        Word both = this.convertEventToWord(eve, true);
                         str += LocalizationDefine[both] + LocalizationDefine[Word.Split];
                     }
                     catch (ArgumentException)
@@ -294,7 +294,7 @@ namespace GARBEMEX.Controllers
                 {
                     try
                     {
-                        Word both = this.convertEventToWord(eve, false);
+                        Word both = this.convertEventToWord(eve, true);
                         str += LocalizationDefine[both] + LocalizationDefine[Word.Split];
                     }
                     catch (ArgumentException)
@@ -308,7 +308,7 @@ namespace GARBEMEX.Controllers
                 {
                     try
                     {
-                        Word both = this.convertEventToWord(eve, false);
+                        Word both = this.convertEventToWord(eve, true);
                         str += LocalizationDefine[both] + LocalizationDefine[Word.Split];
                     }
                     catch (ArgumentException)
@@ -921,9 +921,8 @@ namespace GARBEMEX.Controllers
                 case Word.BatteryFaultEvent:
                     result = Word.BatteryFault;
                     break;
-                // This is the only case where the ebm flag matters. Every call in this class
-                // passes false, either explicitly or through the default, so it currently always
-                // yields BatteryReplaceWarning.
+                // This is the only case where the ebm flag matters. The EBM event lists pass true,
+                // and the others pass false through the default.
                 case Word.BatteryReplaceWarningEvent:
                     result = ebm ? Word.BatteryReplaceWarningEBM : Word.BatteryReplaceWarning;
                     break;
