@@ -2,6 +2,7 @@ using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using GARBEMEX.Common;
 using GARBEMEX.Models;
 using MimeKit;
@@ -140,5 +141,19 @@ public sealed class MailTests : IClassFixture<ServerProcess>, IDisposable
         var csv = mail.Attachments.OfType<MimePart>().Single();
         Assert.StartsWith("UPSDataLog", csv.FileName);
         Assert.Contains("UPS-SIM1000,SU0000001", new StreamReader(csv.Content.Open()).ReadToEnd());
+    }
+
+    [Fact]
+    public async Task AStoredReceiversNewSendTimeIsSavedAndUsed()
+    {
+        await _server.InitializeAndSignInAsync();
+        (string, string)[] Receiver(string id, DateTime time) => Server("SMTPDataInfos[0].ReceiverId", id, "SMTPDataInfos[0].SMTPDataId", "1", "SMTPDataInfos[0].ReceiverMailAddress", "moved@example.test",
+            "SMTPDataInfos[0].Type", nameof(ReceiverType.Status), "SMTPDataInfos[0].SendMailTime", time.ToString("HH:mm:ss"));
+        Assert.Equal(0, await _server.PostFormAsync("/SMTP/SaveSMTPData", Receiver("0", DateTime.Now.AddHours(3))));
+        var id = Regex.Match(await _server.Client.GetStringAsync("/SMTP/_CreateView"), "data-id=\"(\\d+)\"").Groups[1].Value;
+
+        Assert.Equal(0, await _server.PostFormAsync("/SMTP/SaveSMTPData", Receiver(id, DateTime.Now.AddSeconds(10))));
+
+        Assert.NotNull(await MailToAsync("<moved@example.test>"));
     }
 }

@@ -576,18 +576,42 @@ namespace GARBEMEX.Controllers
                                     });
                                     item2.ReceiverComment = item.ReceiverComment;
                                 }
-                                // Changes to Type and Level set isEachChanged but add no
-                                // HistoryData of their own. For a changed Level, only the Level
-                                // selection path below adds an entry, and it does so only when an
-                                // event field also changed.
+                                // Changes to Type, send time and Level are saved and logged
+                                // like the address and comment.
                                 if (item2.Type != item.Type)
                                 {
                                     isEachChanged = true;
+                                    sendIndividualDatas.Add(new HistoryData()
+                                    {
+                                        DataName = LocalizationDefine[Word.MailType],
+                                        Before = LocalizationDefine[item2.Type == ReceiverType.Status ? Word.Status : Word.Event],
+                                        After = LocalizationDefine[item.Type == ReceiverType.Status ? Word.Status : Word.Event],
+                                        IsDataWord = true
+                                    });
                                     item2.Type = item.Type;
+                                }
+                                if (item2.SendMailTime != item.SendMailTime)
+                                {
+                                    isEachChanged = true;
+                                    sendIndividualDatas.Add(new HistoryData()
+                                    {
+                                        DataName = LocalizationDefine[Word.SendMailTime],
+                                        Before = item2.SendMailTime.ToString("HH:mm:ss"),
+                                        After = item.SendMailTime.ToString("HH:mm:ss"),
+                                        IsDataWord = false
+                                    });
+                                    item2.SendMailTime = item.SendMailTime;
                                 }
                                 if (item2.Level != item.Level)
                                 {
                                     isEachChanged = true;
+                                    sendIndividualDatas.Add(new HistoryData()
+                                    {
+                                        DataName = LocalizationDefine[Word.SMTPCategory],
+                                        Before = LocalizationDefine[item2.Level],
+                                        After = LocalizationDefine[item.Level],
+                                        IsDataWord = true
+                                    });
                                     item2.Level = item.Level;
                                 }
 
@@ -786,13 +810,20 @@ namespace GARBEMEX.Controllers
                 }
 
                 // Removing a receiver from the navigation collection is what deletes it on
-                // SaveChanges. No history entry is written per deleted receiver; the deletion only
-                // sets isEachChanged.
+                // SaveChanges. Each deleted receiver's address goes into one Delete entry of the
+                // receiver list.
+                List<HistoryData> sendDeleteDatas = new List<HistoryData>();
                 if (deleteList.Count > 0)
                 {
                     foreach (SMTPDataInfo item3 in deleteList)
                     {
                         smtpData.SMTPDataInfos.Remove(item3);
+                        sendDeleteDatas.Add(new HistoryData()
+                        {
+                            DataName = LocalizationDefine[Word.MailAccount],
+                            Before = item3.ReceiverMailAddress,
+                            IsDataWord = false
+                        });
                     }
                     isEachChanged = true;
                 }
@@ -811,7 +842,7 @@ namespace GARBEMEX.Controllers
                         // after SaveChanges succeeds. A DbUpdateException skips both and
                         // replaces the success message set above with an error.
                         _context.SaveChanges();
-                        SMTPManager.SMTPDatas = _context.SMTPDatas.ToList();
+                        SMTPManager.SMTPDatas = _context.SMTPDatas.Include(s => s.SMTPDataInfos).ToList();
                         SMTPManager.SendMailByStatusInitial();
 
                         if (isGeneralChanged)
@@ -848,6 +879,19 @@ namespace GARBEMEX.Controllers
                                         UserName = PrivilegeController.GetLogin(this._accessor)
                                     });
                                 }
+                            }
+                            if (sendDeleteDatas.Count > 0)
+                            {
+                                Logger.LoggingHistory(new HistoryLogger
+                                {
+                                    DateTime = DateTime.Now,
+                                    Category = Word.SMTPSetting,
+                                    Content = LocalizationDefine[Word.ReceiverList],
+                                    IsContentWord = true,
+                                    Type = Word.Delete,
+                                    Datas = sendDeleteDatas,
+                                    UserName = PrivilegeController.GetLogin(this._accessor)
+                                });
                             }
                         }
                     }
