@@ -192,6 +192,10 @@ namespace GARBEMEX.Controllers
                     // DbLock hold.
                     lock (MvcGARBEMEXContext.DbLock)
                     {
+                        // The removals are saved before the additions, inside one transaction
+                        // that is committed after the final save, or rolled back when disposed
+                        // uncommitted.
+                        using var transaction = _context.Database.BeginTransaction();
                         // LastDay in the current log settings is kept over the imported value, so
                         // importing never moves the log bookkeeping date.
                         LogSetting? logSettingOrigin = _context.LogSettings.Where(l => l.Id == 1).FirstOrDefault();
@@ -228,15 +232,16 @@ namespace GARBEMEX.Controllers
                         // Mail senders and receivers are replaced only when the file has them. A
                         // file without these sections keeps the current mail setup.
                         if (Setting.SMTPSettings != null)
-                        {
                             _context.SMTPDatas.RemoveRange(_context.SMTPDatas);
-                            _context.SMTPDatas.AddRange(Setting.SMTPSettings);
-                        }
                         if (Setting.SMTPReceivers != null)
-                        {
                             _context.SMTPDataInfos.RemoveRange(_context.SMTPDataInfos);
+                        // Saved with the additions, a removal and an addition with one key would
+                        // become an update, run after the removal of a row it still refers to.
+                        _context.SaveChanges();
+                        if (Setting.SMTPSettings != null)
+                            _context.SMTPDatas.AddRange(Setting.SMTPSettings);
+                        if (Setting.SMTPReceivers != null)
                             _context.SMTPDataInfos.AddRange(Setting.SMTPReceivers);
-                        }
                         _context.Targets.AddRange(Setting.Targets);
                         // This return value is unused; the call only makes import throw unless
                         // exactly one target has TargetId 1. The catch below then reports a format
@@ -319,10 +324,11 @@ namespace GARBEMEX.Controllers
                             // manager.
                             IconManager.GetInstance()._showPopup = othersSetting.ShowPopup = EBMIgnoreErrorSetting.ShowPopup;
                         }
-                        // All removals and additions above are only staged until this call, which
-                        // applies them together. An exception before this point leaves the
-                        // database untouched.
+                        // The additions above are only staged until this call, and the commit
+                        // applies them together with the removals. An exception before the commit
+                        // leaves the database untouched.
                         _context.SaveChanges();
+                        transaction.Commit();
                         Logger.LoggingHistory(new()
                         {
                             DateTime = DateTime.Now,
