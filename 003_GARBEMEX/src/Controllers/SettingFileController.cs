@@ -213,6 +213,7 @@ namespace GARBEMEX.Controllers
                         string.IsNullOrEmpty(t.Name)).FirstOrDefault();
                         Script? script = _context.Scripts.Where(s =>
                         string.IsNullOrEmpty(s.ScriptName)).FirstOrDefault();
+                        List<ScriptInfo> scriptInfos = script == null ? new() : _context.ScriptInfos.Where(i => i.ScriptId == script.ScriptId).ToList();
                         SmartTaskData? smartTaskData_d = Setting.SmartTaskDatas.Where(t =>
                         string.IsNullOrEmpty(t.Name)).FirstOrDefault();
                         Script? script_d = Setting.Scripts.Where(s =>
@@ -266,6 +267,19 @@ namespace GARBEMEX.Controllers
                                 ScriptName = new(script.ScriptName),
                                 EndPrompt = script.EndPrompt,
                             });
+                            // Its lines come along, numbered on from the file's highest line id.
+                            int addScriptInfoId = Setting.ScriptInfos.Count > 0 ? Setting.ScriptInfos.Max(i => i.ScriptInfoId) : 0;
+                            foreach (ScriptInfo info in scriptInfos)
+                            {
+                                Setting.ScriptInfos.Add(new ScriptInfo
+                                {
+                                    ScriptInfoId = ++addScriptInfoId,
+                                    Order = info.Order,
+                                    Content = info.Content,
+                                    Prompt = info.Prompt,
+                                    ScriptId = addScreenSaverScriptId,
+                                });
+                            }
                         }
                         _context.Scripts.AddRange(Setting.Scripts);
                         _context.ScriptInfos.AddRange(Setting.ScriptInfos);
