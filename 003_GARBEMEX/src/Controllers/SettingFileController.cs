@@ -250,7 +250,9 @@ namespace GARBEMEX.Controllers
                         Setting.Targets.Single(t => t.TargetId == 1);
                         _context.Triggers.AddRange(Setting.Triggers);
 
-                        int addScreenSaverScriptId = 0;
+                        // The carried default task below runs the file's default script, if it
+                        // brings one, and otherwise the carried one.
+                        int addScreenSaverScriptId = script_d?.ScriptId ?? 0;
                         // Carries the server's default script, the one with an empty name, into a
                         // file that has none. The new id is one past the file's highest, e.g. ids
                         // 3 and 7 give 8, and 1 when the file has no scripts.
