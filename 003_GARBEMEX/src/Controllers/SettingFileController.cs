@@ -336,15 +336,17 @@ namespace GARBEMEX.Controllers
                         if (othersSetting != null && EBMIgnoreErrorSetting != null)
                         {
                             // ShowPopup is the only field taken from the imported Others settings.
-                            // It is written both to the stored row and to the running icon
-                            // manager.
-                            IconManager.GetInstance()._showPopup = othersSetting.ShowPopup = EBMIgnoreErrorSetting.ShowPopup;
+                            // It is written to the stored row here, and to the running icon
+                            // manager after the save.
+                            othersSetting.ShowPopup = EBMIgnoreErrorSetting.ShowPopup;
                         }
                         // The additions above are only staged until this call, and the commit
                         // applies them together with the removals. An exception before the commit
                         // leaves the database untouched.
                         _context.SaveChanges();
                         transaction.Commit();
+                        if (othersSetting != null && EBMIgnoreErrorSetting != null)
+                            IconManager.GetInstance()._showPopup = othersSetting.ShowPopup;
                         Logger.LoggingHistory(new()
                         {
                             DateTime = DateTime.Now,
