@@ -169,8 +169,15 @@ namespace PAS_console
             try
             {
                 // Awaiting the POST waits until it completes; a 401 prompts login and sends
-                // the request again.
-                (await responseTask).EnsureSuccessStatusCode();
+                // the request again. A refused test shows the server's message and goes back.
+                var response = await responseTask;
+                response.EnsureSuccessStatusCode();
+                string body = await response.Content.ReadAsStringAsync();
+                if (JsonSerializer.Deserialize<CommonWebResult>(body)?.result != 0)
+                {
+                    CommonDefine.CheckCommonWebResult(body);
+                    return Menu.UPSContorl;
+                }
             }
             catch (HttpRequestException ex)
             {
@@ -344,14 +351,17 @@ namespace PAS_console
         }
 
         /// <summary>
-        /// Success here means only an HTTP success status; the body is not read.
+        /// The JSON result in the body decides; only a refused command has a message to show.
         /// </summary>
         async Task<bool> PostBuzzerData(FormUrlEncodedContent formContent, string path)
         {
             var postURL = CommonDefine.UrlOfPA + path;
             using var response = await Program.client.PostAsync(postURL, formContent);
             response.EnsureSuccessStatusCode();
-            return true;
+            string body = await response.Content.ReadAsStringAsync();
+            if (JsonSerializer.Deserialize<CommonWebResult>(body)?.result == 0)
+                return true;
+            return CommonDefine.CheckCommonWebResult(body);
         }
 
         /// <summary>
