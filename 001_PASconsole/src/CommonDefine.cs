@@ -1211,7 +1211,8 @@ static class CommonDefine
     /// Runs a server action and maps the outcome to an int: 1 when the action returns true, 0 when
     /// it returns false or fails. On 401 the user is asked to log in once and the action is
     /// retried; when the login does not return 1, its result is passed back unchanged. Only
-    /// HttpRequestException is caught, so every other exception reaches the caller.
+    /// HttpRequestException and the timeout's TaskCanceledException are caught, so every other
+    /// exception reaches the caller.
     /// </summary>
     public static async Task<int> CommitToServer(PAAction action)
     {
@@ -1220,9 +1221,9 @@ static class CommonDefine
         {
             ret = await action() ? 1 : 0;
         }
-        catch (HttpRequestException e)
+        catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
         {
-            if (e.StatusCode == HttpStatusCode.Unauthorized)
+            if ((e as HttpRequestException)?.StatusCode == HttpStatusCode.Unauthorized)
             {
                 ret = await UserManager.RequestLogin();
 
@@ -1232,7 +1233,7 @@ static class CommonDefine
                     {
                         ret = await action() ? 1 : 0;
                     }
-                    catch (HttpRequestException eLogin)
+                    catch (Exception eLogin) when (eLogin is HttpRequestException || eLogin is TaskCanceledException)
                     {
                         ret = 0;
                         Console.WriteLine(eLogin.Message);
@@ -1278,22 +1279,17 @@ static class CommonDefine
             response.EnsureSuccessStatusCode();
             return response;
         }
-        catch (HttpRequestException e)
+        catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
         {
-            if (e.StatusCode == HttpStatusCode.Unauthorized)
+            if ((e as HttpRequestException)?.StatusCode == HttpStatusCode.Unauthorized)
             {
-                Task<int> loginTask;
-                // Repeats the login prompt until it returns 1; this loop has no other exit, so the
-                // method never returns before a login succeeds.
-                do
-                {
-                    loginTask = UserManager.RequestLogin();
-                    loginTask.Wait();
-                }
-                while (loginTask.Result != 1);
+                // A login that does not return 1 gives null, which the callers take as going
+                // back.
+                if (UserManager.RequestLogin().GetAwaiter().GetResult() != 1)
+                    return null;
 
                 // The retry goes back through this same method, so a second 401 after logging in
-                // starts another login loop instead of failing.
+                // asks for another login instead of failing.
                 return GetAsyncForAuth(path);
             }
             Console.WriteLine(e.Message);
@@ -1315,17 +1311,12 @@ static class CommonDefine
             response.EnsureSuccessStatusCode();
             return response;
         }
-        catch (HttpRequestException e)
+        catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
         {
-            if (e.StatusCode == HttpStatusCode.Unauthorized)
+            if ((e as HttpRequestException)?.StatusCode == HttpStatusCode.Unauthorized)
             {
-                Task<int> loginTask;
-                do
-                {
-                    loginTask = UserManager.RequestLogin();
-                    loginTask.Wait();
-                }
-                while (loginTask.Result != 1);
+                if (UserManager.RequestLogin().GetAwaiter().GetResult() != 1)
+                    return null;
                 logined = true;
                 return GetAsyncForAuth(path);
             }
@@ -1347,17 +1338,12 @@ static class CommonDefine
             response.EnsureSuccessStatusCode();
             return response;
         }
-        catch (HttpRequestException e)
+        catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
         {
-            if (e.StatusCode == HttpStatusCode.Unauthorized)
+            if ((e as HttpRequestException)?.StatusCode == HttpStatusCode.Unauthorized)
             {
-                Task<int> loginTask;
-                do
-                {
-                    loginTask = UserManager.RequestLogin();
-                    loginTask.Wait();
-                }
-                while (loginTask.Result != 1);
+                if (UserManager.RequestLogin().GetAwaiter().GetResult() != 1)
+                    return null;
 
                 return PostAsyncForAuth(path, form);
             }
