@@ -131,7 +131,13 @@ public static class Program
 
             if (!isLogined)
             {
-                if (await UserManager.RequestLogin() != 1)
+                int login = await UserManager.RequestLogin();
+                // A refused password is asked for again.
+                if (login == (int)Menu.Retry)
+                {
+                    continue;
+                }
+                if (login != 1)
                 {
                     break;
                 }
@@ -186,6 +192,7 @@ public static class Program
                 {
                     cancelTokenSource = MenuManager.MainMenuSource;
                     mainMenuTask = Task.Run(() => MenuManager.ShowMenu(entry, mainMenu), cancelTokenSource.Token);
+                    isCanceled = false;
                 }
 
 
