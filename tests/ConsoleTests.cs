@@ -46,12 +46,14 @@ public class ConsoleTests : IClassFixture<ServerProcess>
     }
 
     [Fact]
-    public void AWrongPasswordIsRefusedWithItsMessage()
+    public void AWrongPasswordIsRefusedWithItsMessageAndAskedAgain()
     {
         using var console = new ConsoleSession(_server);
         console.WaitFor("Login Id:");
         console.Send(ServerProcess.LoginId, "Enter", "Wrong-pass1", "Enter");
         console.WaitFor("User Name Or Password Incorrect");
+        console.Send("Enter", ServerProcess.LoginId, "Enter", ServerProcess.Password, "Enter");
+        console.WaitFor("---Main Menu---");
     }
 
     [Fact]
@@ -64,6 +66,18 @@ public class ConsoleTests : IClassFixture<ServerProcess>
         _server.Mains(false);
         console.WaitFor("Battery Output");
         console.WaitFor("Input Voltage: 000.0 V");
+        _server.Mains(true);
+    }
+
+    [Fact]
+    public void AFunctionTestTheUpsRefusesShowsTheServersMessage()
+    {
+        using var console = SignIn();
+        _server.Mains(false);
+        console.Send("9", "Enter");
+        console.WaitFor("2 Function Test");
+        console.Send("2", "Enter");
+        console.WaitFor("Unexpected Error (10)");
         _server.Mains(true);
     }
 
