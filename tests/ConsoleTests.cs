@@ -82,6 +82,25 @@ public class ConsoleTests : IClassFixture<ServerProcess>
     }
 
     [Fact]
+    public async Task AnOutletCommentIsSavedBackAsItWas()
+    {
+        await _server.WaitForUpsAsync();
+        Assert.Equal(0, await _server.PostFormAsync("/ShutDown/SaveThreeConcentMode1Data",
+            ("Id", "1"), ("OsShutdownMode", "0"), ("WaitTime", "90"), ("ConcentATime", "4"), ("ConcentBTime", "5"), ("ConcentCTime", "6"),
+            ("UpsShutdownMode", "0"), ("CloseConcentATiming", "0"), ("CloseConcentBTiming", "0"), ("CloseConcentCTiming", "0"),
+            ("AComments", "サーバ A+B"), ("BComments", ""), ("CComments", ""), ("OsShutdownExpectationTime", "7")));
+        using var console = SignIn();
+        console.Send("2", "Enter", "1", "Enter");
+        console.WaitFor("Delay Time: 90 s");
+        console.Send("2", "Enter", "BSpace", "BSpace", "6", "0", "Enter");
+        console.WaitFor("Delay Time: 60 s");
+        console.Send("s");
+        console.WaitFor("Shutdown Set Is Updated");
+        await _server.InitializeAndSignInAsync();
+        Assert.Contains("value=\"サーバ A+B\"", System.Net.WebUtility.HtmlDecode(await _server.TagAsync("/Shutdown/ShutdownDetails", "AComments")));
+    }
+
+    [Fact]
     public void HelpShowsTheVersionAndTheUps()
     {
         using var console = SignIn();

@@ -89,7 +89,7 @@ namespace PAS_console.ShutdownParameter
                 isThreeConcent = false;
                 singleOutputTime = doc.GetElementbyId("SingleOutputTime").Attributes["value"].Value;
                 m_singleOutputTime = singleOutputTime;
-                singleComments = doc.GetElementbyId("SingleComments").Attributes["value"].Value;
+                singleComments = doc.GetElementbyId("SingleComments").Attributes["value"].DeEntitizeValue;
                 m_singleComments = singleComments;
             }
             else
@@ -109,9 +109,9 @@ namespace PAS_console.ShutdownParameter
                 m_closeConcentBTiming = closeConcentBTiming;
                 m_closeConcentCTiming = closeConcentCTiming;
 
-                AComments = doc.GetElementbyId("AComments").Attributes["value"].Value;
-                BComments = doc.GetElementbyId("BComments").Attributes["value"].Value;
-                CComments = doc.GetElementbyId("CComments").Attributes["value"].Value;
+                AComments = doc.GetElementbyId("AComments").Attributes["value"].DeEntitizeValue;
+                BComments = doc.GetElementbyId("BComments").Attributes["value"].DeEntitizeValue;
+                CComments = doc.GetElementbyId("CComments").Attributes["value"].DeEntitizeValue;
                 m_AComments = AComments;
                 m_BComments = BComments;
                 m_CComments = CComments;
