@@ -328,7 +328,7 @@ namespace PAS_console
                             || ebmLogWeeks != ebmLogWeeks_d || ebmLogInterval != ebmLogInterval_d)
                         {
                             // The prompt offers save-and-leave or leave-without-saving. Either way
-                            // the method returns OptionMenu.
+                            // the method returns OptionMenu, unless the save fails.
                             Menu menuResult = MenuManager.ConfirmSaveWithBack(Menu.SaveAndGoBack, Menu.ForceGoBack);
 
                             if (menuResult == Menu.SaveAndGoBack) 
@@ -350,16 +350,18 @@ namespace PAS_console
 
                                 try
                                 {
-                                     // A failure is only printed. The screen is left even if the
-                                     // save did not reach the server.
-                                     await CommonDefine.CommitToServer(async () => { return await PostLogSettingData(saveLogSettingFormContent, "/Logger/ModifyLogSetting"); } );
+                                     // Only a successful save leaves the screen; on a failure the
+                                     // edits stay on it.
+                                     if (await CommonDefine.CommitToServer(async () => { return await PostLogSettingData(saveLogSettingFormContent, "/Logger/ModifyLogSetting"); } ) == 1)
+                                         return OptionMenu;
                                 }
                                 catch (Exception e)
                                 {
                                     System.Console.WriteLine(e.Message);
                                 }
                                 
-                                return OptionMenu;
+                                goMenu = Menu.LogSetting;
+                                break;
                             }
                             else
                             {
@@ -389,16 +391,18 @@ namespace PAS_console
 
                         try
                         {
-                             // An exception is printed and the method still returns to the log
-                             // menu. The edited values are not kept after that.
-                             await CommonDefine.CommitToServer(async () => { return await PostLogSettingData(formContent, "/Logger/ModifyLogSetting"); } );
+                             // Only a successful save returns to the log menu; on a failure the
+                             // edits stay on the screen.
+                             if (await CommonDefine.CommitToServer(async () => { return await PostLogSettingData(formContent, "/Logger/ModifyLogSetting"); } ) == 1)
+                                 return Menu.Log;
                         }
                         catch (Exception e)
                         {
                             System.Console.WriteLine(e.Message);
                         }
 
-                        return Menu.Log;
+                        goMenu = Menu.LogSetting;
+                        break;
                 }
             }
         }
