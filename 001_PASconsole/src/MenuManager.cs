@@ -294,6 +294,7 @@ namespace PAS_console
                 {
                     case Menu.PrimaryTopMenu:
                         {
+                            NowMenu = Menu.PrimaryTopMenu;
                             Dictionary<string, Menu> menus = new Dictionary<string, Menu>();
                             menus.Add(CommonDefine.g_localizer[LocalizationDefine[Word.UPSMonitor]], Menu.Monitor);
                             menus.Add(CommonDefine.g_localizer[LocalizationDefine[Word.ShutdownSet]], Menu.Shutdown);
@@ -322,6 +323,7 @@ namespace PAS_console
                         }
                     case Menu.SecondaryTopMenu:
                         {
+                            NowMenu = Menu.SecondaryTopMenu;
                             // The secondary role gets a reduced main menu with no monitor,
                             // shutdown, port, UPS setting or UPS control entries.
                             Dictionary<string, Menu> menus = new Dictionary<string, Menu>();
@@ -376,11 +378,12 @@ namespace PAS_console
                             var coopM = new CooperationMenu();
 #pragma warning restore CS0618 // 型またはメンバーが旧形式です
                             menuStatus = await coopM.Show(mainMenu);
-                            // The cooperation menu can change the role, so the returned top menu
+                            // The role can change while the cooperation menu is open, from it or
+                            // from elsewhere, so the top menu on leaving follows CurrentRole and
                             // becomes the new target for "go to main" in later submenus.
                             if (menuStatus == Menu.PrimaryTopMenu || menuStatus == Menu.SecondaryTopMenu)
                             {
-                                mainMenu = menuStatus;
+                                mainMenu = menuStatus = Program.CurrentRole == RoleType.Primary ? Menu.PrimaryTopMenu : Menu.SecondaryTopMenu;
                             }
                             break;
                         }
