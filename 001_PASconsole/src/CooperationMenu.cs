@@ -108,13 +108,13 @@ internal class CooperationMenu
         }
 
         // 各設定値を取得
-        m_hostName = document.GetElementbyId("hostname").InnerText.TrimStart().TrimEnd();
+        m_hostName = HtmlEntity.DeEntitize(document.GetElementbyId("hostname").InnerText).TrimStart().TrimEnd();
         m_hostListenPort = document.GetElementbyId("PrimaryPort").Attributes["value"].Value;
         // These locals hold the values last loaded or successfully saved. The edit menus compare
         // the fields against them to find unsaved changes, so they are updated only after a commit
         // returns 1.
         var lsn_port = m_hostListenPort;
-        m_hostAddress = document.GetElementbyId("SecondaryIPAddress").Attributes["value"]?.Value;
+        m_hostAddress = document.GetElementbyId("SecondaryIPAddress").Attributes["value"]?.DeEntitizeValue;
         var sub_address = m_hostAddress;
         m_hostPort = document.GetElementbyId("SecondaryPort").Attributes["value"].Value;
         var sub_port = m_hostPort;
@@ -133,7 +133,7 @@ internal class CooperationMenu
             m_SNMPPort = document.GetElementbyId("Port").Attributes["placeholder"].Value;
         }
         var snmp_port = m_SNMPPort;
-        m_SNMPCommunity = document.GetElementbyId("Community").Attributes["value"]?.Value;
+        m_SNMPCommunity = document.GetElementbyId("Community").Attributes["value"]?.DeEntitizeValue;
         // Same placeholder fallback as the port: an empty community becomes the page's default
         // text.
         if (string.IsNullOrEmpty(m_SNMPCommunity))
@@ -220,12 +220,13 @@ internal class CooperationMenu
                 #endregion
 
                 #region Primary用
-                // Coming back to the settings screen of the saved role drops any role picked but
-                // not saved, so leaving and returning discards that choice.
+                // Coming back to the settings screen of the saved role drops any role picked or
+                // value edited but not saved, so leaving and returning discards them.
                 case PrimarySettingMenu:
                     if (m_role == RoleType.Primary)
                     {
                         m_changedRole = m_role;
+                        m_hostListenPort = lsn_port;
                     }
                     id = showPrimarySetting((int)goMenu);
                     continue;
@@ -250,8 +251,12 @@ internal class CooperationMenu
                         m_changedRole = m_role = RoleType.Primary;
                         lsn_port = m_hostListenPort;
                         goMenu = Menu.PrimaryTopMenu;
+                        id = PrimarySettingMenu;
                     }
-                    id = PrimarySettingMenu;
+                    else
+                    {
+                        id = (int)SubMenu.PrimaryMenu;
+                    }
                     continue;
                 // On success this leaves Show with goMenu. On failure it goes back to the edit
                 // menu and keeps the user's edits.
@@ -273,6 +278,9 @@ internal class CooperationMenu
                     if (m_role == RoleType.Secondary)
                     {
                         m_changedRole = m_role;
+                        m_hostAddress = sub_address;
+                        m_hostPort = sub_port;
+                        m_clientShutdownMode = sub_cshut_mode;
                     }
                     id = showSecondarySetting((int)goMenu);
                     continue;
@@ -350,6 +358,11 @@ internal class CooperationMenu
                     if (m_role == RoleType.SNMPClient)
                     {
                         m_changedRole = m_role;
+                        m_SNMPIPAddress = snmp_address;
+                        m_SNMPPort = snmp_port;
+                        m_SNMPCommunity = snmp_comm;
+                        m_SnmpDelayTime = snmp_dtime;
+                        m_SNMPShutdownMode = snmp_shut_mode;
                     }
                     id = showSNMPSetting((int)goMenu);
                     continue;
