@@ -29,8 +29,15 @@ namespace PAS_console
 
         AutoResetEvent autoResetEventForMain = new AutoResetEvent(false);
 
-        private PAHub()
+        private PAHub() => Build();
+
+        /// <summary>
+        /// Builds the connection on UrlOfPA and starts it. Called again after the port changes,
+        /// so the connection on the old URL is disposed first.
+        /// </summary>
+        public void Build()
         {
+            _ = hubConnection?.DisposeAsync();
             //ハブコネクションを構築
             hubConnection = new HubConnectionBuilder()
                 .WithUrl(CommonDefine.UrlOfPA + "/MessageHub")

@@ -54,6 +54,9 @@ namespace PAS_console
                             {
                                 //ポート番号を変更
                                 CommonDefine.UrlOfPA = appsettingsString.Kestrel.Endpoints.Http.Url;
+                                // The hub is built again on the new URL, so live values and
+                                // notices keep coming.
+                                PAHub.GetInstance().Build();
                             }
                         }
                         status = Menu.GoBack;
