@@ -250,12 +250,18 @@ namespace PAS_console
         /// </summary>
         private async Task<int> showChangePassword()
         {
+            // Signed out from this menu, there is no user whose old password could be checked, so
+            // the menu goes back.
+            if (String.IsNullOrEmpty(LoginUser))
+            {
+                return (int)Menu.PageDown;
+            }
             Console.Write(CommonDefine.g_localizer[LocalizationDefine[Word.OldPassword]] + CommonDefine.g_localizer[LocalizationDefine[Word.Colon]]);
             var oldPass = CommonDefine.CommonInput(true, CommonDefine.maxLength256, null, true);
             if (!String.IsNullOrEmpty(oldPass))
             {
-                // LoginUser is never empty here because Show only reaches this screen after a
-                // login. A refusal from Login also clears LoginUser.
+                // LoginUser is not empty here, as a signed-out user went back above. A refusal
+                // from Login also clears LoginUser.
                 if (await Login(LoginUser, oldPass) == true)
                 {
                     string? newPass;
