@@ -148,7 +148,7 @@ namespace PAS_console
                 
                 string val = string.Empty;
                 Console.Write(CommonDefine.g_localizer[Localization.LocalizationDefine[loginId]] + CommonDefine.g_localizer[Localization.LocalizationDefine[Word.Colon]]);
-                val = CommonDefine.CommonInput(false, CommonDefine.maxLength256, val, showCancel);
+                val = CommonDefine.CommonInput(false, CommonDefine.maxLength256, defaultUser, showCancel);
                 // When cancel is allowed, an empty entry cancels and yields an empty user name.
                 if(showCancel && String.IsNullOrEmpty(val))
                 {
