@@ -225,7 +225,20 @@ namespace PAS_console
                     case Item.StartDay:
                         string day = InputScheduleDate();
                         Console.WriteLine();
-                        if (!string.IsNullOrEmpty(day)) s.startDay = day;
+                        if (!string.IsNullOrEmpty(day))
+                        {
+                            s.startDay = day;
+                            // The new start day's weekday is ticked, as the server answers it, the
+                            // same as on the page.
+                            var form = new Dictionary<string, string> { { "date", day }, { "dateChange", "true" } };
+                            using var response = PostAsyncForAuth(UrlOfPA + "/Scheduler/CheckDateOfWeek", new FormUrlEncodedContent(form));
+                            int weekDay = response == null ? -1 : JsonSerializer.Deserialize<CommonWebResult>(await response.Content.ReadAsStringAsync())?.result ?? -1;
+                            if (weekDay >= 0 && !s.weekdays.Contains((DayOfWeek)weekDay))
+                            {
+                                s.weekdays.Add((DayOfWeek)weekDay);
+                                s.weekdays.Sort();
+                            }
+                        }
                         break;
                     case Item.StartTime:
                         string time = InputTime();
