@@ -69,12 +69,18 @@ namespace PAS_console
                         string? outlet1_status = doc.GetElementbyId("OutletAStatus")?.InnerText.Replace("&nbsp;", " ").Replace("A", CommonDefine.g_localizer[LocalizationDefine[Word.OutletA]]);
                         string? outlet2_status = doc.GetElementbyId("OutletBStatus")?.InnerText.Replace("&nbsp;", " ").Replace("B", CommonDefine.g_localizer[LocalizationDefine[Word.OutletB]]);
                         string? outlet3_status = doc.GetElementbyId("OutletCStatus")?.InnerText.Replace("&nbsp;", " ").Replace("C", CommonDefine.g_localizer[LocalizationDefine[Word.OutletC]]);
-                        string input_voltage = MenuManager.AddColonSpace(CommonDefine.g_localizer[LocalizationDefine[Word.InputVoltage]], data.inputvoltage + " V");
-                        string input_frequence = MenuManager.AddColonSpace(CommonDefine.g_localizer[LocalizationDefine[Word.InputFrequency]], data.inputfrequency + " Hz");
-                        string output_voltage = MenuManager.AddColonSpace(CommonDefine.g_localizer[LocalizationDefine[Word.OutputVoltage]], data.outputvoltage + " V");
-                        string output_frequence = MenuManager.AddColonSpace(CommonDefine.g_localizer[LocalizationDefine[Word.OutputFrequency]], data.outputfrequency + " Hz");
-                        string output_load = MenuManager.AddColonSpace(CommonDefine.g_localizer[LocalizationDefine[Word.OutputLoad]], data.outputload + " %");
-                        string battery_value = MenuManager.AddColonSpace(CommonDefine.g_localizer[LocalizationDefine[Word.BatteryLevel]], data.batteryvalue + " %");
+                        // The six values are read under UPSData._lock, under which the hub writes
+                        // them as one set.
+                        string input_voltage, input_frequence, output_voltage, output_frequence, output_load, battery_value;
+                        lock (UPSData._lock)
+                        {
+                            input_voltage = MenuManager.AddColonSpace(CommonDefine.g_localizer[LocalizationDefine[Word.InputVoltage]], data.inputvoltage + " V");
+                            input_frequence = MenuManager.AddColonSpace(CommonDefine.g_localizer[LocalizationDefine[Word.InputFrequency]], data.inputfrequency + " Hz");
+                            output_voltage = MenuManager.AddColonSpace(CommonDefine.g_localizer[LocalizationDefine[Word.OutputVoltage]], data.outputvoltage + " V");
+                            output_frequence = MenuManager.AddColonSpace(CommonDefine.g_localizer[LocalizationDefine[Word.OutputFrequency]], data.outputfrequency + " Hz");
+                            output_load = MenuManager.AddColonSpace(CommonDefine.g_localizer[LocalizationDefine[Word.OutputLoad]], data.outputload + " %");
+                            battery_value = MenuManager.AddColonSpace(CommonDefine.g_localizer[LocalizationDefine[Word.BatteryLevel]], data.batteryvalue + " %");
+                        }
                         #endregion
                         // The first pass draws the whole screen; later passes rewrite the same
                         // lines in place.
