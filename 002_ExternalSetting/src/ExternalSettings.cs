@@ -208,13 +208,13 @@ namespace ExternalSetting
             // an empty path.
             if (!string.IsNullOrWhiteSpace(shutdownPath.Text))
             {
-                // Reads the displayed text rather than Value, so a non-numeric or empty text
-                // throws here, outside the try, and the button stays disabled.
+                // Reads the control's value, which stays a number within its range whatever
+                // text was typed.
                 list.Add(new ExternalSettingData
                 {
                     Event = ExternalSettingData.Word.Shutdown,
                     ProgramPath = shutdownPath.Text,
-                    Timeout = int.Parse(scriptTimeout.Text)
+                    Timeout = (int)scriptTimeout.Value
                 });
             }
 
