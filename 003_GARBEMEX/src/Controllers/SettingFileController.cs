@@ -233,16 +233,24 @@ namespace GARBEMEX.Controllers
                         // Mail senders and receivers are replaced only when the file has them. A
                         // file without these sections keeps the current mail setup.
                         if (Setting.SMTPSettings != null)
+                        {
                             _context.SMTPDatas.RemoveRange(_context.SMTPDatas);
+                        }
                         if (Setting.SMTPReceivers != null)
+                        {
                             _context.SMTPDataInfos.RemoveRange(_context.SMTPDataInfos);
+                        }
                         // Saved with the additions, a removal and an addition with one key would
                         // become an update, run after the removal of a row it still refers to.
                         _context.SaveChanges();
                         if (Setting.SMTPSettings != null)
+                        {
                             _context.SMTPDatas.AddRange(Setting.SMTPSettings);
+                        }
                         if (Setting.SMTPReceivers != null)
+                        {
                             _context.SMTPDataInfos.AddRange(Setting.SMTPReceivers);
+                        }
                         _context.Targets.AddRange(Setting.Targets);
                         // This return value is unused; the call only makes import throw unless
                         // exactly one target has TargetId 1. The catch below then reports a format
@@ -346,7 +354,9 @@ namespace GARBEMEX.Controllers
                         _context.SaveChanges();
                         transaction.Commit();
                         if (othersSetting != null && EBMIgnoreErrorSetting != null)
+                        {
                             IconManager.GetInstance()._showPopup = othersSetting.ShowPopup;
+                        }
                         Logger.LoggingHistory(new()
                         {
                             DateTime = DateTime.Now,
