@@ -130,6 +130,22 @@ public sealed class MailTests : IClassFixture<ServerProcess>, IDisposable
     }
 
     [Fact]
+    public async Task ABatteryLowIsMailedToAnInformationLevelReceiver()
+    {
+        // On a server of its own: a battery low may start the shutdown.
+        using var _ = _server = new ServerProcess();
+        await _server.InitializeAndSignInAsync();
+        Assert.Equal(0, await _server.PostFormAsync("/SMTP/SaveSMTPData", Server("SMTPDataInfos[0].SMTPDataId", "1", "SMTPDataInfos[0].ReceiverMailAddress", "level@example.test",
+            "SMTPDataInfos[0].EventSelection", nameof(EventSelection.Level), "SMTPDataInfos[0].Level", nameof(Word.Information))));
+        await _server.WaitForUpsAsync();
+
+        // UPS event 5: battery low.
+        File.WriteAllText(Path.Combine(_server.Folder, "UPSStub.ctl"), "event=5\n");
+
+        Assert.Contains("Battery Low", await MailToAsync("<level@example.test>"));
+    }
+
+    [Fact]
     public async Task AStatusReceiverGetsTheUPSDataLogAsCsvAtItsTime()
     {
         await _server.InitializeAndSignInAsync();

@@ -49,6 +49,7 @@ public class SMTPManager
         Word.FanAbnormalEventRecovery,
 
         // Battery
+        Word.BatteryLowEvent,
         Word.BatteryFaultEvent,
         Word.BatteryFaultEventRecovery,
         Word.BatteryReplaceWarningEvent,
