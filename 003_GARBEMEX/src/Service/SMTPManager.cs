@@ -273,29 +273,25 @@ public class SMTPManager
                     }
                     catch (Exception ex)
                     {
-                        // Only the inner exception is checked for an SMTP command error. If that
-                        // error has any status other than invalid credentials, nothing is logged.
-                        // If it is thrown directly without being wrapped, it goes to the SendNG
-                        // branch instead.
-                        if (ex.InnerException is SmtpCommandException exception)
+                        // Only the inner exception is checked for invalid credentials; any other
+                        // failure, wrapped or not, is logged as SendNG.
+                        if (ex.InnerException is SmtpCommandException exception &&
+                            exception.StatusCode == SmtpStatusCode.AuthenticationInvalidCredentials)
                         {
-                            if (exception.StatusCode == SmtpStatusCode.AuthenticationInvalidCredentials)
+                            EventLogger emailLogger = new()
                             {
-                                EventLogger emailLogger = new()
-                                {
-                                    DateTime = DateTime.Now,
-                                    Category = LocalizationDefine[Word.SMTPSetting],
-                                    EventMessage = LocalizationDefine[Word.MailServerAuthFail],
-                                    EventNum = Word.MailServerAuthFail,
-                                    Level = Word.Error
-                                };
-                                Logger.Logger.LoggingEvent(emailLogger);
-                                // After invalid credentials, this leaves the loop over receivers
-                                // for this server account, so each account's login fails and is
-                                // logged once per event rather than once per receiver. The next
-                                // SMTPData entry is still tried.
-                                break;
-                            }
+                                DateTime = DateTime.Now,
+                                Category = LocalizationDefine[Word.SMTPSetting],
+                                EventMessage = LocalizationDefine[Word.MailServerAuthFail],
+                                EventNum = Word.MailServerAuthFail,
+                                Level = Word.Error
+                            };
+                            Logger.Logger.LoggingEvent(emailLogger);
+                            // After invalid credentials, this leaves the loop over receivers
+                            // for this server account, so each account's login fails and is
+                            // logged once per event rather than once per receiver. The next
+                            // SMTPData entry is still tried.
+                            break;
                         }
                         else
                         {
