@@ -362,9 +362,12 @@ namespace GARBEMEX.Service.CooperationShutdown
             {
                 if (!IsTimeout)
                 {
+                    _isConnected = false;
                     IsTimeout = true;
                     MessageHub.RefreshHeader();
                     LoggingCooperationEvent(Word.SNMPTimeout, _ip, Word.Warning);
+                    var iconManager = IconManager.GetInstance();
+                    iconManager.SendIconEvent(IconManager.IconEvent.Disconnected);
                 }
                 return;
             }
