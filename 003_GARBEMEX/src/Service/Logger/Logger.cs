@@ -187,7 +187,7 @@ namespace GARBEMEX.Service.Logger
         }
         /// <summary>
         /// Reads extended batteries 3, 2 and 1 in turn; each is logged only if both its serial and
-        /// temperature reads return 0, and nothing is saved if none succeed.
+        /// temperature reads return 0. The day's prune of old rows is saved even if none succeed.
         /// </summary>
         private static void makeEBMLog(UPSInstance upsInstance, DateTime now, DateTime? oldDay, int maxWeek)
         {
@@ -253,7 +253,7 @@ namespace GARBEMEX.Service.Logger
                                 }
                             }
 
-                            if (hasData)
+                            if (hasData || context.ChangeTracker.HasChanges())
                             {
                                 try
                                 {
@@ -724,7 +724,10 @@ namespace GARBEMEX.Service.Logger
                         }
 
                         //Log to event log
-                        genericLogging(eel, EventFileName, EventBackupFileName, _logSetting.MaxEventNum, ELPub, ELPri);
+                        lock (_eventLock)
+                        {
+                            genericLogging(eel, EventFileName, EventBackupFileName, _logSetting.MaxEventNum, ELPub, ELPri);
+                        }
 
                         if (!writeFile<T>(new List<T> { log }, fileName, keyToEnCrypt))
                             result = AppError.SystemError;
