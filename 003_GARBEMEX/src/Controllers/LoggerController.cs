@@ -380,6 +380,7 @@ namespace GARBEMEX.Controllers
                         catch (Exception ex)
                         {
                             Console.WriteLine(ex.Message);
+                            return BadRequest();
                         }
                     }
                 }
