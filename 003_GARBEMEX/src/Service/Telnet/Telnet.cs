@@ -98,6 +98,7 @@ public class Telnet
     #region コールバック
 
     // 受信はリングバッファに貯められたデータを取り出す
+    [UnmanagedCallersOnly]
     public static unsafe void Read(System.IntPtr telnet, byte* buffer, ulong size)
     {
         var bf = new byte[size];
@@ -164,6 +165,7 @@ public class Telnet
     }
 
     // リングバッファに送られたデータからネットワークに送信
+    [UnmanagedCallersOnly]
     public static unsafe void Write(System.IntPtr telnet, byte* buffer, ulong size)
     {
         var bf = new byte[size];
@@ -192,6 +194,10 @@ public class WinTelnet : Telnet
         int timeout = task.Timeout * 1000;
         int tick = System.Environment.TickCount & Int32.MaxValue;
         int total = 0;
+        if (script.Scripts.Count == 0)
+        {
+            return AppError.ScriptNotFound;
+        }
 
         this.Client = new System.Net.Sockets.TcpClient();
         while (true)

@@ -10,7 +10,7 @@ static public class TelnetLib
     // TelnetGW.cppで実装されている関数
     // コールバック関数を登録する（送信時に必ず呼ぶこと）
     [DllImport("libtelnet", EntryPoint = "RegisterCallback")]
-    public static extern unsafe void RegisterCallback(delegate*<nint, byte*, ulong, void> rcb, delegate*<nint, byte*, ulong, void> wcb);
+    public static extern unsafe void RegisterCallback(delegate* unmanaged<nint, byte*, ulong, void> rcb, delegate* unmanaged<nint, byte*, ulong, void> wcb);
     // Telnetのインスタンスを作成（Windows）
     [DllImport("libtelnet", EntryPoint = "WinInitTelnetHandle")]
     public static extern nint WinInitTelnetHandle();
