@@ -102,6 +102,26 @@ public sealed class SmartTaskTests : IClassFixture<ServerProcess>, IDisposable
         Assert.EndsWith(" OSShutdown", Assert.Single(await ScheduleTests.ShutdownSoonAsync(server, false, 1)));
     }
 
+    [Fact]
+    public async Task AShutdownTelnetTaskWithAnEmptyScriptEndsAsScriptNotFoundAndTheOSShutdownGoesOn()
+    {
+        // On a server of its own: the shutdown runs to its end.
+        using var server = new ServerProcess();
+        await server.InitializeAndSignInAsync();
+        await ImportAsync(server, setting =>
+        {
+            setting.Targets.Add(Remote(2, ConnectionType.Telnet, _telnetPort));
+            setting.Scripts.Add(new Script { ScriptId = 1, ScriptName = "empty", EndPrompt = "$" });
+            setting.SmartTaskDatas.Add(new SmartTaskData { TaskId = 1, Name = "empty task", Timeout = 20, TriggerId = (int)TriggerType.Shutdown, ScriptId = 1, TargetId = 2, UserId = 1 });
+        });
+        await server.WaitForUpsAsync();
+
+        Assert.Equal(0, await server.PostFormAsync("/Shutdown/ShutdownImmediately", ("waitTime", "0")));
+
+        Assert.EndsWith(" OSShutdown", Assert.Single(await server.OSRequestsAsync(30)));
+        Assert.Contains("<td>ScriptNotFound</td>", await (await server.Client.PostAsync("/Logger/_TaskView", new FormUrlEncodedContent(new Dictionary<string, string> { ["index"] = "0" }))).Content.ReadAsStringAsync());
+    }
+
     /// <summary>
     /// The server's settings file, changed as given and imported again, as the settings page does it.
     /// </summary>

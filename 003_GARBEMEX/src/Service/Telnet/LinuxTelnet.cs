@@ -36,6 +36,10 @@ namespace GARBEMEX.Service.Telnet
             // wraps.
             int start = Environment.TickCount & Int32.MaxValue;
             int elapsed = 0;
+            if (script.Scripts!.Count == 0)
+            {
+                return AppError.ScriptNotFound;
+            }
 
             Client = new TcpClient();
 
@@ -107,8 +111,7 @@ namespace GARBEMEX.Service.Telnet
 
             try
             {
-                // An empty script list throws here before any waiting happens. The first prompt is
-                // expected before anything is sent.
+                // The first prompt is expected before anything is sent.
                 EndSign = scripts.ElementAt(0).Prompt;
                 if (!string.IsNullOrEmpty(target.TargetHeader))
                 {
