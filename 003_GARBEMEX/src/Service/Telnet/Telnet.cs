@@ -164,6 +164,11 @@ public class Telnet
         }
     }
 
+    // An exception in the write callback can't cross the native frames: it is kept here for
+    // this thread and thrown again once the native call returns.
+    [ThreadStatic]
+    static System.Runtime.ExceptionServices.ExceptionDispatchInfo? _writeError;
+
     // リングバッファに送られたデータからネットワークに送信
     [UnmanagedCallersOnly]
     public static unsafe void Write(System.IntPtr telnet, byte* buffer, ulong size)
@@ -175,8 +180,23 @@ public class Telnet
         }
         lock (ClientsLock)
         {
-            Clients[telnet].Stream.Write(bf, 0, bf.Length);
+            try
+            {
+                Clients[telnet].Stream.Write(bf, 0, bf.Length);
+            }
+            catch (System.Exception e)
+            {
+                _writeError = System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e);
+            }
         }
+    }
+
+    // Throws again the exception kept by the write callback, if any.
+    public static void ThrowWriteError()
+    {
+        var error = _writeError;
+        _writeError = null;
+        error?.Throw();
     }
     #endregion
 }

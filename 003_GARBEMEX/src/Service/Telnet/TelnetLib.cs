@@ -20,9 +20,20 @@ static public class TelnetLib
 
     //  ここから libtelnet の関数
     [DllImport("libtelnet", EntryPoint = "telnet_send")]
-    public static extern void telnet_send(nint telnet, byte[] buffer, long size);
+    static extern void native_telnet_send(nint telnet, byte[] buffer, long size);
     [DllImport("libtelnet", EntryPoint = "telnet_recv")]
-    public static extern void telnet_recv(nint telnet, byte[] buffer, long size);
+    static extern void native_telnet_recv(nint telnet, byte[] buffer, long size);
+    // A write error in the callback is thrown here, after the native call has returned.
+    public static void telnet_send(nint telnet, byte[] buffer, long size)
+    {
+        native_telnet_send(telnet, buffer, size);
+        Telnet.ThrowWriteError();
+    }
+    public static void telnet_recv(nint telnet, byte[] buffer, long size)
+    {
+        native_telnet_recv(telnet, buffer, size);
+        Telnet.ThrowWriteError();
+    }
     [DllImport("libtelnet", EntryPoint = "telnet_free")]
     public static extern void telnet_free(nint telnet);
 
