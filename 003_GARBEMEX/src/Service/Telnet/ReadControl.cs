@@ -49,10 +49,8 @@ public class ReadControl
                             continue;
                         }
                     }
-                    else
-                    {
-                        break;
-                    }
+                    // Any other error, such as a reset connection, ends the read.
+                    break;
                 }
                 catch (System.ObjectDisposedException)
                 {
