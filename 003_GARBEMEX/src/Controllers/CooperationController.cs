@@ -193,30 +193,8 @@ namespace GARBEMEX.Controllers
                     });
 
                     // The running role manager and connected pages learn of the new role only after
-                    // a successful save; the role that was enabled stops as DisableSecondary and
-                    // DisableSNMPClient stop it.
-                    CommonDefine.RoleManagerInstance.RoleType = set.RoleType;
-                    if (oldRole != set.RoleType)
-                    {
-                        if (oldEnabled && oldRole == RoleType.Secondary)
-                        {
-                            CommonDefine.RoleManagerInstance.StopClient();
-                        }
-                        else if (oldEnabled)
-                        {
-                            CommonDefine.RoleManagerInstance.StopSnmpClient();
-                        }
-                        if (PowerAttendant.Models.UPSRedundant.IsRedundancyStarted)
-                        {
-                            PowerAttendant.Models.UPSRedundant.InitialRedundancy();
-                        }
-                        else if (!PowerAttendant.Models.UPSRedundant.IsRedundancy)
-                        {
-                            RoleManager.UPSLibInitial(true);
-                        }
-
-                        MessageHub.RoleChanged(set.RoleType);
-                    }
+                    // a successful save.
+                    SwitchSavedRole(oldRole, oldEnabled, set.RoleType);
                 }
                 catch (DbUpdateException e)
                 {
@@ -238,6 +216,60 @@ namespace GARBEMEX.Controllers
                 res.type = _localizer[LocalizationDefine[Word.Error]];
                 res.message = _localizer[LocalizationDefine[Word.DatabaseError]];
             }
+        }
+
+        /// <summary>
+        /// Hands a saved role to the running server. When the role changed, the role that was
+        /// enabled stops as its Disable action stops it, the UPS handling is brought up on entering
+        /// primary mode (redundancy re-initialised if it is running, else the UPS library started
+        /// when redundancy is off) or finished on leaving it, and the connected pages are told.
+        /// </summary>
+        private static void SwitchSavedRole(RoleType oldRole, bool oldEnabled, RoleType newRole)
+        {
+            CommonDefine.RoleManagerInstance.RoleType = newRole;
+            if (oldRole == newRole)
+            {
+                return;
+            }
+            if (oldEnabled)
+            {
+                switch (oldRole)
+                {
+                    case RoleType.Primary:
+                        CommonDefine.RoleManagerInstance.StopHost();
+                        break;
+                    case RoleType.Secondary:
+                        CommonDefine.RoleManagerInstance.StopClient();
+                        break;
+                    default:
+                        CommonDefine.RoleManagerInstance.StopSnmpClient();
+                        break;
+                }
+            }
+            if (newRole == RoleType.Primary)
+            {
+                if (PowerAttendant.Models.UPSRedundant.IsRedundancyStarted)
+                {
+                    PowerAttendant.Models.UPSRedundant.InitialRedundancy();
+                }
+                else if (!PowerAttendant.Models.UPSRedundant.IsRedundancy)
+                {
+                    RoleManager.UPSLibInitial(true);
+                }
+            }
+            else if (oldRole == RoleType.Primary)
+            {
+                if (PowerAttendant.Models.UPSRedundant.IsRedundancyStarted)
+                {
+                    PowerAttendant.Models.UPSRedundant.FinishRedundancy();
+                }
+                else if (!PowerAttendant.Models.UPSRedundant.IsRedundancy)
+                {
+                    RoleManager.UPSLibFinish(true);
+                }
+            }
+
+            MessageHub.RoleChanged(newRole);
         }
 
         /// <summary>
@@ -682,33 +714,8 @@ namespace GARBEMEX.Controllers
                         UserName = PrivilegeController.GetLogin(_accessor)
                     });
 
-                    // The role changes only after a successful save; the role that was enabled
-                    // stops as DisablePrimary and DisableSNMPClient stop it.
-                    CommonDefine.RoleManagerInstance.RoleType = set.RoleType;
-                    if (oldRole != set.RoleType)
-                    {
-                        if (oldEnabled && oldRole == RoleType.Primary)
-                        {
-                            CommonDefine.RoleManagerInstance.StopHost();
-                        }
-                        else if (oldEnabled)
-                        {
-                            CommonDefine.RoleManagerInstance.StopSnmpClient();
-                        }
-                        if (oldRole == RoleType.Primary)
-                        {
-                            if (PowerAttendant.Models.UPSRedundant.IsRedundancyStarted)
-                            {
-                                PowerAttendant.Models.UPSRedundant.FinishRedundancy();
-                            }
-                            else if (!PowerAttendant.Models.UPSRedundant.IsRedundancy)
-                            {
-                                RoleManager.UPSLibFinish(true);
-                            }
-                        }
-
-                        MessageHub.RoleChanged(set.RoleType);
-                    }
+                    // The role changes only after a successful save.
+                    SwitchSavedRole(oldRole, oldEnabled, set.RoleType);
                 }
                 catch (DbUpdateException e)
                 {
@@ -1329,31 +1336,7 @@ namespace GARBEMEX.Controllers
                         Datas = datas,
                         UserName = PrivilegeController.GetLogin(_accessor)
                     });
-                    CommonDefine.RoleManagerInstance.RoleType = set.RoleType;
-                    if (oldRole != set.RoleType)
-                    {
-                        if (oldEnabled && oldRole == RoleType.Primary)
-                        {
-                            CommonDefine.RoleManagerInstance.StopHost();
-                        }
-                        else if (oldEnabled)
-                        {
-                            CommonDefine.RoleManagerInstance.StopClient();
-                        }
-                        if (oldRole == RoleType.Primary)
-                        {
-                            if (PowerAttendant.Models.UPSRedundant.IsRedundancyStarted)
-                            {
-                                PowerAttendant.Models.UPSRedundant.FinishRedundancy();
-                            }
-                            else if (!PowerAttendant.Models.UPSRedundant.IsRedundancy)
-                            {
-                                RoleManager.UPSLibFinish(true);
-                            }
-                        }
-
-                        MessageHub.RoleChanged(set.RoleType);
-                    }
+                    SwitchSavedRole(oldRole, oldEnabled, set.RoleType);
                 }
                 catch (DbUpdateException e)
                 {
