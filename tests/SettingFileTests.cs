@@ -1,10 +1,7 @@
 using System.Net.Http.Json;
-using System.Security.Cryptography;
 using System.Text.Json;
-using GARBEMEX.Controllers;
 using GARBEMEX.Models;
 using GARBEMEX.Models.SmartTaskData;
-using Microsoft.EntityFrameworkCore;
 
 namespace Tests;
 
@@ -48,20 +45,18 @@ public class SettingFileTests : IClassFixture<ServerProcess>
     public async Task AFileMovingATaskToAnotherScriptIsImported()
     {
         await _server.InitializeAndSignInAsync();
-        using var aes = Aes.Create();
-        using (var db = new MvcGARBEMEXContext(new DbContextOptionsBuilder<MvcGARBEMEXContext>().UseSqlite($"Data Source={Path.Combine(_server.Folder, "Config")}").Options))
-        {
-            (aes.Key, aes.IV) = (db.AesDatas.First().Key, db.AesDatas.First().Iv);
-        }
-        var exported = aes.DecryptCbc(await _server.Client.GetByteArrayAsync("/SettingFile/ExportSettingFile"), aes.IV);
 
         // Task 1 on script 1, then a file with task 1 on script 2 and no script 1.
-        foreach (var scriptId in new[] { 1, 2 })
+        await SmartTaskTests.ImportAsync(_server, setting =>
         {
-            var setting = JsonSerializer.Deserialize<SettingFileController.FullSetting>(exported);
-            setting.Scripts.Add(new Script { ScriptId = scriptId, ScriptName = "script " + scriptId, EndPrompt = "$" });
-            setting.SmartTaskDatas.Add(new SmartTaskData { TaskId = 1, Name = "task", Timeout = 20, TriggerId = (int)TriggerType.AcFail, ScriptId = scriptId, TargetId = 1, UserId = 1 });
-            Assert.Equal(0, (await ImportAsync(aes.EncryptCbc(JsonSerializer.SerializeToUtf8Bytes(setting), aes.IV))).GetProperty("result").GetInt32());
-        }
+            setting.Scripts.Add(new Script { ScriptId = 1, ScriptName = "script 1", EndPrompt = "$" });
+            setting.SmartTaskDatas.Add(new SmartTaskData { TaskId = 1, Name = "task", Timeout = 20, TriggerId = (int)TriggerType.AcFail, ScriptId = 1, TargetId = 1, UserId = 1 });
+        });
+        await SmartTaskTests.ImportAsync(_server, setting =>
+        {
+            setting.Scripts.RemoveAll(s => s.ScriptId == 1);
+            setting.Scripts.Add(new Script { ScriptId = 2, ScriptName = "script 2", EndPrompt = "$" });
+            setting.SmartTaskDatas.Single(t => t.TaskId == 1).ScriptId = 2;
+        });
     }
 }

@@ -125,7 +125,7 @@ public sealed class SmartTaskTests : IClassFixture<ServerProcess>, IDisposable
     /// <summary>
     /// The server's settings file, changed as given and imported again, as the settings page does it.
     /// </summary>
-    private static async Task ImportAsync(ServerProcess server, Action<SettingFileController.FullSetting> change)
+    internal static async Task ImportAsync(ServerProcess server, Action<SettingFileController.FullSetting> change)
     {
         using var aes = Aes.Create();
         using (var db = new MvcGARBEMEXContext(new DbContextOptionsBuilder<MvcGARBEMEXContext>().UseSqlite($"Data Source={Path.Combine(server.Folder, "Config")}").Options))
