@@ -198,15 +198,7 @@ namespace PowerAttendant.Controllers
                             }
                             else
                             {
-                                bool f = true;
-                                for (int i = 0; i < ui.Password.Length; i++)
-                                {
-                                    if (ob[i] != ui.Password[i])
-                                    {
-                                        f = false;
-                                        break;
-                                    }
-                                }
+                                bool f = CryptographicOperations.FixedTimeEquals(ob, ui.Password);
 
                                 if (!f)
                                 {
